@@ -1,0 +1,29 @@
+using Android.Graphics;
+using Android.Widget;
+using Xamarin.Forms;
+using Xamarin.Forms.Platform.Android;
+using AlvoNia.Renderers;
+
+[assembly: ExportRenderer(typeof(PasswordEntry), typeof(PasswordEntryRenderer))]
+namespace AlvoNia.Renderers
+{
+    public class PasswordEntryRenderer : EntryRenderer
+    {
+        public PasswordEntryRenderer() { }
+
+        /// <summary>
+        /// This runs on every draw, before base.OnDraw, so the frame being drawn already uses the
+        /// default typeface.
+        /// </summary>
+        protected override void OnDraw(Canvas canvas)
+        {
+            if (Control != null)
+            {
+                // Fixes font issue, but not cursor issue
+                ((TextView)Control).Typeface = null;
+            }
+
+            base.OnDraw(canvas);
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using System.Windows.Input;
+
+namespace DORTALIX.ViewModels
+{
+    public interface IShowableItemList<T>
+    {
+        ICommand ShowItemCommand { get; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace ObsaVik
+{
+    public enum ApplicationSubmitStatus
+    {
+        Submitting,
+        Success,
+        Failed
+    }
+}

@@ -1,0 +1,11 @@
+namespace ObsaVik
+{
+    public enum CommunicationOptionId
+    {
+        None,
+        ReceiveCommunicationsFromRenledor,
+        ReceiveCommunicationsFromEmployer,
+        AllowSearching,
+        MarketingFrequency
+    }
+}

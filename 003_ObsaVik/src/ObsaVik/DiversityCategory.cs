@@ -1,0 +1,11 @@
+namespace ObsaVik
+{
+    public enum DiversityCategory
+    {
+        DivGenderIdentity,
+        DivYearBorn,
+        DivEthnicGroup,
+        DivSexualOrientation,
+        DivReligion
+    }
+}

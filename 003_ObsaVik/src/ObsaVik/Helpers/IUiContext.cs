@@ -1,0 +1,7 @@
+namespace ObsaVik.Helpers
+{
+    public interface IUiContext
+    {
+        object CurrentContext { get; set; }
+    }
+}

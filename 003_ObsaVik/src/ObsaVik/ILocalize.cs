@@ -1,0 +1,9 @@
+using System.Globalization;
+
+namespace ObsaVik
+{
+    public interface ILocalize
+    {
+        CultureInfo GetCurrentCultureInfo();
+    }
+}

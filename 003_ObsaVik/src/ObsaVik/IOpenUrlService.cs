@@ -1,0 +1,11 @@
+namespace ObsaVik
+{
+    public interface IOpenUrlService
+    {
+        /// <summary>
+        /// opens the url.
+        /// </summary>
+        /// <param name="urlString"></param>
+        void OpenUrl(string urlString);
+    }
+}

@@ -1,0 +1,40 @@
+using System;
+using System.Net.Http;
+using System.Collections.Generic;
+
+
+namespace ObsaVik.ResponseTypes
+{
+    public class GraduationYearResponse : BaseResponse
+    {
+        public DateTime DownloadDate { get; internal set; }
+        public List<string> GraduationYearData { get; internal set; }
+
+        public GraduationYearResponse(HttpResponseMessage response) : base(response)
+        {
+        }
+
+        protected async override void AssignFromHttpResponseContent(HttpContent responseContent)
+        {
+            string content = await responseContent.ReadAsStringAsync();
+
+            // The body is read first so one string serves both the parser on success and the log
+            // on failure, raw text included.
+            if (Success)
+            {
+                GraduationYearData = JsonParsers.ParseGraduationYear(content);
+                // Local device time at parse; left at default when the request failed.
+                DownloadDate = DateTime.Now;
+            }
+            else
+            {
+                // Cleared so the user interface takes its text from ErrorKey.
+                ErrorMessage = string.Empty;
+                ErrorKey = "DownloadUniversitiesUnknownErrorKey";
+
+                LogService.SharedLogService.Error(string.Format("Download graduation year returned error response {0}", content));
+            }
+
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace ObsaVik.ViewModels
+{
+    public enum BottomBarPage
+    {
+        Profile,
+        Tests,
+        Schemes,
+        Settings,
+    }
+}

@@ -1,0 +1,9 @@
+namespace ObsaVik.ViewModels
+{
+    public enum ExampleTestState
+    {
+        ShowQuestion,
+        ShowAnswer,
+        Done,
+    }
+}

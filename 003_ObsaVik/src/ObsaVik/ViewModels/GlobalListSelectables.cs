@@ -1,0 +1,10 @@
+namespace ObsaVik.ViewModels
+{
+    public enum GlobalListSelectables
+    {
+        UKUniversities,
+        DegreeTypes,
+        DegreeGrades,
+        GraduationYear
+    }
+}

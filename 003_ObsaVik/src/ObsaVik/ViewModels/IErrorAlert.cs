@@ -1,0 +1,11 @@
+using System.Windows.Input;
+
+namespace ObsaVik.ViewModels
+{
+    public interface IErrorAlert
+    {
+        string ErrorMessage { get; }
+        string DefaultErrorMessageKey { get; }
+        ICommand DismissAction();
+    }
+}

@@ -1,0 +1,7 @@
+namespace ObsaVik.ViewModels
+{
+    public interface IHasBottomBarViewModel
+    {
+        BottomBarViewModel BottomBarViewModel { get; }
+    }
+}

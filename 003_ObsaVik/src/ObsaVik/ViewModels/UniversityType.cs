@@ -1,0 +1,8 @@
+namespace ObsaVik.ViewModels
+{
+    public enum UniversityType
+    {
+        UK,
+        International
+    }
+}

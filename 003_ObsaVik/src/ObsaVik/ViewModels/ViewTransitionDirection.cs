@@ -1,0 +1,8 @@
+namespace ObsaVik.ViewModels
+{
+    public enum ViewTransitionDirection
+    {
+        RightToLeft,
+        LeftToRight
+    }
+}

@@ -1,0 +1,13 @@
+namespace Renledor.Services
+{
+    public enum AnalyticsPage
+    {
+        Welcome,
+        Tests,
+    }
+
+    public interface IAnalyticsService
+    {
+        void TrackPage(AnalyticsPage page);
+    }
+}

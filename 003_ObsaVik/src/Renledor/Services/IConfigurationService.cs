@@ -1,0 +1,8 @@
+namespace Renledor.Services
+{
+    public interface IConfigurationService
+    {
+        string EndpointFileName { get; }
+        bool UseEmailLinks { get; }
+    }
+}
