@@ -2,9 +2,9 @@ using Newtonsoft.Json.Linq;
 
 namespace DORTALIX
 {
-    public class JsonUtility
+    public static class JsonUtility
     {
-        public static TDotNetType JObjectOrDotNetConversion<TDotNetType>(object value) where TDotNetType : class
+        public static TDotNetType JObjectOrDotNetConversion<TDotNetType>(this object value) where TDotNetType : class
         {
             // Json.NET values are converted by deserialising them, while any other value is only
             // cast.

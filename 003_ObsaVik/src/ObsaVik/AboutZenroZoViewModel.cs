@@ -1,7 +1,6 @@
 using DORTALIX.ViewModels;
 using DORTALIX.Commands;
 using Renledor.Services;
-using Renledor.Core;
 using MvvmCross.Core.ViewModels;
 using System.Reactive.Linq;
 
@@ -23,7 +22,7 @@ namespace ObsaVik
         {
             get
             {
-                return Strings.TitleAboutZenroZo;
+                return SimpleStrings.TitleAboutZenroZo;
             }
         }
     }

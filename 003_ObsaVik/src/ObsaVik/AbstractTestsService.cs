@@ -124,7 +124,7 @@ namespace ObsaVik
 
             // Adaptive sets with a QuestionsPerTest value ask only that many questions, so the
             // total can be below the list size, for example 20 out of 150.
-            if (QuestionSet.QuestionsPerTest != null && QuestionSet.IsAdaptive())
+            if (QuestionSet.QuestionsPerTest != null && QuestionSet.IsAdaptive(QuestionSet))
             {
                 TotalQuestionCount = (int)QuestionSet.QuestionsPerTest;
             } else

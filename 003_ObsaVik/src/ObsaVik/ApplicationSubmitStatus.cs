@@ -4,6 +4,7 @@ namespace ObsaVik
     {
         Submitting,
         Success,
-        Failed
+        Failed,
+        Succeeded = Success
     }
 }

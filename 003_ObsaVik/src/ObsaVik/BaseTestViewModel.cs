@@ -83,9 +83,9 @@ namespace ObsaVik
                     AlertBeforeClose = true;
                 }
                 if (type == QuestionSetType.Practice) {
-                    AlertMessageBeforeClose = Strings.DoTestViewModelAlertMessageBeforeClosePracticeTest;
+                    AlertMessageBeforeClose = SimpleStrings.DoTestViewModelAlertMessageBeforeClosePracticeTest;
                 } else {
-                    AlertMessageBeforeClose = Strings.DoTestViewModelAlertMessageBeforeClose;
+                    AlertMessageBeforeClose = SimpleStrings.DoTestViewModelAlertMessageBeforeClose;
                 }
             }
         }
@@ -119,9 +119,9 @@ namespace ObsaVik
             AlertBeforeClose = false;
             object param;
             if (direct)
-                param = new { Category = Category, Type = Type, Direct = true };
+                param = new { category = Category, type = Type, direct = true };
             else
-                param = new { Category = Category, Type = Type, Direct = false };
+                param = new { category = Category, type = Type, direct = false };
             // Example tests have no results screen, so nothing is shown. None is routed like Full;
             // personality tests get their own results screen.
             switch (Type) {
@@ -166,7 +166,7 @@ namespace ObsaVik
         }
 
         public string CategoryTitle {
-            get { return Strings.ResourceManager.GetString (_category.TitleKey ()); }
+            get { return SimpleStrings.ResourceManager.GetString (_category.TitleKey ()); }
         }
 
         #endregion
@@ -234,7 +234,7 @@ namespace ObsaVik
 
         public string InterruptedText {
             get {
-                return Strings.SelectTestInterruptionWarning;
+                return SimpleStrings.SelectTestInterruptionWarning;
             }
         }
 

@@ -15,6 +15,8 @@ namespace ObsaVik
         ShowEnterVerficationCode,
         ShowCreateProfilePrompt,
         ShowTestHexagon,
-        ShowLockedout
+        ShowLockedout,
+        BootAssesment = Processing,
+        BootCompleted = ShowWelcome
     }
 }

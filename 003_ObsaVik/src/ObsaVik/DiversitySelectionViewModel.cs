@@ -127,8 +127,8 @@ namespace ObsaVik
 							{
 								_userFeedbackService.ShowAlert(new UserFeedbackDetails() 
 								{ 
-									Ok = Strings.MessageAlertDismissButtonText,
-									Message = Strings.DiversityInformationUpdateFailureMessage
+									Ok = SimpleStrings.MessageAlertDismissButtonText,
+									Message = SimpleStrings.DiversityInformationUpdateFailureMessage
 								});
 							}
 

@@ -33,11 +33,11 @@ namespace ObsaVik
 
 			// Each key is the localised name of a category; RowSelectedCommand turns that name
 			// back into the category, so these keys must stay the resource strings.
-			_items.Add(new KeyValuePair<string, string>(Strings.ResourceManager.GetString(DiversityCategory.DivGenderIdentity.ToString()), user.Gender));
-			_items.Add(new KeyValuePair<string, string>(Strings.ResourceManager.GetString(DiversityCategory.DivYearBorn.ToString()), user.BornYear));
-			_items.Add(new KeyValuePair<string, string>(Strings.ResourceManager.GetString(DiversityCategory.DivEthnicGroup.ToString()), user.Ethnicity));
-			_items.Add(new KeyValuePair<string, string>(Strings.ResourceManager.GetString(DiversityCategory.DivSexualOrientation.ToString()), user.SexualOrientation));
-			_items.Add(new KeyValuePair<string, string>(Strings.ResourceManager.GetString(DiversityCategory.DivReligion.ToString()), user.Religion));
+			_items.Add(new KeyValuePair<string, string>(SimpleStrings.ResourceManager.GetString(DiversityCategory.DivGenderIdentity.ToString()), user.Gender));
+			_items.Add(new KeyValuePair<string, string>(SimpleStrings.ResourceManager.GetString(DiversityCategory.DivYearBorn.ToString()), user.BornYear));
+			_items.Add(new KeyValuePair<string, string>(SimpleStrings.ResourceManager.GetString(DiversityCategory.DivEthnicGroup.ToString()), user.Ethnicity));
+			_items.Add(new KeyValuePair<string, string>(SimpleStrings.ResourceManager.GetString(DiversityCategory.DivSexualOrientation.ToString()), user.SexualOrientation));
+			_items.Add(new KeyValuePair<string, string>(SimpleStrings.ResourceManager.GetString(DiversityCategory.DivReligion.ToString()), user.Religion));
 
 			// Raised by hand, because _items is changed in place and keeps the same instance.
 			RaisePropertyChanged("Items");

@@ -1,5 +1,4 @@
 using DORTALIX.Commands;
-using DORTALIX.Messages;
 using DORTALIX.ViewModels;
 using MvvmCross.Core.ViewModels;
 using MvvmCross.Core;
@@ -23,6 +22,6 @@ namespace ObsaVik
             Init(x => x.FaqText());
         }
 
-        public override string Title => Strings.TitleFAQs;
+        public override string Title => SimpleStrings.TitleFAQs;
     }
 }

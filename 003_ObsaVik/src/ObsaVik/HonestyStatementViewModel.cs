@@ -1,5 +1,4 @@
 using DORTALIX.Commands;
-using DORTALIX.Messages;
 using DORTALIX.ViewModels;
 using MvvmCross.Core.ViewModels;
 using MvvmCross.Core;
@@ -26,7 +25,7 @@ namespace ObsaVik
 
         public override string Title
         {
-            get { return Strings.TitleHonestyStatement; }
+            get { return SimpleStrings.TitleHonestyStatement; }
         }
     }
 }

@@ -6,7 +6,6 @@ using System.Linq;
 using MvvmCross.Core.ViewModels;
 
 using DORTALIX.Commands;
-using ObsaVik.ViewModels.Results;
 using ObsaVik.ModelTypes;
 using Renledor.Services;
 

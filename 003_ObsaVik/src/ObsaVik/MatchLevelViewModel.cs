@@ -3,7 +3,6 @@ using System.Linq;
 using DORTALIX.Commands;
 using DORTALIX.ViewModels;
 using MvvmCross.Core.ViewModels;
-using Renledor.Messages;
 
 namespace ObsaVik
 {
@@ -19,9 +18,9 @@ namespace ObsaVik
 				{
 					"Section1", new List<string>
 						{ 
-                            Strings.MatchLevelLow,
-                            Strings.MatchLevelMedium,
-                            Strings.MatchLevelHigh
+                            SimpleStrings.MatchLevelLow,
+                            SimpleStrings.MatchLevelMedium,
+                            SimpleStrings.MatchLevelHigh
 						}
 				},
 			};

@@ -39,7 +39,7 @@ namespace ObsaVik
 							// Rows are identified by their display string, so only the row whose
 							// text equals NaCMyMatch opens the match level screen; any other
 							// string does nothing.
-							if (typedItem == Strings.NaCMyMatch)
+							if (typedItem == SimpleStrings.NaCMyMatch)
                             {
                                 ShowViewModel<MatchLevelViewModel>();
                             }
@@ -98,7 +98,7 @@ namespace ObsaVik
                             new CommunicationOption
                             {
                                 Id = CommunicationOptionId.ReceiveCommunicationsFromRenledor, 
-                                Title = Strings.CommunicationReceiveFromRenledor,
+                                Title = SimpleStrings.CommunicationReceiveFromRenledor,
                                 Value = user.ReceiveCommunicationsFromRenledor
                             }
 						}
@@ -109,7 +109,7 @@ namespace ObsaVik
 							new CommunicationOption
 							{
                                 Id = CommunicationOptionId.ReceiveCommunicationsFromEmployer, 
-								Title = Strings.CommunicationReceiveFromEmployers,
+								Title = SimpleStrings.CommunicationReceiveFromEmployers,
                                 Value = user.ReceiveCommunicationsFromEmployers
 							}
                         }
@@ -120,7 +120,7 @@ namespace ObsaVik
 							new CommunicationOption
 							{
                                 Id = CommunicationOptionId.AllowSearching, 
-                                Title = Strings.CommunicationAllowSearching,
+                                Title = SimpleStrings.CommunicationAllowSearching,
                                 Value = user.AllowSearchingByEmployers
 							}
                         }

@@ -1,3 +1,6 @@
+using System.Globalization;
+using System.Resources;
+
 namespace ObsaVik
 {
     /// <summary>
@@ -20,6 +23,8 @@ namespace ObsaVik
         public static string InvalidPassword = "Please make sure your password is 6 or more characters";
 
         public static string UnknownErrorOccurredMessageText = "Unknown error encountered";
+
+        public static string MissingText = "Text missing";
 
         public static string DownloadUniversitiesUnknownErrorKey = "Failed to download a list of universities from the server.";
 
@@ -44,6 +49,8 @@ namespace ObsaVik
         public static string SubmitButtonText = "Submit";
 
         public static string NextButtonText = "Next";
+
+        public static string SaveButtonText = "Save";
 
         public static string ContinueButtonText = "Continue";
 
@@ -773,5 +780,18 @@ namespace ObsaVik
         public static string Explanation = "EXPLANATION";
 
         #endregion
+
+        /// <summary>
+        /// Looks a key up as the name of one of the fields above; an unknown key gives null.
+        /// </summary>
+        public static ResourceManager ResourceManager { get; } = new FieldResourceManager();
+
+        class FieldResourceManager : ResourceManager
+        {
+            public override string GetString(string name, CultureInfo culture)
+            {
+                return typeof(SimpleStrings).GetField(name)?.GetValue(null) as string;
+            }
+        }
     }
 }

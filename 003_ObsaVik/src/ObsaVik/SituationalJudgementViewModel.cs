@@ -1,10 +1,8 @@
 using System;
 using System.Reactive.Linq;
 using DORTALIX.Commands;
-using DORTALIX.Messages;
 using ObsaVik.ModelTypes;
 using ObsaVik.ViewModels;
-using ObsaVik.ViewModels.Results;
 using System.Collections.Generic;
 using Renledor.Services;
 
@@ -49,7 +47,7 @@ namespace ObsaVik
 				// The index is shown as stored, with no offset, so it must already hold the number
 				// meant for display. Reads Scenario.Questions, so Scenario must be set before this
 				// is bound.
-				return String.Format(Strings.SituationalJudgementQuestionNumber, CurrentQuestionIndex,
+				return String.Format(SimpleStrings.SituationalJudgementQuestionNumber, CurrentQuestionIndex,
 					Scenario.Questions.Count.ToString());				
 			}
 		}

@@ -10,5 +10,6 @@ namespace ObsaVik
         Registering,
         Activated,
         LockedOut,
+        UserUnknown = Downloaded,
     }
 }

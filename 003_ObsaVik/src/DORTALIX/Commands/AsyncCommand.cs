@@ -15,6 +15,8 @@ namespace DORTALIX.Commands
 
         public async Task ExecuteAsync(T obj)
         {
+            _isExecuting = true;
+            RaiseCanExecuteChanged();
             try
             {
                 // The flag is reset and listeners notified even if the work throws.

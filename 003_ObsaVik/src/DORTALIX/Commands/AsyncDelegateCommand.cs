@@ -34,7 +34,7 @@ namespace DORTALIX.Commands
             var executingTask = _nullExecutingTask;
             // A call with no argument shares one task. It is reused while running and restarted
             // once it has completed or faulted, and a cancelled task is also restarted.
-            if (executingTask == null || (executingTask.Status != TaskStatus.RanToCompletion && executingTask.Status != TaskStatus.Faulted))
+            if (executingTask == null || executingTask.IsCompleted)
             {
                 executingTask = InternalExecuteAsync(default(T));
                 _nullExecutingTask = executingTask;
@@ -58,7 +58,7 @@ namespace DORTALIX.Commands
             catch (Exception)
             {
 			}
-            if (executingTask == null || (executingTask.Status != TaskStatus.RanToCompletion && executingTask.Status != TaskStatus.Faulted))
+            if (executingTask == null || executingTask.IsCompleted)
             {
                 executingTask = InternalExecuteAsync(obj);
                 // The entry is overwritten rather than removed, so the dictionary keeps one task
@@ -70,6 +70,8 @@ namespace DORTALIX.Commands
 
 		private async Task InternalExecuteAsync(T obj)
 		{
+			_isExecuting = true;
+			RaiseCanExecuteChanged();
 			try
 			{
 				await _executeMethod(obj);

@@ -16,6 +16,14 @@ namespace DORTALIX.Commands
             : base(command)
         {
         }
+
+        /// <summary>
+        /// Runs the command without a parameter.
+        /// </summary>
+        public void Execute()
+        {
+            Execute(null);
+        }
     }
 
     /// <summary>

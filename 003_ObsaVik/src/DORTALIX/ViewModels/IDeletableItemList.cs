@@ -9,6 +9,6 @@ namespace DORTALIX.ViewModels
         /// <summary>
         /// Builds the alert that is shown to confirm deleting the given item.
         /// </summary>
-        AlertData GetDeleteItemData(T item);
+        Renledor.Services.UserFeedbackDetails GetDeleteItemData(T item);
     }
 }

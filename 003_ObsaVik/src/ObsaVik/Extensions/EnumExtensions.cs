@@ -14,7 +14,7 @@ namespace ObsaVik.Extensions
 		public static T GetCategoryFromString<T>(this string str)
 		{
 			//returns default(T) if the object isn't found.
-			return ((IList<T>)Enum.GetValues(typeof(T))).FirstOrDefault(dc => Strings.ResourceManager.GetString(dc.ToString()) == str);
+			return ((IList<T>)Enum.GetValues(typeof(T))).FirstOrDefault(dc => SimpleStrings.ResourceManager.GetString(dc.ToString()) == str);
 		}
 	}
 }

@@ -11,6 +11,14 @@ namespace ObsaVik.ModelTypes
         Personality,
         InductiveReasoning,
         CriticalThinking,
-        Numerical
+        Numerical,
+        Scenario = SituationalJudgement,
+        Scenarios = SituationalJudgement,
+        Elqs = Personality,
+        Na = None,
+        PreTest = None,
+        Hypertext = None,
+        Map = None,
+        University = None
     }
 }

@@ -8,6 +8,8 @@ namespace ObsaVik.ModelTypes
         /// <summary>
         /// None is last, so the default value, 0, is Full.
         /// </summary>
-        None
+        None,
+        OnlyTest = Full,
+        OnlyStudy = Example
     }
 }

@@ -1,10 +1,8 @@
 using System.Collections.Generic;
-using Renledor.Error;
 using ObsaVik.ModelTypes;
 using MvvmCross.Platform;
 using Newtonsoft.Json;
 using Renledor.Services;
-using Renledor.Persistence;
 
 namespace ObsaVik.RequestTypes
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Net.Http;
 using Renledor.Services;
-using Renledor.Error;
 using MvvmCross.Platform;
 using Newtonsoft.Json;
 

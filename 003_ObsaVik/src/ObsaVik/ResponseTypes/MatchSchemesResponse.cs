@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
 using Renledor.Services;
-using Renledor.Error;
 using ObsaVik.ModelTypes;
 using Newtonsoft.Json;
 

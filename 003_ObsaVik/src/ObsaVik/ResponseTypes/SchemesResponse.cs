@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
 using Renledor.Services;
-using Renledor.Error;
-using Renledor.Persistence;
 using ObsaVik.ModelTypes;
 
 namespace ObsaVik.ResponseTypes

@@ -30,7 +30,7 @@ namespace ObsaVik.ResponseTypes
             {
                 // Cleared so the user interface takes its text from ErrorKey.
                 ErrorMessage = string.Empty;
-                ErrorKey = "DownloadUniversitiesUnknownErrorKey";
+                ErrorKey = "FailedToDownloadReguiredDataError";
 
                 LogService.SharedLogService.Error(string.Format("Download sexual orientation returned error response {0}", content));
             }

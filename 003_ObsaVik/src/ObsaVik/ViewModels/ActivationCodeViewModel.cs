@@ -81,7 +81,7 @@ namespace ObsaVik.ViewModels {
                         InvokeOnMainThread(() => {
                             Mvx.Resolve<IUserFeedbackService>().ShowAlert(new UserFeedbackDetails {
                                 Message = res.ErrorMessage,
-                                Ok = Strings.MessageAlertDismissButtonText,
+                                Ok = SimpleStrings.MessageAlertDismissButtonText,
                                 Cancel = string.Empty,
                                 LinkLabel = string.Empty,
                                 LinkUrlString = string.Empty
@@ -92,8 +92,8 @@ namespace ObsaVik.ViewModels {
                     ShowNetworkSpinner = false;
                     LogService.SharedLogService.Error(string.Format("Post activation code raised exception {0}", ex.Message));
                     _userFeedbackPlugin.ShowAlert(new UserFeedbackDetails {
-                        Message = Strings.ActivationUnknownErrorOccurredMessage,
-                        Ok = Strings.ErrorAlertDismissButtonText
+                        Message = SimpleStrings.ActivationUnknownErrorOccurredMessage,
+                        Ok = SimpleStrings.ErrorAlertDismissButtonText
                     });
                 }, () => {
 
@@ -118,9 +118,9 @@ namespace ObsaVik.ViewModels {
                     if (res.Success) {
                         InvokeOnMainThread(() => {
                             Mvx.Resolve<IUserFeedbackService>().ShowLink(new UserFeedbackDetails {
-                                Title = Strings.ActivationCodeResendTitle,
-                                Message = Strings.ActivationCodeResendMessage,
-                                Ok = Strings.MessageAlertDismissButtonText,
+                                Title = SimpleStrings.ActivationCodeResendTitle,
+                                Message = SimpleStrings.ActivationCodeResendMessage,
+                                Ok = SimpleStrings.MessageAlertDismissButtonText,
                                 OkAction = okAction,
                             });
                         });
@@ -129,7 +129,7 @@ namespace ObsaVik.ViewModels {
                         LogService.SharedLogService.Error(res.ErrorMessage);
                         _userFeedbackPlugin.ShowAlert(new UserFeedbackDetails {
                             Message = res.ErrorMessage,
-                            Ok = Strings.ErrorAlertDismissButtonText,
+                            Ok = SimpleStrings.ErrorAlertDismissButtonText,
                             OkAction = okAction
                         });
                     }
@@ -137,8 +137,8 @@ namespace ObsaVik.ViewModels {
                 ShowNetworkSpinner = false;
                     LogService.SharedLogService.Error(string.Format("Post resend activation code raised exception {0}", ex.Message));
                     _userFeedbackPlugin.ShowAlert(new UserFeedbackDetails {
-                        Message = Strings.ResendActivationCodeUnknownOccurredErrorMessage,
-                        Ok = Strings.ErrorAlertDismissButtonText,
+                        Message = SimpleStrings.ResendActivationCodeUnknownOccurredErrorMessage,
+                        Ok = SimpleStrings.ErrorAlertDismissButtonText,
                         OkAction = okAction
                     });
                 }, () => {

@@ -46,14 +46,14 @@ namespace ObsaVik.ViewModels
         }
 
         /// <summary>
-        /// Only changes from Start, and from ShowEnterVerficationCode to ShowCreateProfilePrompt,
+        /// Only changes from Processing, and from ShowEnterVerficationCode to ShowCreateProfilePrompt,
         /// navigate; any other pair is logged as an error.
         /// </summary>
         private void Transition(BootState from, BootState to)
         {
             switch (from)
             {
-                case BootState.Start:
+                case BootState.Processing:
                     if (to == BootState.ShowWelcome)
                     {
                         NavigateTo<WelcomeRootViewModel>();

@@ -1,7 +1,6 @@
 using System;
 using System.Reactive.Linq;
 using System.Reactive;
-using Renledor.Notifications;
 using MvvmCross.Core.ViewModels;
 using Renledor.Services;
 
@@ -52,9 +51,8 @@ namespace ObsaVik.ViewModels
 
         private void NavigateToFirstProfileScreen()
         {
-            // The anonymous object passes a navigation flag as a parameter, so the prompt is
-            // replaced when the first profile screen is pushed.
-            ShowViewModel<ProfileSchoolAndCollegeViewModel>(new { isNavigationModePopOnceAndPush = true });
+            // The first profile screen starts the initial journey and replaces the prompt.
+            ShowViewModel<ProfileSchoolAndCollegeViewModel>(new { initialJourney = true }, ViewModelConstants.NavigationModePopOnceAndPushBundle);
         }
 
         #endregion
@@ -119,7 +117,7 @@ namespace ObsaVik.ViewModels
 
           // Cached under key "b" without forcing a refresh, so a result that passes the success
           // predicate is reused on later visits.
-          _hasRequiredData = await _taskCacheService.Cache<bool>(_questionService.UpdateRequiredProfileStaticDataAsync, "b", successPredicate: TaskCacheServiceKeys.SuccessPredicate, forceRefresh: false);
+          _hasRequiredData = await _taskCacheService.Cache<bool>(_questionService.UpdateRequiredProfileStaticDataAsync, "b", keepPredicate: TaskCacheServiceKeys.SuccessPredicate, forceStart: false);
 
             // If the data is missing, the profile screens cannot be shown, so the user is alerted
             // and sent straight to the tests.
@@ -132,8 +130,8 @@ namespace ObsaVik.ViewModels
                 this.CreateProfileButtonEnabled = false;
                 _userFeedbackService.ShowAlert(new UserFeedbackDetails
                 {
-                    Ok = Strings.MessageAlertDismissButtonText,
-                    Message = Strings.FailedToDownloadReguiredDataError
+                    Ok = SimpleStrings.MessageAlertDismissButtonText,
+                    Message = SimpleStrings.FailedToDownloadReguiredDataError
                 });
 
                 // The boot state is persisted first so the next launch also opens the tests, and

@@ -128,7 +128,7 @@ namespace ObsaVik.ViewModels
 				{
 					// Scenario tests measure progress by scenario, not by action within a
 					// scenario.
-					currentProgress = _scenarioIndex;
+					currentProgress = CurrentScenarioIndex;
 				}
 
 				// Guards the division while the question count is still unknown (zero).
@@ -148,15 +148,15 @@ namespace ObsaVik.ViewModels
 				// dont know number of questions yet, don't display anything for now
 				if (NumberOfQuestions == 0)
 				{
-					return Strings.GetReady;
+					return SimpleStrings.GetReady;
 				}
 
 				if (Category.HasScenarios())
 				{
-					return String.Format(Strings.DoTestScenarioProgressTitleFormat, CurrentScenarioIndex, NumberOfQuestions);
+					return String.Format(SimpleStrings.DoTestScenarioProgressTitleFormat, CurrentScenarioIndex, NumberOfQuestions);
 				}
 
-				return String.Format(Strings.DoTestProgressTitleFormat, CurrentQuestionIndex, NumberOfQuestions);
+				return String.Format(SimpleStrings.DoTestProgressTitleFormat, CurrentQuestionIndex, NumberOfQuestions);
 			}
 		}
 
@@ -449,7 +449,7 @@ namespace ObsaVik.ViewModels
 				{
 					// Results must be stored on the service before GoToResults, because the
 					// results screen reads them from there.
-					ScenarioTestsService sts = TestsServiceFactory.TestsService(_statisticsService, _services.QuestionService, Category, Type) as ScenarioTestsService;
+					ScenarioTestsService sts = _testService as ScenarioTestsService;
 					var list = new List<ReadOnlyCollection<bool>>();
 					foreach (var scenario in _scenarios)
 					{
@@ -688,7 +688,7 @@ namespace ObsaVik.ViewModels
 					// alert.
 					if (question == null)
 					{
-						AlertMessageBeforeClose = Strings.DoTestViewModelAlertError;
+						AlertMessageBeforeClose = SimpleStrings.DoTestViewModelAlertError;
 						CloseViewModel();
 						return;
 					}
@@ -913,7 +913,7 @@ namespace ObsaVik.ViewModels
 				// If we have infinite time, display instructions test
 				if (DisplayInstructions)
 				{
-					return Strings.Instructions;
+					return SimpleStrings.Instructions;
 				}
 
 				// no time or instructions to display
@@ -996,9 +996,9 @@ namespace ObsaVik.ViewModels
 								// And onto the next question
 								if (Category.HasScenarios())
 								{
-									// Answer the current action with its first option
+									// Answer the current action with its correct option
 									Scenario.Questions [_currentQuestionIndex].SelectedOption = 
-										Scenario.Questions [_currentQuestionIndex].Options.Where(x=>x.Index >= 0).Select(x=>x.Index).FirstOrDefault();
+										Scenario.Questions [_currentQuestionIndex].CorrectOption();
 
 									ShowNextActionAfterAnsweringCommand.Execute(null);
 								}
@@ -1061,16 +1061,16 @@ namespace ObsaVik.ViewModels
 				switch (ExampleTestState)
 				{
 					case ExampleTestState.ShowQuestion:
-						return Strings.ExampleTestShowQuestionText;
+						return SimpleStrings.ExampleTestShowQuestionText;
 					case ExampleTestState.ShowAnswer:
-						return Strings.ExampleTestShowAnswerText;
+						return SimpleStrings.ExampleTestShowAnswerText;
 					case ExampleTestState.Done:
-						return Strings.ExampleTestDoneText;
+						return SimpleStrings.ExampleTestDoneText;
 					default:
 						break;
 				}
 
-				return Strings.ExampleTestShowQuestionText;
+				return SimpleStrings.ExampleTestShowQuestionText;
 			}
 		}
 

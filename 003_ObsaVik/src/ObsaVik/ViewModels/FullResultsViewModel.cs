@@ -9,8 +9,6 @@ using System.Reactive;
 using System.Reactive.Threading.Tasks;
 using ObsaVik.ResponseTypes;
 using ObsaVik.RequestTypes;
-using Renledor.Resources;
-using Renledor.Services.Providers;
 using ObsaVik.Services;
 using Renledor.Services;
 using ObsaVik.TestsService;
@@ -44,9 +42,9 @@ namespace ObsaVik.ViewModels
 				// of their own.
 				if (SetProperty (ref _percentileScore, value, "PercentileScore", "ShowNetworkSpinner", "HideNetworkSpinner", "CompleteResultsText")) {
 					if (value == null) {
-						MessageText = Strings.CalculatingResultsTitle;
+						MessageText = SimpleStrings.CalculatingResultsTitle;
 					} else {
-						MessageText = Strings.AllDone;
+						MessageText = SimpleStrings.AllDone;
 					}
 				}
 			}
@@ -64,7 +62,7 @@ namespace ObsaVik.ViewModels
 			get { return !ShowNetworkSpinner; }
 		}
 
-		private string _messageText = Strings.CalculatingResultsTitle;
+		private string _messageText = SimpleStrings.CalculatingResultsTitle;
 
 		public string MessageText
 		{
@@ -90,10 +88,10 @@ namespace ObsaVik.ViewModels
 			{
 				if (PercentileScore == null)
 				{
-					return Strings.CalculatingResultsText;
+					return SimpleStrings.CalculatingResultsText;
 				} else
 				{
-					return Strings.YourResults + "\n\n" + ParagraphText + "\n\n" + Strings.ResultsTextCommonText;
+					return SimpleStrings.YourResults + "\n\n" + ParagraphText + "\n\n" + SimpleStrings.ResultsTextCommonText;
 				}
 			}
 		}
@@ -193,12 +191,12 @@ namespace ObsaVik.ViewModels
 					},
 					ex =>
 					{
-						LogService.SharedLogService.Error(string.Format("Post reset password raised exception {0}", ex.Message));
+						LogService.SharedLogService.Error(string.Format("Post test raised exception {0}", ex.Message));
 
 						ShowViewModel<StandardErrorViewModel>(new StandardErrorViewModelDetails()
 						{
 							ErrorMessage = string.Empty,
-							DefaultErrorMessageKey = "ResetPasswordUnknownErrorOccurredErrorMessage"
+							DefaultErrorMessageKey = ErrorKeys.PostTestDataErrorKey
 						});
 
 					},

@@ -5,6 +5,15 @@ namespace ObsaVik.ViewModels
         UKUniversities,
         DegreeTypes,
         DegreeGrades,
-        GraduationYear
+        GraduationYear,
+        UK_Universities = UKUniversities,
+        University = UKUniversities,
+        Universities = UKUniversities,
+        DegreeType = DegreeTypes,
+        Degrees = DegreeTypes,
+        DegreeGrade = DegreeGrades,
+        Grades = DegreeGrades,
+        GraduationDate = GraduationYear,
+        Years = GraduationYear
     }
 }

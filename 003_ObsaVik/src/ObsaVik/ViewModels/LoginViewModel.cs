@@ -162,7 +162,7 @@ namespace ObsaVik.ViewModels
                             InvokeOnMainThread( () =>  {
                                 _userFeedbackPlugin.ShowAlert(new UserFeedbackDetails {
                                     Message = response.ErrorMessage,
-                                    Ok = Strings.ErrorAlertDismissButtonText });
+                                    Ok = SimpleStrings.ErrorAlertDismissButtonText });
                                 // Re-arms the one-time login command so the user can retry after a
                                 // rejected login.
                                 _loginCommand.Reset();
@@ -175,8 +175,8 @@ namespace ObsaVik.ViewModels
                         LogService.SharedLogService.Error(string.Format("Post login credentials raised exception {0}", ex.Message));
                         InvokeOnMainThread( () =>  {
                             _userFeedbackPlugin.ShowAlert(new UserFeedbackDetails {
-                                Message = Strings.LoginUnknownErrorOccurredMessage,
-                                Ok = Strings.ErrorAlertDismissButtonText });
+                                Message = SimpleStrings.LoginUnknownErrorOccurredMessage,
+                                Ok = SimpleStrings.ErrorAlertDismissButtonText });
                             // Same reset as the rejected-login path, so a transport failure also
                             // allows a retry.
                             _loginCommand.Reset();
@@ -282,7 +282,7 @@ namespace ObsaVik.ViewModels
 
             // Update UI elements prior to property-change notifications, since the system 
             // may send notification asynchronously
-            ErrorMessage = Strings.ResourceManager.GetString(messageKey);
+            ErrorMessage = SimpleStrings.ResourceManager.GetString(messageKey);
 
             // Set last, after ErrorMessage has the text to show.
             IsVisibleErrorMessage = showOrHide;

@@ -43,7 +43,7 @@ namespace ObsaVik.ViewModels
 
 		string TopStrengthsText()
 		{
-			var format = Strings.TopStrengths;
+			var format = SimpleStrings.TopStrengths;
 			return String.Format(format, PersonalityParagraphs.Count);
 		}
 

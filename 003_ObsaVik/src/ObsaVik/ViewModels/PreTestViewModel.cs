@@ -1,5 +1,4 @@
 using DORTALIX.Commands;
-using Renledor.Core;
 using Renledor.Services;
 using ObsaVik.ModelTypes;
 using System;
@@ -60,8 +59,8 @@ namespace ObsaVik.ViewModels
 
             var set = new
             {
-                Category = Category,
-                Type = Type,
+                category = Category,
+                type = Type,
             };
 
             // Pops this screen and pushes the test, so back does not return to the pre-test
@@ -87,8 +86,8 @@ namespace ObsaVik.ViewModels
         {
             var set = new
             {
-                Category = Category,
-                Type = Type,
+                category = Category,
+                type = Type,
             };
 
             ShowViewModel<ModalHonestyStatementViewModel>(set, TestInternalModalPresentationBundle);

@@ -67,10 +67,10 @@ namespace ObsaVik.ViewModels
 			Mvx.Resolve<IUserFeedbackService>().ShowLink(
 				new UserFeedbackDetails
 				{
-					Message = Strings.GcseMathMoreInfoText,
-					Ok = Strings.MessageAlertDismissButtonText,
+					Message = SimpleStrings.GcseMathMoreInfoText,
+					Ok = SimpleStrings.MessageAlertDismissButtonText,
 					Cancel = string.Empty,
-					LinkLabel = Strings.MoreInfoButtonTitle,
+					LinkLabel = SimpleStrings.MoreInfoButtonTitle,
 					LinkUrlString = "http://www.ucas.com/sites/default/files/2015-international-qualifications.pdf"
 				});
 		}
@@ -80,10 +80,10 @@ namespace ObsaVik.ViewModels
 			Mvx.Resolve<IUserFeedbackService>().ShowLink(
 				new UserFeedbackDetails
 				{
-					Message = Strings.GcseEnglishMoreInfoText,
-					Ok = Strings.MessageAlertDismissButtonText,
+					Message = SimpleStrings.GcseEnglishMoreInfoText,
+					Ok = SimpleStrings.MessageAlertDismissButtonText,
 					Cancel = string.Empty,
-					LinkLabel = Strings.MoreInfoButtonTitle,
+					LinkLabel = SimpleStrings.MoreInfoButtonTitle,
 					LinkUrlString = "http://www.ucas.com/sites/default/files/2015-international-qualifications.pdf"
 				});
 		}
@@ -93,10 +93,10 @@ namespace ObsaVik.ViewModels
 			Mvx.Resolve<IUserFeedbackService>().ShowLink(
 				new UserFeedbackDetails
 				{
-					Message = Strings.UcasMoreInfoText,
-					Ok = Strings.MessageAlertDismissButtonText,
+					Message = SimpleStrings.UcasMoreInfoText,
+					Ok = SimpleStrings.MessageAlertDismissButtonText,
 					Cancel = string.Empty,
-					LinkLabel = Strings.MoreInfoButtonTitle,
+					LinkLabel = SimpleStrings.MoreInfoButtonTitle,
 					LinkUrlString = "http://www.ucas.com/ucas/undergraduate/getting-started/entry-requirements/tariff"
 				});
 		}
@@ -239,7 +239,7 @@ namespace ObsaVik.ViewModels
 
 		private DelegateCommand _closeCommand;
 
-		public DelegateCommand CloseCommand
+		public override DelegateCommand CloseCommand
 		{
 			get
 			{

@@ -142,7 +142,7 @@ namespace ObsaVik.ViewModels
 				// With a postgraduate degree there is a further step, so the button says Next;
 				// otherwise this step is the last one and saves.
 				return this._postGraduate 
-					? Strings.NextButtonText : Strings.SaveButtonText;
+					? SimpleStrings.NextButtonText : SimpleStrings.SaveButtonText;
 			}
 		}
 

@@ -1,7 +1,6 @@
 using DORTALIX.Commands;
 using DORTALIX.ViewModels;
 using ObsaVik.ModelTypes;
-using Renledor.Resources;
 using System;
 using System.Reactive;
 using System.Reactive.Disposables;

@@ -54,7 +54,7 @@ namespace ObsaVik.ViewModels
         public string CompanyName { get { return _scheme.Company; } }
         public string CompanyTagline { get { return _scheme.CompanyTagLine; } }
         public string CompanyURL { get { return _scheme.CompanyUrl; } }
-        public string CompanyURLLabel { get { return Strings.CompanyURLLabel; } }
+        public string CompanyURLLabel { get { return SimpleStrings.CompanyURLLabel; } }
         public string SchemeDetails { get { return _scheme.Details; } }
         public string SchemeCertification { get { return _scheme.SchemeCertification; } }
         public string Places { get { return _scheme.PlacesAvailable; } }
@@ -62,10 +62,10 @@ namespace ObsaVik.ViewModels
         /// Only DateTime.MinValue is blanked here; a 1970 date is still formatted, unlike the year
         /// check in JobSectorType.
         /// </summary>
-        public string EstimatedStartDate { get { return _scheme.EstimatedStartDate != DateTime.MinValue ? _scheme.EstimatedStartDate.ToString(Strings.StartDateCloseDateFormat) : string.Empty; } }
+        public string EstimatedStartDate { get { return _scheme.EstimatedStartDate != DateTime.MinValue ? _scheme.EstimatedStartDate.ToString(SimpleStrings.StartDateCloseDateFormat) : string.Empty; } }
         public string EntryRequirements { get { return _scheme.EntryRequirements; } }
         public string StartingSalary { get { return _scheme.StartingSalary; } }
-        public string ClosingDate { get { return _scheme.ClosingDate != DateTime.MinValue ? _scheme.ClosingDate.ToString(Strings.StartDateCloseDateFormat) : string.Empty; } }
+        public string ClosingDate { get { return _scheme.ClosingDate != DateTime.MinValue ? _scheme.ClosingDate.ToString(SimpleStrings.StartDateCloseDateFormat) : string.Empty; } }
         public string CompanyProfile { get { return _scheme.CompanyProfile; } }
         public string UKEmployees { get { return _scheme.UKEmployees; } }
         public string UKOffices { get { return _scheme.UKOffices; } }
@@ -236,10 +236,10 @@ namespace ObsaVik.ViewModels
             // via SubmitExternalApplication.
             _userFeedbackService.ShowLink(new UserFeedbackDetails
             {
-                Message = Strings.AlertForExternalURLJobApply,
-                LinkLabel = Strings.ContinueToApply,
+                Message = SimpleStrings.AlertForExternalURLJobApply,
+                LinkLabel = SimpleStrings.ContinueToApply,
                 LinkUrlString = _scheme.LinkToApply,
-                Ok = Strings.Cancel,
+                Ok = SimpleStrings.Cancel,
                 LinkAction = SubmitExternalApplication
             });
         }

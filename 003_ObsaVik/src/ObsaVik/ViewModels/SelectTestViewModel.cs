@@ -89,8 +89,8 @@ namespace ObsaVik.ViewModels
             }
 
             _services.UserFeedbackService.ShowAlert(new UserFeedbackDetails {
-                Message = Strings.DownloadQuestionsUnknownErrorKey, 
-                Ok = Strings.ErrorAlertDismissButtonText });
+                Message = SimpleStrings.DownloadQuestionsUnknownErrorKey, 
+                Ok = SimpleStrings.ErrorAlertDismissButtonText });
             
             // Re-enables the buttons so the user can retry; the success path never sets them back
             // to true.

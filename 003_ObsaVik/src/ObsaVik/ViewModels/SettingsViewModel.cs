@@ -86,42 +86,42 @@ namespace ObsaVik.ViewModels
                     {
                         // Rows are matched by their displayed text, so these strings must equal
                         // the entries in _items exactly; an unmatched row does nothing.
-                        if (typedItem == ObsaVik.Strings.SettingsAboutZenroZo)
+                        if (typedItem == ObsaVik.SimpleStrings.SettingsAboutZenroZo)
                         {
                             ShowViewModel<AboutZenroZoViewModel>();
                         }
 
-                        if (typedItem == ObsaVik.Strings.SettingsNotifications)
+                        if (typedItem == ObsaVik.SimpleStrings.SettingsNotifications)
                         {
                             ShowViewModel<NotificationsAndCommunicationsViewModel>();
                         }
 
-                        if (typedItem == ObsaVik.Strings.SettingsFAQs)
+                        if (typedItem == ObsaVik.SimpleStrings.SettingsFAQs)
                         {
                             ShowViewModel<FAQViewModel>();
                         }
 
-                        if (typedItem == ObsaVik.Strings.SettingsTnCs)
+                        if (typedItem == ObsaVik.SimpleStrings.SettingsTnCs)
                         {
                             ShowViewModel<TermsConditionsViewModel>();
                         }
 
-                        if (typedItem == ObsaVik.Strings.SettingsHonestyStatement)
+                        if (typedItem == ObsaVik.SimpleStrings.SettingsHonestyStatement)
                         {
                             ShowViewModel<HonestyStatementViewModel>();
                         }
 
-                        if (typedItem == ObsaVik.Strings.SettingsPrivatePolicy)
+                        if (typedItem == ObsaVik.SimpleStrings.SettingsPrivatePolicy)
                         {
                             ShowViewModel<PrivacyPolicyViewModel>();
                         }
 
-                        if (typedItem == ObsaVik.Strings.SettingsDisability)
+                        if (typedItem == ObsaVik.SimpleStrings.SettingsDisability)
                         {
                             ShowViewModel<DisabilityViewModel>();
                         }
 
-                        if (typedItem == ObsaVik.Strings.SettingsDiversity)
+                        if (typedItem == ObsaVik.SimpleStrings.SettingsDiversity)
                         {
                             ShowViewModel<DiversityViewModel>();
                         }
@@ -140,14 +140,14 @@ namespace ObsaVik.ViewModels
                 "Section1",
                 new List<string>
                 {
-                    ObsaVik.Strings.SettingsAboutZenroZo,
-                    ObsaVik.Strings.SettingsTnCs,
-                    ObsaVik.Strings.SettingsPrivatePolicy,
-                    ObsaVik.Strings.SettingsHonestyStatement,
-                    ObsaVik.Strings.SettingsFAQs,
-                    ObsaVik.Strings.SettingsNotifications,
-                    ObsaVik.Strings.SettingsDiversity,
-                    ObsaVik.Strings.SettingsDisability,
+                    ObsaVik.SimpleStrings.SettingsAboutZenroZo,
+                    ObsaVik.SimpleStrings.SettingsTnCs,
+                    ObsaVik.SimpleStrings.SettingsPrivatePolicy,
+                    ObsaVik.SimpleStrings.SettingsHonestyStatement,
+                    ObsaVik.SimpleStrings.SettingsFAQs,
+                    ObsaVik.SimpleStrings.SettingsNotifications,
+                    ObsaVik.SimpleStrings.SettingsDiversity,
+                    ObsaVik.SimpleStrings.SettingsDisability,
                 }
             },
         };

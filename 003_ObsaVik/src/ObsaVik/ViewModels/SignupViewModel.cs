@@ -4,12 +4,10 @@ using Renledor.Services;
 using System.Reactive.Linq;
 using ObsaVik.RequestTypes;
 using ObsaVik.ResponseTypes;
-using Renledor.Notifications;
 using DORTALIX;
 using DORTALIX.ViewModels;
 using DORTALIX.Commands;
 using System.Threading.Tasks;
-using DORTALIX.Extensions;
 using ObsaVik.Extensions;
 
 
@@ -109,7 +107,7 @@ namespace ObsaVik.ViewModels
                         this._userFeedbackPlugin.ShowAlert(new UserFeedbackDetails
                         {
                             Message = res.ErrorMessage,
-                            Ok = Strings.MessageAlertDismissButtonText,
+                            Ok = SimpleStrings.MessageAlertDismissButtonText,
                             Cancel = String.Empty,
                         });
                     }
@@ -123,8 +121,8 @@ namespace ObsaVik.ViewModels
                     LogService.SharedLogService.Error(String.Format("Post signup details raised exception {0}", ex.Message));
                     this._userFeedbackPlugin.ShowAlert(new UserFeedbackDetails
                         {
-                            Message = Strings.SignupUnknownErrorOccurredMessage,
-                            Ok = Strings.MessageAlertDismissButtonText,
+                            Message = SimpleStrings.SignupUnknownErrorOccurredMessage,
+                            Ok = SimpleStrings.MessageAlertDismissButtonText,
                             Cancel = String.Empty,
                         });
 
@@ -170,7 +168,7 @@ namespace ObsaVik.ViewModels
 
 			// With an empty key, as sent by the close command, the lookup returns no text while
 			// the banner is being hidden.
-			this.ErrorMessage = Strings.ResourceManager.GetString(messageKey);
+			this.ErrorMessage = SimpleStrings.ResourceManager.GetString(messageKey);
 			this.IsVisibleErrorMessage = showOrHide;
 		}
 
@@ -274,13 +272,13 @@ namespace ObsaVik.ViewModels
         {
             // The content pages load through the cache under key "f" without forcing a refresh, so
             // only the first tap is expected to hit the network.
-            await _taskCacheService.Cache(_questionService.UpdateContentPagesAsync, "f", TaskCacheServiceKeys.SuccessPredicate, forceRefresh: false);
+            await _taskCacheService.Cache(_questionService.UpdateContentPagesAsync, "f", TaskCacheServiceKeys.SuccessPredicate, forceStart: false);
 			ShowViewModel<TermsConditionsViewModel>();
 		}
 
 		private async Task ShowPrivacyPolicy()
         {
-            await _taskCacheService.Cache(_questionService.UpdateContentPagesAsync, "f", TaskCacheServiceKeys.SuccessPredicate, forceRefresh: false);
+            await _taskCacheService.Cache(_questionService.UpdateContentPagesAsync, "f", TaskCacheServiceKeys.SuccessPredicate, forceStart: false);
 			ShowViewModel<PrivacyPolicyViewModel>();
 		}
 

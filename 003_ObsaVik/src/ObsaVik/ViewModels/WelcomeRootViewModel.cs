@@ -122,7 +122,7 @@ namespace ObsaVik.ViewModels
 
                             _userFeedbackService.ShowAlert(new UserFeedbackDetails
                             {
-                                Ok = Strings.MessageAlertDismissButtonText,
+                                Ok = SimpleStrings.MessageAlertDismissButtonText,
                                 Message = res.ErrorMessage
                             });
                         }
@@ -134,8 +134,8 @@ namespace ObsaVik.ViewModels
 
                         _userFeedbackService.ShowAlert(new UserFeedbackDetails
                         {
-                            Ok = Strings.MessageAlertDismissButtonText,
-                            Message = Strings.UseAsGuestUnknownErrorKey
+                            Ok = SimpleStrings.MessageAlertDismissButtonText,
+                            Message = SimpleStrings.UseAsGuestUnknownErrorKey
                         });
                     },
                     () =>

@@ -4,6 +4,7 @@ namespace Renledor.Services
     {
         Welcome,
         Tests,
+        HexagonsPage = Tests,
     }
 
     public interface IAnalyticsService

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using Renledor.Domain.Models;
 
 namespace Renledor.Services
 {
@@ -33,7 +32,8 @@ namespace Renledor.Services
             // the log-odds are ln(10/5) ≈ 0.693.
             double adjustedMaxScore = (double)maximumPossibleScore - (double)observedScore;
             if (adjustedMaxScore == maximumPossibleScore)
-            { // minimum score fix
+            { // minimum score fix: count one right answer, so the log stays finite
+                observedScore = 1;
                 adjustedMaxScore = maximumPossibleScore - 1;
             }
             // With a perfect score there are no wrong answers, so dividing by zero would give

@@ -1,5 +1,4 @@
 using System;
-using ZenroZo.Helpers;
 using ObsaVik.ModelTypes;
 
 namespace Renledor.Services

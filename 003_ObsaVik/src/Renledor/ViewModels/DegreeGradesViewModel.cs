@@ -8,7 +8,7 @@ using ObsaVik;
 namespace Renledor.ViewModels
 {
 	public class DegreeGradesViewModel 
-		: ItemsViewModel, IMvxListWithTitleViewModel<string>
+		: ItemsViewModel, IListWithTitleViewModel<string>
 	{
 		public DegreeGradesViewModel(IQuestionService questionService) : base(questionService)
 		{

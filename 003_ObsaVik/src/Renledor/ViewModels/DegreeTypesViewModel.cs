@@ -7,7 +7,7 @@ using ObsaVik;
 
 namespace Renledor.ViewModels
 {
-	public class DegreeTypesViewModel : ItemsViewModel, IMvxListWithTitleViewModel<string>
+	public class DegreeTypesViewModel : ItemsViewModel, IListWithTitleViewModel<string>
 	{
 		public DegreeTypesViewModel(IQuestionService questionService) : base(questionService)
 		{

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using DORTALIX.ViewModels;
 using Renledor.Services;
-using ZenroZo.Helpers;
 using ObsaVik;
 
 namespace Renledor.ViewModels

@@ -7,7 +7,7 @@ using ObsaVik;
 
 namespace Renledor.ViewModels
 {
-    public class UKUniversitySearchViewModel : ItemsViewModel, IMvxSearchListWithTitleViewModel<string>
+    public class UKUniversitySearchViewModel : ItemsViewModel, ISearchListWithTitleViewModel<string>
     {
         public UKUniversitySearchViewModel(IQuestionService questionService) : base(questionService)
         {

@@ -1,0 +1,15 @@
+namespace DORTALIX.ViewModels
+{
+    /// <summary>
+    /// Wraps one navigation parameter; the view-model loader hands Value to a one-parameter Init.
+    /// </summary>
+    public class gp<T>
+    {
+        public gp(T value)
+        {
+            Value = value;
+        }
+
+        public T Value { get; }
+    }
+}
