@@ -111,7 +111,7 @@ namespace ObsaVik.Tests
 
             vm.Init(QuestionSetCategory.Personality, QuestionSetType.Full);
 
-            Assert.False(TestsServiceFactory.Current.DoQuestionsExist);
+            Assert.False(((AbstractTestsService)TestsServiceFactory.Current).DoQuestionsExist);
             Assert.Equal(SimpleStrings.DoTestViewModelAlertError, vm.AlertMessageBeforeClose);
             Assert.Same(vm, Assert.IsType<MvxClosePresentationHint>(Assert.Single(_dispatcher.Hints)).ViewModelToClose);
         }

@@ -35,7 +35,7 @@ namespace SollaRix.MarkupExtensions
             // Any failure in the lookup falls through to showing the key itself.
             try
             {
-                ResourceManager resmgr = new ResourceManager(_resourceId, typeof(Strings).GetTypeInfo().Assembly);
+                ResourceManager resmgr = SimpleStrings.ResourceManager;
                 translation = resmgr.GetString(Text);
             }
             catch (Exception)
