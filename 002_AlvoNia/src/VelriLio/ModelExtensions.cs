@@ -2,7 +2,6 @@ using DORTALIX;
 using Couchbase.Lite;
 using ObsaVik;
 using ObsaVik.ContentService;
-using ObsaVik.LogService;
 using ObsaVik.ModelTypes;
 using System;
 using System.Collections.Generic;
@@ -205,7 +204,7 @@ namespace VelriLio
 		{
 			// If the hero attachment is already present, the method returns before anything is
 			// written, and option attachments are not rewritten either.
-			if (document.CurrentRevision.GetAttachment(question.ImageAttachmentName()) != null) return;
+			if (document.CurrentRevision?.GetAttachment(question.ImageAttachmentName()) != null) return;
 
 			document.Update(revision =>
 			{

@@ -25,7 +25,7 @@ namespace VelriLio
 
 			// Sets of any other category complete at once and start no query, so Dispose must
 			// allow for a null live query.
-			if(questionSet.Category != QuestionSetCategory.Scenarios)
+			if(!questionSet.Category.HasScenarios())
 			{
 				_observer.OnCompleted ();
 				return;

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reactive;
 using System.Reactive.Concurrency;
+using System.Reactive.Disposables;
 using System.Reactive.Linq;
 using System.Reactive.Subjects;
 using System.Reactive.Threading.Tasks;
@@ -207,10 +208,11 @@ namespace VelriLio
             });
         }
 
-        IDisposable ScheduleActionSafelyOpenOrClose(Action action)
+        IDisposable ScheduleActionSafelyOpenOrClose(Action action, IObserver<bool> result)
         {
             // Open and close bypass the readiness wait because OpenAsync is what marks the
-            // database as ready. Waiting here would block the scheduler forever.
+            // database as ready. Waiting here would block the scheduler forever. A failure answers
+            // the caller's result with false, so its task does not wait forever.
             return _scheduler.Schedule(() =>
             {
                 try
@@ -221,6 +223,8 @@ namespace VelriLio
                 {
                     LogService.SharedLogService.Error(string.Format("Database action raised exception {0}", ex));
                     Insights.Report(ex);
+                    result.OnNext(false);
+                    result.OnCompleted();
                 }
             });
         }
@@ -878,7 +882,7 @@ namespace VelriLio
 
         Progress _currentImagePersistProgress;
 
-        ISubject<Progress> _progressSubject = new BehaviorSubject<Progress>(null);
+        ISubject<Progress> _progressSubject = new BehaviorSubject<Progress>(new Progress());
 
         public IObservable<Progress> ImagePersistProgress
         {
@@ -895,9 +899,8 @@ namespace VelriLio
                 var transactionResult = _db.RunInTransaction(() =>
                 {
                     var retval = true;
-                    // Max is the question count, so 10 questions report Current 0 up to 10. The
-                    // same Progress object is changed and sent again each time, so subscribers
-                    // holding it see later values.
+                    // Max is the question count, so 10 questions report Current 0 up to 10. Progress
+                    // is a struct, so each report sent is a copy of the count at that moment.
                     _currentImagePersistProgress = new Progress {Current = 0, Max = questions.Count};
                     _progressSubject.OnNext(_currentImagePersistProgress);
                     foreach (var question in questions)
@@ -1368,13 +1371,26 @@ namespace VelriLio
 
         #region public methods for synchronization with server
         /// <summary>
-        /// Loads the questions once, asks the service for their images, and stores them. An empty
-        /// image list or any error gives false rather than a faulted task.
+        /// The questions stored for the set now, then completion: unlike Questions(), a set with
+        /// no stored questions completes without a value instead of waiting for one.
+        /// </summary>
+        IObservable<IEnumerable<Question>> StoredQuestions(QuestionSet questionSet)
+        {
+            return Observable.Create<IEnumerable<Question>>(observer =>
+            {
+                QuestionsObservable.QuestionsSubscribe(observer, questionSet, _questionsView).Dispose();
+                return Disposable.Empty;
+            }).SubscribeOn(_scheduler);
+        }
+
+        /// <summary>
+        /// Loads the questions once, asks the service for their images, and stores them. No stored
+        /// questions, an empty image list or any error gives false rather than a faulted task.
         /// </summary>
         public Task<bool> UpdateQuestionImagesAsync(QuestionSet questionSet)
         {
             var observable = Observable.Create<bool>(
-                    observer => Questions(questionSet).Take(1)
+                    observer => StoredQuestions(questionSet)
                         .SelectMany(questions =>
                         {
                             var questionImagesData = new QuestionImagesData
@@ -1410,6 +1426,9 @@ namespace VelriLio
                             observer.OnCompleted();
                         }, () =>
                         {
+                            // Only the set with no stored questions gets here without a result
+                            // (after one, the observer has completed and ignores this).
+                            observer.OnNext(false);
                             observer.OnCompleted();
                         })
                 );
@@ -1734,7 +1753,7 @@ namespace VelriLio
                     observer.OnNext(res);
                 }, ex =>
                 {
-                    LogService.SharedLogService.Error(string.Format("Update scenarios failed with exception {0}", ex));
+                    LogService.SharedLogService.Error(string.Format("Update questions failed with exception {0}", ex));
                     observer.OnNext(false);
                     observer.OnCompleted();
                 }, () =>
@@ -1869,7 +1888,7 @@ namespace VelriLio
                     DatabaseOpened();
                         observableResult.OnNext(true);
                         observableResult.OnCompleted();
-                });
+                }, observableResult);
             return observableResult.ToTask();
         }
 
@@ -1887,10 +1906,12 @@ namespace VelriLio
                         Manager.SharedInstance.Close();
                         LogService.SharedLogService.Info("Database closed");
                     }
+                    // Writes queued before this have run, so writes queued after it wait for the next open.
+                    _isReadyToCloseTaskCompletionSource.TrySetResult(true);
                     DatabaseClosed();
                     observableResult.OnNext(true);
                     observableResult.OnCompleted();
-                });
+                }, observableResult);
             return observableResult.ToTask();
         }
 

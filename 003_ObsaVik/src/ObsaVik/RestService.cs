@@ -189,6 +189,7 @@ namespace ObsaVik
                 var failed = new List<Question>();
                 foreach (var question in questionImagesData.Questions)
                 {
+                    ImagesService.SharedImagesService.ReportImageDownloads(without.Count + withImages.Count + failed.Count, questionImagesData.Questions.Count);
                     var options = question.Options.Where(o => o.HasImage).ToList();
                     if (!question.HasImage && options.Count == 0)
                     {
@@ -217,6 +218,7 @@ namespace ObsaVik
                         failed.Add(question);
                     }
                 }
+                ImagesService.SharedImagesService.ReportImageDownloads(questionImagesData.Questions.Count, questionImagesData.Questions.Count);
                 return failed.Count == 0
                     ? new QuestionImagesResponse(without, withImages, failed, null, null)
                     : new QuestionImagesResponse(without, withImages, failed, string.Empty, ErrorKeys.DownloadQuestionsUnknownErrorKey);
