@@ -1,3 +1,4 @@
+using System.Threading.Tasks;
 using AutoMapper;
 using DORTALIX.Commands;
 using MvvmCross.Platform;
@@ -14,6 +15,13 @@ namespace ObsaVik.ViewModels
         DelegateCommand<UniversityType> _onSelectUniversityType;
         DelegateCommand _degreeSubjectHelpCommand;
         DelegateCommand _degreeGradeHelpCommand;
+        string _university;
+        string _degreeType;
+        string _degreeSubject;
+        string _degreeGrade;
+        string _graduationYear;
+        UniversityType _universityType;
+        UniversityType _selectedUniversityType;
 
         protected BaseProfileUniversityViewModel(IQuestionService questionService, IUserService userService, ITaskCacheService taskCacheService, IMapper mapper)
             : base(questionService, userService, taskCacheService, mapper)
@@ -26,13 +34,74 @@ namespace ObsaVik.ViewModels
         /// </summary>
         public static bool RemovePostgraduateProfile { get; set; }
 
-        public abstract string University { get; set; }
-        public abstract string DegreeType { get; set; }
-        public abstract string DegreeSubject { get; set; }
-        public abstract string DegreeGrade { get; set; }
-        public abstract string GraduationYear { get; set; }
-        public abstract UniversityType UniversityType { get; set; }
-        public abstract UniversityType SelectedUniversityType { get; set; }
+        public async Task Init(bool initialJourney)
+        {
+            await _taskCacheService.Cache(() => _questionService.UpdateRequiredProfileStaticDataAsync(), "b",
+                                          TaskCacheServiceKeys.SuccessPredicate, false);
+
+            BaseInit(initialJourney);
+        }
+
+        protected async Task NavigateToProfileCompleted()
+        {
+            await PostAndSaveProfile();
+            // A first-run user sees the completion screen; later edits go straight to the tests
+            // tab.
+            if (InitialJourney)
+            {
+                ShowViewModel<ProfileCompletedViewModel>(new { initialJourney = InitialJourney });
+            }
+            else
+            {
+                BottomBarViewModel.TestsCommand.Execute(null);
+            }
+        }
+
+        /// <summary>
+        /// Each field's change recomputes the Next rule; the undergraduate step overrides these
+        /// with its own fields.
+        /// </summary>
+        public virtual string University
+        {
+            get { return _university; }
+            set { SetProperty(ref _university, value); CalculateNextButtonState(); }
+        }
+
+        public virtual string DegreeType
+        {
+            get { return _degreeType; }
+            set { SetProperty(ref _degreeType, value); CalculateNextButtonState(); }
+        }
+
+        public virtual string DegreeSubject
+        {
+            get { return _degreeSubject; }
+            set { SetProperty(ref _degreeSubject, value); CalculateNextButtonState(); }
+        }
+
+        public virtual string DegreeGrade
+        {
+            get { return _degreeGrade; }
+            set { SetProperty(ref _degreeGrade, value); CalculateNextButtonState(); }
+        }
+
+        public virtual string GraduationYear
+        {
+            get { return _graduationYear; }
+            set { SetProperty(ref _graduationYear, value); CalculateNextButtonState(); }
+        }
+
+        public virtual UniversityType UniversityType
+        {
+            get { return _universityType; }
+            set { SetProperty(ref _universityType, value, "UniversityType", "IsUKUniversity"); }
+        }
+
+        public virtual UniversityType SelectedUniversityType
+        {
+            get { return _selectedUniversityType; }
+            set { SetProperty(ref _selectedUniversityType, value); }
+        }
 
         public bool IsUKUniversity
         {

@@ -1,7 +1,5 @@
-using System;
 using DORTALIX;
 using DORTALIX.Commands;
-using DORTALIX.ViewModels;
 using ObsaVik.RequestTypes;
 using Renledor.Services;
 
@@ -12,28 +10,15 @@ namespace ObsaVik.ViewModels
     /// link) and the new password typed twice. Once the server accepts it the user is told to log
     /// in and the screen closes.
     /// </summary>
-    public class NewPasswordViewModel : DortalixViewModel
+    public class NewPasswordViewModel : BasePasswordViewModel
     {
-        IUserFeedbackService _userFeedbackPlugin;
-        IRestService _restService;
-        DisposeBag _disposeBag = new DisposeBag();
-        string _emailAddress;
         string _resetToken;
         string _password;
         string _repeatPassword;
-        bool _submitButtonEnabled;
-        bool _showNetworkSpinner;
-        OneTimeCommand _submitCommand;
 
         public NewPasswordViewModel(IUserFeedbackService userFeedbackPlugin)
-            : this(userFeedbackPlugin, RestService.SharedRestService)
+            : base(userFeedbackPlugin)
         {
-        }
-
-        internal NewPasswordViewModel(IUserFeedbackService userFeedbackPlugin, IRestService restService)
-        {
-            _userFeedbackPlugin = userFeedbackPlugin;
-            _restService = restService;
         }
 
         /// <summary>
@@ -44,12 +29,6 @@ namespace ObsaVik.ViewModels
         {
             ResetToken = token;
             EmailAddress = email;
-        }
-
-        public string EmailAddress
-        {
-            get { return _emailAddress; }
-            set { SetProperty(ref _emailAddress, value); SubmitButtonEnabled = CanSubmit(); }
         }
 
         public string ResetToken
@@ -73,80 +52,24 @@ namespace ObsaVik.ViewModels
         /// <summary>
         /// A valid address, a code, an acceptable password and the same password again.
         /// </summary>
-        bool CanSubmit()
+        protected override bool CanSubmit()
         {
-            return EmailUtility.IsValidEmailAddress(_emailAddress)
+            return EmailUtility.IsValidEmailAddress(EmailAddress)
                 && !string.IsNullOrWhiteSpace(_resetToken)
                 && ValidationUtility.IsAcceptablePassword(_password)
                 && _password == _repeatPassword;
         }
 
-        public bool SubmitButtonEnabled
-        {
-            get { return _submitButtonEnabled; }
-            set
-            {
-                if (SetProperty(ref _submitButtonEnabled, value))
-                    SubmitCommand.RaiseCanExecuteChanged();
-            }
-        }
-
-        public bool ShowNetworkSpinner
-        {
-            get { return _showNetworkSpinner; }
-            set { SetProperty(ref _showNetworkSpinner, value); }
-        }
-
         public OneTimeCommand SubmitCommand
         {
-            get
-            {
-                return _submitCommand ?? (_submitCommand = new OneTimeCommand(new DelegateCommand(PostNewPassword, () => SubmitButtonEnabled)));
-            }
+            get { return Command; }
         }
 
-        void PostNewPassword()
+        protected override void Submit()
         {
-            ShowNetworkSpinner = true;
             var data = new NewPasswordData { Email = EmailAddress, ResetToken = ResetToken.Trim(), Password = Password };
-
-            _disposeBag.Add(_restService.PostNewPassword(data).Subscribe(
-                response =>
-                {
-                    ShowNetworkSpinner = false;
-                    if (response.Success)
-                    {
-                        InvokeOnMainThread(() => _userFeedbackPlugin.ShowAlert(new UserFeedbackDetails {
-                            Title = SimpleStrings.NewPasswordTitle,
-                            Message = SimpleStrings.NewPasswordMessage,
-                            Ok = SimpleStrings.MessageAlertDismissButtonText,
-                            OkAction = () => Close(this)
-                        }));
-                    }
-                    else
-                    {
-                        LogService.SharedLogService.Error(response.ErrorMessage);
-                        ShowError(response.ErrorMessage);
-                    }
-                },
-                ex =>
-                {
-                    ShowNetworkSpinner = false;
-                    LogService.SharedLogService.Error(string.Format("Post new password raised exception {0}", ex.Message));
-                    ShowError(SimpleStrings.NewPasswordUnknownErrorOccurredErrorMessage);
-                }));
-        }
-
-        void ShowError(string message)
-        {
-            InvokeOnMainThread(() =>
-            {
-                _userFeedbackPlugin.ShowAlert(new UserFeedbackDetails {
-                    Message = message,
-                    Ok = SimpleStrings.ErrorAlertDismissButtonText
-                });
-                SubmitCommand.Reset();
-            });
+            Post(RestService.SharedRestService.PostNewPassword(data), SimpleStrings.NewPasswordTitle, SimpleStrings.NewPasswordMessage,
+                 () => Close(this), "new password", SimpleStrings.NewPasswordUnknownErrorOccurredErrorMessage);
         }
     }
 }

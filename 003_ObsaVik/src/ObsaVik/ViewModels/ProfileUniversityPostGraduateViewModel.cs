@@ -1,7 +1,5 @@
 namespace ObsaVik.ViewModels
 {
-	using System.Threading.Tasks;
-
 	using AutoMapper;
 
 	using DORTALIX.Commands;
@@ -16,14 +14,6 @@ namespace ObsaVik.ViewModels
 		private OneTimeCommand _nextCommand;
 		private DelegateCommand _removePostgraduateDegreeCommand;
 
-        private string _university;
-        private string _degreeType;
-        private string _degreeSubject;
-        private string _degreeGrade;
-        private string _graduationYear;
-        private UniversityType _universityType;
-        private UniversityType _selectedUniversityType;
-
 		public ProfileUniversityPostGraduateViewModel(
 			IQuestionService questionService, 
 			IUserService userService,
@@ -32,17 +22,6 @@ namespace ObsaVik.ViewModels
 			: base(questionService, userService, taskCacheService, mapper)
 		{
 		}
-
-        public async Task Init(bool initialJourney)
-        {
-            await this._taskCacheService.Cache(
-                                          () => this._questionService.UpdateRequiredProfileStaticDataAsync(),
-                                          "b",
-                               Renledor.Services.TaskCacheServiceKeys.SuccessPredicate,
-                               false);
-
-            this.BaseInit(initialJourney);
-        }
 
 		protected override void UpdateFromUser(User user)
 		{
@@ -66,23 +45,6 @@ namespace ObsaVik.ViewModels
 			newUser.IsUKPostGraduateUniversity = this.IsUKUniversity;
 
 			return newUser;
-		}
-
-		/// <summary>
-		/// The last step: a first-run user sees the completion screen, later edits go to the tests
-		/// tab.
-		/// </summary>
-		private async Task NavigateToProfileCompleted()
-		{
-			await this.PostAndSaveProfile();
-			if (this.InitialJourney)
-			{
-				this.ShowViewModel<ProfileCompletedViewModel>(new { initialJourney = this.InitialJourney });
-			}
-			else
-			{
-				this.BottomBarViewModel.TestsCommand.Execute(null);
-			}
 		}
 
 		public override OneTimeCommand NextCommand
@@ -109,71 +71,5 @@ namespace ObsaVik.ViewModels
 				return this._removePostgraduateDegreeCommand;
 			}
 		}
-
-        #region World data
-
-        public override string University
-        {
-            get { return this._university; }
-            set
-            {
-                this.SetProperty(ref this._university, value);
-                this.CalculateNextButtonState();
-            }
-        }
-
-        public override string DegreeType
-        {
-            get { return this._degreeType; }
-            set
-            {
-                this.SetProperty(ref this._degreeType, value);
-                this.CalculateNextButtonState();
-            }
-        }
-
-        public override string DegreeSubject
-        {
-            get { return this._degreeSubject; }
-            set
-            {
-                this.SetProperty(ref this._degreeSubject, value);
-                this.CalculateNextButtonState();
-            }
-        }
-
-        public override string DegreeGrade
-        {
-            get { return this._degreeGrade; }
-            set
-            {
-                this.SetProperty(ref this._degreeGrade, value);
-                this.CalculateNextButtonState();
-            }
-        }
-
-        public override string GraduationYear
-        {
-            get { return this._graduationYear; }
-            set
-            {
-                this.SetProperty(ref this._graduationYear, value);
-                this.CalculateNextButtonState();
-            }
-        }
-
-        public override UniversityType UniversityType
-        {
-            get { return this._universityType; }
-            set { this.SetProperty(ref this._universityType, value, "UniversityType", "IsUKUniversity"); }
-        }
-
-        public override UniversityType SelectedUniversityType
-        {
-            get { return this._selectedUniversityType; }
-            set { this.SetProperty(ref this._selectedUniversityType, value); }
-        }
-
-		#endregion
 	}
 }

@@ -38,17 +38,6 @@ namespace ObsaVik.ViewModels
 		{
 		}
 
-        public async Task Init(bool initialJourney)
-        {
-                await this._taskCacheService.Cache(
-                                              () => this._questionService.UpdateRequiredProfileStaticDataAsync(),
-                                              "b",
-                                   Renledor.Services.TaskCacheServiceKeys.SuccessPredicate,
-                                   false);
-
-            this.BaseInit(initialJourney);
-        }
-
 		protected override void UpdateFromUser(User user)
 		{
 			// PostGraduate is restored first so NextButtonText matches the saved choice.
@@ -84,21 +73,6 @@ namespace ObsaVik.ViewModels
 			this.ShowViewModel<ProfileUniversityPostGraduateViewModel>(new {
 				initialJourney = this.InitialJourney
 			});
-		}
-
-		private async Task NavigateToProfileCompleted()
-		{
-			await this.PostAndSaveProfile();
-			// A first-run user sees the completion screen; later edits go straight to the tests
-			// tab.
-			if (this.InitialJourney)
-			{
-				this.ShowViewModel<ProfileCompletedViewModel>(new { initialJourney = this.InitialJourney });
-			}
-			else
-			{
-				this.BottomBarViewModel.TestsCommand.Execute(null);
-			}
 		}
 
 		public bool PostGraduate

@@ -1,12 +1,7 @@
-using System;
 using DORTALIX;
 using DORTALIX.Commands;
-using DORTALIX.ViewModels;
 using ObsaVik.RequestTypes;
 using Renledor.Services;
-
-// The tests hand the view models a fake IRestService through their internal constructors.
-[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("ObsaVik.Tests")]
 
 namespace ObsaVik.ViewModels
 {
@@ -15,109 +10,31 @@ namespace ObsaVik.ViewModels
     /// where the reset is finished: the new password screen when the reset comes as a code, back
     /// to login when it comes as a link in the e-mail.
     /// </summary>
-    public class ResetPasswordViewModel : DortalixViewModel
+    public class ResetPasswordViewModel : BasePasswordViewModel
     {
-        IUserFeedbackService _userFeedbackPlugin;
         IConfigurationService _configurationService;
-        IRestService _restService;
-        DisposeBag _disposeBag = new DisposeBag();
-        string _emailAddress;
-        bool _submitButtonEnabled;
-        bool _showNetworkSpinner;
-        OneTimeCommand _resetPasswordAndRedirectCommand;
 
         public ResetPasswordViewModel(IUserFeedbackService userFeedbackPlugin, IConfigurationService configurationService)
-            : this(userFeedbackPlugin, configurationService, RestService.SharedRestService)
+            : base(userFeedbackPlugin)
         {
-        }
-
-        internal ResetPasswordViewModel(IUserFeedbackService userFeedbackPlugin, IConfigurationService configurationService, IRestService restService)
-        {
-            _userFeedbackPlugin = userFeedbackPlugin;
             _configurationService = configurationService;
-            _restService = restService;
         }
 
-        public string EmailAddress
+        protected override bool CanSubmit()
         {
-            get { return _emailAddress; }
-            set
-            {
-                SetProperty(ref _emailAddress, value);
-                SubmitButtonEnabled = EmailUtility.IsValidEmailAddress(value);
-            }
+            return EmailUtility.IsValidEmailAddress(EmailAddress);
         }
 
-        public bool SubmitButtonEnabled
-        {
-            get { return _submitButtonEnabled; }
-            set
-            {
-                if (SetProperty(ref _submitButtonEnabled, value))
-                    ResetPasswordAndRedirectCommand.RaiseCanExecuteChanged();
-            }
-        }
-
-        public bool ShowNetworkSpinner
-        {
-            get { return _showNetworkSpinner; }
-            set { SetProperty(ref _showNetworkSpinner, value); }
-        }
-
-        /// <summary>
-        /// One-shot while the request runs; a failure rearms it so the user can try again.
-        /// </summary>
         public OneTimeCommand ResetPasswordAndRedirectCommand
         {
-            get
-            {
-                return _resetPasswordAndRedirectCommand ?? (_resetPasswordAndRedirectCommand = new OneTimeCommand(
-                    new DelegateCommand(PostResetPassword, () => SubmitButtonEnabled)));
-            }
+            get { return Command; }
         }
 
-        void PostResetPassword()
+        protected override void Submit()
         {
-            ShowNetworkSpinner = true;
             var email = EmailAddress;
-
-            _disposeBag.Add(_restService.PostResetPassword(new ResetPasswordData { Email = email }).Subscribe(
-                response =>
-                {
-                    ShowNetworkSpinner = false;
-                    if (response.Success)
-                    {
-                        InvokeOnMainThread(() => _userFeedbackPlugin.ShowAlert(new UserFeedbackDetails {
-                            Title = SimpleStrings.ResetPasswordTitle,
-                            Message = SimpleStrings.ResetPasswordMessage,
-                            Ok = SimpleStrings.MessageAlertDismissButtonText,
-                            OkAction = () => Redirect(email)
-                        }));
-                    }
-                    else
-                    {
-                        LogService.SharedLogService.Error(response.ErrorMessage);
-                        ShowError(response.ErrorMessage);
-                    }
-                },
-                ex =>
-                {
-                    ShowNetworkSpinner = false;
-                    LogService.SharedLogService.Error(string.Format("Post reset password raised exception {0}", ex.Message));
-                    ShowError(SimpleStrings.ResetPasswordUnknownErrorOccurredErrorMessage);
-                }));
-        }
-
-        void ShowError(string message)
-        {
-            InvokeOnMainThread(() =>
-            {
-                _userFeedbackPlugin.ShowAlert(new UserFeedbackDetails {
-                    Message = message,
-                    Ok = SimpleStrings.ErrorAlertDismissButtonText
-                });
-                ResetPasswordAndRedirectCommand.Reset();
-            });
+            Post(RestService.SharedRestService.PostResetPassword(new ResetPasswordData { Email = email }), SimpleStrings.ResetPasswordTitle,
+                 SimpleStrings.ResetPasswordMessage, () => Redirect(email), "reset password", SimpleStrings.ResetPasswordUnknownErrorOccurredErrorMessage);
         }
 
         void Redirect(string email)
