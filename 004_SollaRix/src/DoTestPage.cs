@@ -100,7 +100,7 @@ namespace SollaRix
             else if (e.PropertyName == "CurrentQuestionIndex")
             {
                 // The animation is not awaited, so the property handler returns at once.
-                Animate().Forget();
+                TransitionViews().Forget();
             }
         }
 
@@ -123,7 +123,7 @@ namespace SollaRix
             // when it closes.
             if (viewModel.Locked)
             {
-                message = Strings.FullTestInterruptionSecondAlert;
+                message = SimpleStrings.FullTestInterruptionSecondAlert;
 
                 okAction = () =>
                 {
@@ -134,7 +134,7 @@ namespace SollaRix
             }
             else
             {
-                message = Strings.FullTestInterruptionFirstAlert;
+                message = SimpleStrings.FullTestInterruptionFirstAlert;
 
                 okAction = () =>
                 {
@@ -148,7 +148,7 @@ namespace SollaRix
             userFeedback.ShowAlert(new UserFeedbackDetails
             {
                 Title = string.Empty,
-                Ok = Strings.MessageAlertDismissButtonText,
+                Ok = SimpleStrings.MessageAlertDismissButtonText,
                 Message = message,
                 OkAction = okAction
             });

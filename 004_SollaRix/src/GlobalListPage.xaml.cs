@@ -51,7 +51,7 @@ namespace SollaRix
 
             // Only the university list shows the search bar; the other lists hide it, so a search
             // bar left visible from a reused page is reset here.
-            if (_itemSelectable == GlobalListSelectables.UK_Universities)
+            if (_itemSelectable == GlobalListSelectables.UKUniversities)
             {
                 // The list is filled when the observable emits, so until then _items stays null
                 // and the list stays empty.

@@ -44,14 +44,14 @@ namespace SollaRix
         public FormattedString SchemeDetails()
         {
             var attributed = new FormattedString();
-            Append(attributed, Strings.SchemesPlacesTitle, _viewModel.Places, s_normalTextFont);
-            Append(attributed, Strings.EstimatedStartDateTitle, _viewModel.EstimatedStartDate, s_normalTextFont);
-            Append(attributed, Strings.EntryRequirementsTitle, _viewModel.EntryRequirements, s_normalTextFont);
-            Append(attributed, Strings.StartingSalaryTitle, _viewModel.StartingSalary, s_normalTextFont);
-            Append(attributed, Strings.ClosingDateTitle, _viewModel.ClosingDate, s_normalTextFont);
-            Append(attributed, Strings.SchemeDetailsTitle, _viewModel.SchemeDetails, s_normalTextFont);
+            Append(attributed, SimpleStrings.SchemesPlacesTitle, _viewModel.Places, s_normalTextFont);
+            Append(attributed, SimpleStrings.EstimatedStartDateTitle, _viewModel.EstimatedStartDate, s_normalTextFont);
+            Append(attributed, SimpleStrings.EntryRequirementsTitle, _viewModel.EntryRequirements, s_normalTextFont);
+            Append(attributed, SimpleStrings.StartingSalaryTitle, _viewModel.StartingSalary, s_normalTextFont);
+            Append(attributed, SimpleStrings.ClosingDateTitle, _viewModel.ClosingDate, s_normalTextFont);
+            Append(attributed, SimpleStrings.SchemeDetailsTitle, _viewModel.SchemeDetails, s_normalTextFont);
             // Certification alone uses the bold certification font and size.
-            Append(attributed, Strings.SchemeCertificationTitle, _viewModel.SchemeCertification, s_certificationBoldFont);
+            Append(attributed, SimpleStrings.SchemeCertificationTitle, _viewModel.SchemeCertification, s_certificationBoldFont);
 
             return attributed;
         }
@@ -59,10 +59,10 @@ namespace SollaRix
         public FormattedString CompanyDetails()
         {
             var attributed = new FormattedString();
-            Append(attributed, Strings.CompanyProfile, _viewModel.CompanyProfile, s_normalTextFont);
-            Append(attributed, Strings.UKEmployees, _viewModel.UKEmployees, s_normalTextFont);
-            Append(attributed, Strings.UKOffices, _viewModel.UKOffices, s_normalTextFont);
-            Append(attributed, Strings.GradIntake, _viewModel.GraduateIntake, s_normalTextFont);
+            Append(attributed, SimpleStrings.CompanyProfile, _viewModel.CompanyProfile, s_normalTextFont);
+            Append(attributed, SimpleStrings.UKEmployees, _viewModel.UKEmployees, s_normalTextFont);
+            Append(attributed, SimpleStrings.UKOffices, _viewModel.UKOffices, s_normalTextFont);
+            Append(attributed, SimpleStrings.GradIntake, _viewModel.GraduateIntake, s_normalTextFont);
 
             return attributed;
         }

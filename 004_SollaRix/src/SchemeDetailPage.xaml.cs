@@ -7,7 +7,6 @@ using ObsaVik.ViewModels;
 using SollaRix.Views;
 using ObsaVik.Extensions;
 using ObsaVik;
-using ObsaVik.Models;
 
 namespace SollaRix
 {
@@ -83,13 +82,13 @@ namespace SollaRix
 			if (viewModel.EnableApplyButton)
 			{
 				_applyButton.BackgroundColor = (Color)Resources["SchemeApplyBackgroundColor"];
-				_applyButton.Text = Strings.Apply;
+				_applyButton.Text = SimpleStrings.Apply;
 				_applyButton.IsEnabled = true;
 			}
 			else
 			{
 				_applyButton.BackgroundColor = (Color)Resources["SchemeAppliedBackgroundColor"];
-				_applyButton.Text = Strings.Applied;
+				_applyButton.Text = SimpleStrings.Applied;
 				_applyButton.IsEnabled = false;
 			}
 

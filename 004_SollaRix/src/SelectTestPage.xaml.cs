@@ -34,18 +34,18 @@ namespace SollaRix
 			var vm = this.BindingContext as SelectTestViewModel;
 			// Runs on every binding context change; the view model must already be a
 			// SelectTestViewModel, or vm is null and this line throws.
-			labelTestDescription.Text = Strings.ResourceManager.GetString(vm.CategorySelectTextKey);
-			if (vm.Category == QuestionSetCategory.Elqs)
+			labelTestDescription.Text = SimpleStrings.ResourceManager.GetString(vm.CategorySelectTextKey);
+			if (vm.Category == QuestionSetCategory.Personality)
 			{
-				this._btnExampleTest.Text = Strings.ExampleQuestions;
-				this._btnFullTest.Text = Strings.FullPersonalityQuestionnaire;
+				this._btnExampleTest.Text = SimpleStrings.ExampleQuestions;
+				this._btnFullTest.Text = SimpleStrings.FullPersonalityQuestionnaire;
 			}
 			else
 			{
-				this._btnExampleTest.Text = Strings.ExampleTest;
-				this._btnFullTest.Text = Strings.FullTest;
+				this._btnExampleTest.Text = SimpleStrings.ExampleTest;
+				this._btnFullTest.Text = SimpleStrings.FullTest;
 			}
-			this._btnPracticeTest.Text = Strings.PracticeTest;
+			this._btnPracticeTest.Text = SimpleStrings.PracticeTest;
             
         }
 

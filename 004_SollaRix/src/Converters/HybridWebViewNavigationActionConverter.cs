@@ -80,25 +80,25 @@ namespace SollaRix.Converters
                     // An exact type check, so subclasses of SignupViewModel are not handled.
                     if (viewModel.GetType() == typeof(SignupViewModel))
                     {
-                        (viewModel as SignupViewModel).TermsAndConditionsCommand.Execute();
+                        (viewModel as SignupViewModel).TermsAndConditionsCommand.Execute(null);
                     }
                     break;
                 case PrivacyPolicyKey:
                     if (viewModel.GetType() == typeof(SignupViewModel))
                     {
-                        (viewModel as SignupViewModel).PrivacyPolicyCommand.Execute();
+                        (viewModel as SignupViewModel).PrivacyPolicyCommand.Execute(null);
                     }
                     break;
                 case LoginKey:
                     if (viewModel.GetType() == typeof (SignupViewModel))
                     {
-                        (viewModel as SignupViewModel).LoginCommand.Execute();
+                        (viewModel as SignupViewModel).LoginCommand.Execute(null);
                     }
                     break;
                 case SignupKey:
                     if (viewModel.GetType() == typeof(LoginViewModel))
                     {
-                        (viewModel as LoginViewModel).SignupCommand.Execute();
+                        (viewModel as LoginViewModel).SignupCommand.Execute(null);
                     }
                     break;
                 default:

@@ -17,11 +17,11 @@ namespace SollaRix.Converters
 
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            QuestionSetCategory category = QuestionSetCategory.PreTest;
+            QuestionSetCategory category = QuestionSetCategory.Personality;
             var viewModel = value as PersonalityResultsViewModel;
 
             if (viewModel.PersonalityParagraphs == null || viewModel.PersonalityParagraphs.Count <= 0)
-                return Strings.CalculatingResultsText;
+                return SimpleStrings.CalculatingResultsText;
 
             // Numbering starts at 1 and advances inside the Select, so it depends on string.Join
             // enumerating the sequence exactly once.

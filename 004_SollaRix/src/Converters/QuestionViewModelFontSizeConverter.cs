@@ -24,7 +24,7 @@ namespace SollaRix.Converters
                 if (model == null) {
                     return 14d;
                 }
-                else if(model.Category == QuestionSetCategory.Hypertext) {
+                else if(model.Category == QuestionSetCategory.None) {
                     return 14d;
                 }
                 else

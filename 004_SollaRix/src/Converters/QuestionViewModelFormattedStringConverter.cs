@@ -25,7 +25,7 @@ namespace SollaRix.Converters
             // breaks.
             str = str.Replace("\\n", Environment.NewLine);
 
-            return StringHelpers.FormatAttributedString(str, default(Color?), false, QuestionSetCategory.Map, fontSize);
+            return StringHelpers.FormatAttributedString(str, default(Color?), false, QuestionSetCategory.None, fontSize);
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
@@ -43,7 +43,7 @@ namespace SollaRix.Converters
             if (vm == null)
                 return string.Empty;
 
-            if (vm.Category == QuestionSetCategory.Scenario)
+            if (vm.Category == QuestionSetCategory.SituationalJudgement)
                 return vm.ScenarioOrExplanationText;
 
             return vm.QuestionOrExplanationText;

@@ -1,7 +1,6 @@
 using MvvmCross.Platform;
 using System;
 using Xamarin.Forms;
-using DORTALIX.WebService;
 using ObsaVik.ViewModels;
 
 namespace SollaRix.Converters

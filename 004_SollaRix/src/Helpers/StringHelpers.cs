@@ -150,5 +150,22 @@ namespace SollaRix.Helpers
 
             return fstring;
         }
+
+        /// <summary>
+        /// The extension form the pages use: textColor colours all of the text, bold parts
+        /// included; isLink underlines the bold parts, which name the link.
+        /// </summary>
+        public static FormattedString FormatAttributedString(this string str, Color? textColor = null, bool isLink = false)
+        {
+            var fstring = FormatAttributedString(str, textColor, textColor.HasValue, QuestionSetCategory.None);
+
+            if (isLink)
+            {
+                foreach (var span in fstring.Spans.Where(s => s.FontAttributes == FontAttributes.Bold))
+                    span.TextDecorations = TextDecorations.Underline;
+            }
+
+            return fstring;
+        }
     }
 }

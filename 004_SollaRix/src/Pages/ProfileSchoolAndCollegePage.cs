@@ -42,11 +42,11 @@ namespace SollaRix.Pages
 
             labelStudentInfo.FormattedText = StringHelpers.FormatAttributedString(
                 StudentInfoText, Color.FromRgb(179, 179, 179), true,
-                QuestionSetCategory.University, 12);
+                QuestionSetCategory.None, 12);
 
             labelStudentInfo.GestureRecognizers.Add(new TapGestureRecognizer
             {
-                Command = new Command(async () =>
+                Command = new Xamarin.Forms.Command(async () =>
                 {
                     // Asks first because tapping the note leaves the app for the browser.
                     if (await DisplayAlert("Open UCAS website?", null, "Yes", "No"))

@@ -57,15 +57,15 @@ namespace SollaRix.Pages
 
         void BindView()
         {
-            _smallChiselView.Text = Strings.PostGraduateLabelText;
-            _nextButton.Text = Strings.SaveButtonText;
-            _universityTitleInfoEntryView.TitleText = Strings.UniversityHintText;
-            _postgraduateDegreeTitleLabel.Text = Strings.PostGraduateDegreeLabelText;
-            _courseSubjectTypeTitleInfoEntryView.TitleText = Strings.DegreeTypeLabelText;
-            _courseSubjectNameTitleInfoEntryView.TitleText = Strings.SubjectNameLabelText;
-            _expectedAchievedGrateTitleInfoEntryView.TitleText = Strings.GradeLabelText;
-            _graduationYearTitleInfoEntryView.TitleText = Strings.GraduationYearLabelText;
-            _removePostGraduateDegreeLabel.Text = Strings.RemovePostgraduateDegreeText;
+            _smallChiselView.Text = SimpleStrings.PostGraduateLabelText;
+            _nextButton.Text = SimpleStrings.SaveButtonText;
+            _universityTitleInfoEntryView.TitleText = SimpleStrings.UniversityHintText;
+            _postgraduateDegreeTitleLabel.Text = SimpleStrings.PostGraduateDegreeLabelText;
+            _courseSubjectTypeTitleInfoEntryView.TitleText = SimpleStrings.DegreeTypeLabelText;
+            _courseSubjectNameTitleInfoEntryView.TitleText = SimpleStrings.SubjectNameLabelText;
+            _expectedAchievedGrateTitleInfoEntryView.TitleText = SimpleStrings.GradeLabelText;
+            _graduationYearTitleInfoEntryView.TitleText = SimpleStrings.GraduationYearLabelText;
+            _removePostGraduateDegreeLabel.Text = SimpleStrings.RemovePostgraduateDegreeText;
         }
 
         void OnEntryFieldTapped(TitleInfoEntryView sender, object objectSender)
@@ -95,19 +95,19 @@ namespace SollaRix.Pages
 
             // The returned item is routed by the list kind of the field that asked; a field whose
             // kind matches none of the four sets nothing.
-            if (receiver.ItemsSelectable == GlobalListSelectables.Universities)
+            if (receiver.ItemsSelectable == GlobalListSelectables.UKUniversities)
             {
                 vm.University = (string)selectedItem;
             }
-            else if (receiver.ItemsSelectable == GlobalListSelectables.Degrees)
+            else if (receiver.ItemsSelectable == GlobalListSelectables.DegreeTypes)
 			{
 				vm.DegreeType = (string)selectedItem;
 			}
-			else if (receiver.ItemsSelectable == GlobalListSelectables.Grades)
+			else if (receiver.ItemsSelectable == GlobalListSelectables.DegreeGrades)
 			{
 				vm.DegreeGrade = (string)selectedItem;
 			}
-			else if (receiver.ItemsSelectable == GlobalListSelectables.Years)
+			else if (receiver.ItemsSelectable == GlobalListSelectables.GraduationYear)
 			{
 				vm.GraduationYear = (string)selectedItem;
 			}

@@ -49,14 +49,14 @@ namespace SollaRix.Pages
 
         void BindView()
         {
-            _smallChiselView.Text = ObsaVik.Strings.HigherEducationLabelText;
-            _universityTitleInfoEntryView.TitleText = ObsaVik.Strings.UniversityHintText;
-            _undergraduateDegreeTitleLabel.Text = ObsaVik.Strings.UndergraduateDegreeLabelText;
-            _courseSubjectTypeTitleInfoEntryView.TitleText = ObsaVik.Strings.DegreeTypeLabelText;
-            _courseSubjectNameTitleInfoEntryView.TitleText = ObsaVik.Strings.SubjectNameLabelText;
-            _expectedAchievedGrateTitleInfoEntryView.TitleText = ObsaVik.Strings.GradeLabelText;
-            _graduationYearTitleInfoEntryView.TitleText = ObsaVik.Strings.GraduationYearLabelText;
-            _addPostGraduateDegreeLabel.Text = ObsaVik.Strings.AddPostGraduateDegreeText;
+            _smallChiselView.Text = ObsaVik.SimpleStrings.HigherEducationLabelText;
+            _universityTitleInfoEntryView.TitleText = ObsaVik.SimpleStrings.UniversityHintText;
+            _undergraduateDegreeTitleLabel.Text = ObsaVik.SimpleStrings.UndergraduateDegreeLabelText;
+            _courseSubjectTypeTitleInfoEntryView.TitleText = ObsaVik.SimpleStrings.DegreeTypeLabelText;
+            _courseSubjectNameTitleInfoEntryView.TitleText = ObsaVik.SimpleStrings.SubjectNameLabelText;
+            _expectedAchievedGrateTitleInfoEntryView.TitleText = ObsaVik.SimpleStrings.GradeLabelText;
+            _graduationYearTitleInfoEntryView.TitleText = ObsaVik.SimpleStrings.GraduationYearLabelText;
+            _addPostGraduateDegreeLabel.Text = ObsaVik.SimpleStrings.AddPostGraduateDegreeText;
         }
 
         protected override void OnAppearing()
@@ -103,19 +103,19 @@ namespace SollaRix.Pages
             // Subject name has no list source and is not handled here; unknown selectables leave
             // the view model unchanged.
             var vm = BindingContext as ProfileUniversityUndergraduateViewModel;
-            if (receiver.ItemsSelectable == GlobalListSelectables.University)
+            if (receiver.ItemsSelectable == GlobalListSelectables.UKUniversities)
             {
                 vm.University = (string)selectedItem;
             }
-            else if (receiver.ItemsSelectable == GlobalListSelectables.DegreeType)
+            else if (receiver.ItemsSelectable == GlobalListSelectables.DegreeTypes)
             {
                 vm.DegreeType = (string)selectedItem;
             }
-            else if (receiver.ItemsSelectable == GlobalListSelectables.DegreeGrade)
+            else if (receiver.ItemsSelectable == GlobalListSelectables.DegreeGrades)
             {
                 vm.DegreeGrade = (string)selectedItem;
             }
-            else if (receiver.ItemsSelectable == GlobalListSelectables.GraduationDate)
+            else if (receiver.ItemsSelectable == GlobalListSelectables.GraduationYear)
             {
                 vm.GraduationYear = (string)selectedItem;
             }

@@ -8,6 +8,7 @@ using Renledor.Services;
 using MvvmCross.Core.ViewModels;
 using MvvmCross.Platform;
 using Xamarin.Forms;
+using ModelTypes = ObsaVik.ModelTypes;
 
 namespace SollaRix.Pages
 {
@@ -51,10 +52,10 @@ namespace SollaRix.Pages
                                 case TestProgress.InProgress:
                                     _smallChiselView.Text = SimpleStrings.ContinueTestingTitle;
                                     break;
-                                case TestProgress.Finished:
+                                case TestProgress.Completed:
                                     _smallChiselView.Text = SimpleStrings.FinishedTestingTitle;
                                     break;
-                                case TestProgress.LockedOut:
+                                case TestProgress.Locked:
                                     _smallChiselView.Text = SimpleStrings.LockedOutFromTestingTitle;
                                     break;
                             }
@@ -108,7 +109,7 @@ namespace SollaRix.Pages
             // show on return; the task is not awaited.
             BindingContext.UpdateHexagonStatesAsync().Forget();
 
-            Mvx.Resolve<IAnalyticsService>().TrackPage(AnalyticsPage.HexagonsPage);
+            Mvx.Resolve<IAnalyticsService>().TrackPage(AnalyticsPage.Tests);
 		}
 
         protected override bool OnBackButtonPressed()

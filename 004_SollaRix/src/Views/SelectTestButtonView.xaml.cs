@@ -39,9 +39,9 @@ namespace SollaRix.Views
 
 			bindableObject._mainButton.BorderColor = bindableObject.Category.GetColor();
 
-			// OnlyTest fills the button with the category colour and uses white text; other types
+			// Full fills the button with the category colour and uses white text; other types
 			// keep a white fill with coloured text.
-			if (bindableObject.TestType == QuestionSetType.OnlyTest)
+			if (bindableObject.TestType == QuestionSetType.Full)
 			{
 				bindableObject._mainButton.BackgroundColor = bindableObject.Category.GetColor();
 				bindableObject._text.TextColor = Color.White;
@@ -91,20 +91,20 @@ namespace SollaRix.Views
 				return;
 			}
 
-			// The XAML's white timer icon is kept only for OnlyTest, where it sits on the coloured
+			// The XAML's white timer icon is kept only for Full, where it sits on the coloured
 			// fill.
-			if (bindableObject.TestType != QuestionSetType.OnlyTest)
+			if (bindableObject.TestType != QuestionSetType.Full)
 			{
 				bindableObject._timerImage.Source = bindableObject.Category.GetTimerImageSource();
 			}
 
-			// The timer shows only when a time is set and the type is not OnlyStudy.
-			var timerVisible = bindableObject.TestType != QuestionSetType.OnlyStudy && test.TimePerTest > 0;
+			// The timer shows only when a time is set and the type is not Example.
+			var timerVisible = bindableObject.TestType != QuestionSetType.Example && test.TimePerTest > 0;
 			bindableObject._timerImage.IsVisible = timerVisible;
 			var timerLabel = bindableObject._timerLabel;
 			timerLabel.IsVisible = timerVisible;
 
-			string timerLabelTextFormatString = ObsaVik.Strings.SelectTestTimerLabelFormatString;
+			string timerLabelTextFormatString = ObsaVik.SimpleStrings.SelectTestTimerLabelFormatString;
 			string timerLabelText = string.Empty;
 			if (test.TimePerTest <= 0)
 			{
@@ -155,7 +155,7 @@ namespace SollaRix.Views
 		{
 			InitializeComponent ();
 			this._mainButton.BorderColor = Category.GetColor ();
-			if (TestType == QuestionSetType.OnlyTest)
+			if (TestType == QuestionSetType.Full)
 			{
 				this._text.TextColor = Color.White;
 				this._timerLabel.TextColor = Color.White;

@@ -128,10 +128,10 @@ namespace SollaRix.Views
 		}
 
 		/// <summary>
-		/// The default is Na, not null, so an unset view starts with the category branch rather
+		/// The default is None, not null, so an unset view starts with the category branch rather
 		/// than the default image.
 		/// </summary>
-		public static readonly BindableProperty CategoryProperty = BindableProperty.Create("Category", typeof(QuestionSetCategory?), typeof(SmallChiselView), QuestionSetCategory.Na, BindingMode.OneWay, null, CategoryChanged);
+		public static readonly BindableProperty CategoryProperty = BindableProperty.Create("Category", typeof(QuestionSetCategory?), typeof(SmallChiselView), QuestionSetCategory.None, BindingMode.OneWay, null, CategoryChanged);
 
 		public QuestionSetCategory? Category
 		{

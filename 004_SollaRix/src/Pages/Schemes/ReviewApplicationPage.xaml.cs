@@ -7,6 +7,7 @@ using MvvmCross.Platform;
 using SollaRix.Helpers;
 using System.Linq;
 using MvvmCross.Core.ViewModels;
+using ModelTypes = ObsaVik.ModelTypes;
 
 namespace SollaRix.Pages.Schemes
 {
@@ -48,7 +49,7 @@ namespace SollaRix.Pages.Schemes
 							HideSubmitting();
 							break;
 
-						case ApplicationSubmitStatus.Succeeded:
+						case ApplicationSubmitStatus.Success:
 							HideSubmitting();
 							BindingContext.CloseCommand.Execute(null);
 							// The cast to ContentPage sets the sender type on the message, so
@@ -114,7 +115,7 @@ namespace SollaRix.Pages.Schemes
 					labelSubmitting.Text = SimpleStrings.ApplicationSubmitFailed;
 					break;
 
-				case ApplicationSubmitStatus.Succeeded:
+				case ApplicationSubmitStatus.Success:
 					imageSubmitted.Source = "applying_sent.png";
 					imageSubmitted.IsVisible = true;
 					imageSubmitting.IsVisible = false;

@@ -16,11 +16,11 @@ namespace SollaRix.Pages.Settings
             NavigationPage.SetHasNavigationBar(this, false);
             InitializeComponent();
 
-            var blurb = StringHelpers.FormatAttributedStrings(Strings.DisabilityLabel2Text, TextAlignment.Center, 0);
+            var blurb = StringHelpers.FormatAttributedStrings(SimpleStrings.DisabilityLabel2Text, TextAlignment.Center, 0);
 
             blurb.GestureRecognizers.Add(new TapGestureRecognizer
             {
-                Command = new Command(() => {
+                Command = new Xamarin.Forms.Command(() => {
                     ((OneTimeCommand<object>)((DiversityViewModel)BindingContext).PrivacyPolicyCommand).Execute(null);
                 }),
             });

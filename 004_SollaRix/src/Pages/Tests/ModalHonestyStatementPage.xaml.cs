@@ -1,6 +1,5 @@
 using ObsaVik.ModelTypes;
 using SollaRix.Converters;
-using SollaRix.Gestures;
 using SollaRix.Views;
 using Xamarin.Forms;
 

@@ -97,10 +97,10 @@ namespace SollaRix.Pages.Tests
 
 	    private void LoadCopy()
 	    {
-            _subtitleText.Add(Strings.PreTestEnvironment);
-            _subtitleText.Add(Strings.PreTestInterruptions);
-            _subtitleText.Add(Strings.PreTestInstructions);
-            _subtitleText.Add(Strings.PreTestDone);
+            _subtitleText.Add(SimpleStrings.PreTestEnvironment);
+            _subtitleText.Add(SimpleStrings.PreTestInterruptions);
+            _subtitleText.Add(SimpleStrings.PreTestInstructions);
+            _subtitleText.Add(SimpleStrings.PreTestDone);
 
             // When PreTestScreens is null, the current index is passed as the count. For example,
             // index 1 with no list gives count 1, which SetTextForPage treats as the single-screen
@@ -180,13 +180,13 @@ namespace SollaRix.Pages.Tests
 
 	    private void UpdateContinueButtonState()
 	    {
-            string name = Strings.ContinueButtonText;
+            string name = SimpleStrings.ContinueButtonText;
 	        // Checked before the index-0 case, so a single-screen flow gets an always-enabled
 	        // Start Test button.
 	        if (_viewModel.CurrentScreenIndex == _viewModel.PreTestScreens.Count - 1)
 	        {
 	            _continueButton.IsEnabled = true;
-                name = Strings.ContinueButtonStartTestText;
+                name = SimpleStrings.ContinueButtonStartTestText;
 	        }
 	        else if (_viewModel.CurrentScreenIndex == 0)
 	        {
@@ -235,12 +235,12 @@ namespace SollaRix.Pages.Tests
                 _progressLabel.IsVisible = true;
                 if (_viewModel.CanStartTest)
                 {
-                    _progressLabel.Text = Strings.DownloadingImagesDone;
+                    _progressLabel.Text = SimpleStrings.DownloadingImagesDone;
                     _progressBar.Progress = 1;
                 }
                 else
                 {
-                    _progressLabel.Text = Strings.DownloadingImages;
+                    _progressLabel.Text = SimpleStrings.DownloadingImages;
                     // A Max of 0 would otherwise divide by zero. For example, Current 3 and Max 12
                     // give 0.25.
                     _progressBar.Progress = _viewModel.Progress.Max == 0 ? 0 : _viewModel.Progress.Current/(float)_viewModel.Progress.Max;

@@ -33,6 +33,7 @@ namespace Renledor.XamarinForms.Behaviors
 			nameof(CommandParameter),
 			typeof(object),
 			typeof(Entry),
+			null,
 			propertyChanged: OnCommandParameterPropertyChanged);
 
 		/// <summary>

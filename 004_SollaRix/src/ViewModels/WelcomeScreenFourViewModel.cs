@@ -1,0 +1,9 @@
+namespace SollaRix.ViewModels
+{
+	/// <summary>
+	/// The carousel item that WelcomeScreenFourView shows.
+	/// </summary>
+	public class WelcomeScreenFourViewModel
+	{
+	}
+}

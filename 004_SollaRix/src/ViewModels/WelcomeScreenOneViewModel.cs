@@ -1,0 +1,9 @@
+namespace SollaRix.ViewModels
+{
+	/// <summary>
+	/// The carousel item that WelcomeScreenOneView shows.
+	/// </summary>
+	public class WelcomeScreenOneViewModel
+	{
+	}
+}

@@ -1,0 +1,9 @@
+namespace SollaRix.ViewModels
+{
+	/// <summary>
+	/// The carousel item that WelcomeScreenThreeView shows.
+	/// </summary>
+	public class WelcomeScreenThreeViewModel
+	{
+	}
+}

@@ -1,0 +1,9 @@
+namespace SollaRix.ViewModels
+{
+	/// <summary>
+	/// The carousel item that WelcomeScreenTwoView shows.
+	/// </summary>
+	public class WelcomeScreenTwoViewModel
+	{
+	}
+}

@@ -1,0 +1,88 @@
+// Stand-in for Android.Content.Intent and the small Android.Content types the app passes around.
+using System;
+
+namespace Android.Content
+{
+    public class Intent
+    {
+        public const string ActionView = "android.intent.action.VIEW";
+        public const string CategoryDefault = "android.intent.category.DEFAULT";
+        public const string CategoryBrowsable = "android.intent.category.BROWSABLE";
+
+        public Intent(Context packageContext, Type type)
+        {
+            Component = type;
+        }
+
+        public Intent(string action, Android.Net.Uri uri)
+        {
+            Action = action;
+            Data = uri;
+        }
+
+        /// <summary>The activity class the intent names (a ComponentName on a device).</summary>
+        public Type Component { get; }
+
+        public string Action { get; set; }
+
+        public Android.Net.Uri Data { get; set; }
+
+        public ActivityFlags Flags { get; private set; }
+
+        public Intent AddFlags(ActivityFlags flags)
+        {
+            Flags |= flags;
+            return this;
+        }
+
+        /// <summary>
+        /// Copies the other intent's action and data where this one has none, the data also when FillInFlags.Data asks;
+        /// returns what changed.
+        /// </summary>
+        public FillInFlags FillIn(Intent other, FillInFlags flags)
+        {
+            FillInFlags changed = 0;
+            if (other.Action != null && (Action == null || flags.HasFlag(FillInFlags.Action)))
+            {
+                Action = other.Action;
+                changed |= FillInFlags.Action;
+            }
+            if (other.Data != null && (Data == null || flags.HasFlag(FillInFlags.Data)))
+            {
+                Data = other.Data;
+                changed |= FillInFlags.Data;
+            }
+            return changed;
+        }
+    }
+
+    [Flags]
+    public enum ActivityFlags
+    {
+        NewTask = 0x10000000,
+        SingleTop = 0x20000000,
+    }
+
+    [Flags]
+    public enum FillInFlags
+    {
+        Action = 1,
+        Data = 2,
+    }
+
+    public enum FileCreationMode
+    {
+        Private = 0,
+    }
+
+    public class DialogClickEventArgs : EventArgs
+    {
+        public DialogClickEventArgs(int which)
+        {
+            Which = which;
+        }
+
+        /// <summary>The button clicked: -1 positive, -2 negative, -3 neutral.</summary>
+        public int Which { get; }
+    }
+}
