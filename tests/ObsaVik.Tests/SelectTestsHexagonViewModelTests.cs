@@ -59,7 +59,7 @@ namespace ObsaVik.Tests
         [InlineData(2, 1, TestProgress.Locked)]
         public async Task ProgressFollowsTheFinishedTestsUnlessLocked(int interruptions, int finished, TestProgress progress)
         {
-            var categories = Enum.GetValues(typeof(QuestionSetCategory)).Cast<QuestionSetCategory>().Distinct().Skip(1).Take(finished);
+            var categories = Enum.GetValues(typeof(QuestionSetCategory)).Cast<QuestionSetCategory>().Skip(1).Take(finished);
             var vm = ViewModel(interruptions, categories.Select(c => Set(c, QuestionSetType.Full, true)).ToArray());
 
             await vm.UpdateHexagonStatesAsync();

@@ -4,7 +4,6 @@ namespace ObsaVik
     {
         Submitting,
         Success,
-        Failed,
-        Succeeded = Success
+        Failed
     }
 }

@@ -15,8 +15,6 @@ namespace ObsaVik
         ShowEnterVerficationCode,
         ShowCreateProfilePrompt,
         ShowTestHexagon,
-        ShowLockedout,
-        BootAssesment = Processing,
-        BootCompleted = ShowWelcome
+        ShowLockedout
     }
 }

@@ -8,8 +8,6 @@ namespace ObsaVik
         Start = 0,
         InProgress = 1,
         Completed = 2,
-        Locked = 3,
-        Finished = Completed,
-        LockedOut = Locked
+        Locked = 3
     }
 }

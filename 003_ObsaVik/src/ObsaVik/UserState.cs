@@ -10,6 +10,5 @@ namespace ObsaVik
         Registering,
         Activated,
         LockedOut,
-        UserUnknown = Downloaded,
     }
 }

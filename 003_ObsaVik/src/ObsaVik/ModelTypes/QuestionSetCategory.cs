@@ -11,14 +11,6 @@ namespace ObsaVik.ModelTypes
         Personality,
         InductiveReasoning,
         CriticalThinking,
-        Numerical,
-        Scenario = SituationalJudgement,
-        Scenarios = SituationalJudgement,
-        Elqs = Personality,
-        Na = None,
-        PreTest = None,
-        Hypertext = None,
-        Map = None,
-        University = None
+        Numerical
     }
 }

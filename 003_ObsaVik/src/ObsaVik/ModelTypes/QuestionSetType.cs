@@ -8,8 +8,6 @@ namespace ObsaVik.ModelTypes
         /// <summary>
         /// None is last, so the default value, 0, is Full.
         /// </summary>
-        None,
-        OnlyTest = Full,
-        OnlyStudy = Example
+        None
     }
 }

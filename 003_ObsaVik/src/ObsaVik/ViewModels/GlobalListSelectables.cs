@@ -5,15 +5,6 @@ namespace ObsaVik.ViewModels
         UKUniversities,
         DegreeTypes,
         DegreeGrades,
-        GraduationYear,
-        UK_Universities = UKUniversities,
-        University = UKUniversities,
-        Universities = UKUniversities,
-        DegreeType = DegreeTypes,
-        Degrees = DegreeTypes,
-        DegreeGrade = DegreeGrades,
-        Grades = DegreeGrades,
-        GraduationDate = GraduationYear,
-        Years = GraduationYear
+        GraduationYear
     }
 }

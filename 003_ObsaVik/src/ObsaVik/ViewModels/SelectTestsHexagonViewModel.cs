@@ -19,10 +19,10 @@ namespace ObsaVik.ViewModels
     public class SelectTestsHexagonViewModel : DortalixViewModel, IHasBottomBarViewModel
     {
         /// <summary>
-        /// The categories in enum order (aliases once), so category c has its image at (int)c - 1.
+        /// The categories in enum order so category c has its image at (int)c - 1.
         /// </summary>
         static readonly QuestionSetCategory[] s_categories = Enum.GetValues(typeof(QuestionSetCategory))
-            .Cast<QuestionSetCategory>().Distinct().Where(c => c != QuestionSetCategory.None).ToArray();
+            .Cast<QuestionSetCategory>().Where(c => c != QuestionSetCategory.None).ToArray();
 
         /// <summary>
         /// A test opens in its own modal stack, which its screens push onto and which closes back

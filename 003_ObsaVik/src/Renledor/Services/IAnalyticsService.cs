@@ -4,7 +4,6 @@ namespace Renledor.Services
     {
         Welcome,
         Tests,
-        HexagonsPage = Tests,
     }
 
     public interface IAnalyticsService
