@@ -7,15 +7,15 @@ namespace ObsaVik
 {
     /// <summary>
     /// Reads and writes the string-keyed dictionaries that JSON replies and stored documents give.
-    /// A key holding null counts as absent.
+    /// AssignIfExists assigns a stored null (as default); GetValueOrFallback falls back on it.
     /// </summary>
     public static class DictionaryExtensions
     {
         public static void AssignIfExists<T>(this IDictionary<string, object> dictionary, ref T target, string key)
         {
             object value;
-            if (dictionary.TryGetValue(key, out value) && value != null)
-                target = ConvertTo<T>(value);
+            if (dictionary.TryGetValue(key, out value))
+                target = value == null ? default(T) : ConvertTo<T>(value);
         }
 
         public static void SetIfExists<T>(this IDictionary<string, object> dictionary, string key, T value)
@@ -26,8 +26,8 @@ namespace ObsaVik
 
         public static T GetValueOrFallback<T>(this IDictionary<string, object> dictionary, string key, T fallback)
         {
-            dictionary.AssignIfExists(ref fallback, key);
-            return fallback;
+            object value;
+            return dictionary.TryGetValue(key, out value) && value != null ? ConvertTo<T>(value) : fallback;
         }
 
         public static TValue GetValueOrFallback<TValue>(this IDictionary<string, TValue> dictionary, string key, TValue fallback)
