@@ -40,7 +40,7 @@ namespace ObsaVik.ViewModels {
         ActivationCode ActivationCode {
             get { return _activationCode; }
             set {
-                SetProperty(ref _activationCode, value);
+                SetProperty(ref _activationCode, value, nameof(ActivationCode), nameof(Code));
             }
         }
 
