@@ -4,6 +4,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using SollaRix.Views;
 
+[assembly: ExportRenderer(typeof(ColorProgressBar), typeof(AlvoNia.ColorProgressBarRenderer))]
 // Used to change the color of the Android ProgressBar unique component's
 namespace AlvoNia
 {

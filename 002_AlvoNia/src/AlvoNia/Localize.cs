@@ -2,6 +2,8 @@ using System.Globalization;
 using ObsaVik;
 using Java.Util;
 
+[assembly: Xamarin.Forms.Dependency(typeof(AlvoNia.Localize))]
+
 namespace AlvoNia
 {
     public class Localize : ILocalize

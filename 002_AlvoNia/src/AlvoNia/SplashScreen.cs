@@ -14,10 +14,8 @@ namespace AlvoNia
     using Services;
     using System;
     using System.Diagnostics;
-    using ObsaVik.UserDefaults;
     using SollaRix.Services;
     using MvvmCross.Platform;
-    using PCLCrypto;
     using MvvmCross.Platform.Exceptions;
 
     /// <summary>
@@ -55,6 +53,9 @@ namespace AlvoNia
         // same process.
         private static bool _servicesStarted;
 
+        // As in the base InitializationComplete, only a splash in front goes on, and only once.
+        private bool _isResumed, _navigationStarted;
+
         public SplashScreen ()
             : base (0)
         {
@@ -80,10 +81,27 @@ namespace AlvoNia
             };
         }
 
+        protected override void OnResume ()
+        {
+            // Set first: the base calls InitializationComplete at once when setup is done.
+            _isResumed = true;
+            base.OnResume ();
+        }
+
+        protected override void OnPause ()
+        {
+            _isResumed = false;
+            base.OnPause ();
+        }
+
         // async void is dictated by the override, so exceptions from StartServicesAsync are not
         // observed by any caller.
         public override async void InitializationComplete ()
         {
+            if (!_isResumed || _navigationStarted)
+                return;
+            _navigationStarted = true;
+
             await StartServicesAsync ();
 
             var newIntent = new Intent (ApplicationContext, typeof (MvxNavigationActivity));
@@ -107,7 +125,7 @@ namespace AlvoNia
                 // only logged and start-up carries on.
                 var success = await ObsaVik.UserDefaults.SharedUserDefaults.UpdateFromFactory ();
                 if (!success)
-                    LogService.SharedLogService.Error ("Failed to read user defaults, this is probably fatal");
+                    ObsaVik.LogService.SharedLogService.Error ("Failed to read user defaults, this is probably fatal");
 
                 var deviceProperties = MvvmCross.Platform.Mvx.Resolve<IDevicePropertyService>();
                 // Copies the sizes that Setup measured into the singleton that view models
@@ -123,7 +141,7 @@ namespace AlvoNia
                 QuestionService = MvvmCross.Platform.Mvx.Resolve<IQuestionService> ();
                 var questionsOpened = await QuestionService.OpenAsync ();
                 if (!questionsOpened)
-                    LogService.SharedLogService.Error ("Failed to start the question service, this is probably fatal");
+                    ObsaVik.LogService.SharedLogService.Error ("Failed to start the question service, this is probably fatal");
             }
         }
     }

@@ -66,12 +66,12 @@ namespace AlvoNia.Helpers
 								dialog.SetContentView(Resource.Layout.activity_message);
 
 								var tv1 = dialog.FindViewById(Resource.Id.msgTitle) as TextView;
-								tv1.Text = ObsaVik.Strings.Warning;
+								tv1.Text = ObsaVik.SimpleStrings.Warning;
 
 								var tv2 = dialog.FindViewById(Resource.Id.msgText) as TextView;
 								tv2.Text = viewModel.AlertMessageBeforeClose;
 								var btn = dialog.FindViewById(Resource.Id.actOneButton) as Android.Widget.Button;
-								btn.Text = ObsaVik.Strings.MessageAlertDismissButtonText;
+								btn.Text = ObsaVik.SimpleStrings.MessageAlertDismissButtonText;
 								// Confirming restores interrupt checks, lets the view model run
 								// its close command, then closes the whole modal when the test is
 								// locked or only the top page otherwise.
@@ -91,7 +91,7 @@ namespace AlvoNia.Helpers
 								};
 
 								var btnCancel = dialog.FindViewById(Resource.Id.actTwoButton) as Android.Widget.Button;
-								btnCancel.Text = Strings.Cancel;
+								btnCancel.Text = SimpleStrings.Cancel;
 								// Cancel only dismisses; the test page stays and no navigation
 								// happens.
 								btnCancel.Click += (object sender, EventArgs e) =>

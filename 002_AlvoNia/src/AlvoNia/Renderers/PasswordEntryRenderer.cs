@@ -3,6 +3,7 @@ using Android.Widget;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using AlvoNia.Renderers;
+using SollaRix.Views.Controls;
 
 [assembly: ExportRenderer(typeof(PasswordEntry), typeof(PasswordEntryRenderer))]
 namespace AlvoNia.Renderers

@@ -92,11 +92,11 @@ namespace AlvoNia.Storage
                 var preferences = Android.App.Application.Context.GetSharedPreferences ("UserDefaults", FileCreationMode.Private);
                 var persistedValue = preferences.GetInt (s_userStateKey, 0);
                 // A missing key reads as 0; any stored number that is not a defined UserState
-                // falls back to UserUnknown.
+                // falls back to Downloaded.
                 if (Enum.IsDefined (typeof (UserState), persistedValue)) {
                     userDefaultProperties.UserState = (UserState)persistedValue;
                 } else {
-                    userDefaultProperties.UserState = UserState.UserUnknown;
+                    userDefaultProperties.UserState = UserState.Downloaded;
                 }
             }
 
@@ -106,13 +106,13 @@ namespace AlvoNia.Storage
                 var persistedValue = preferences.GetInt (s_bootStateKey, 0);
                 if (Enum.IsDefined (typeof (BootState), persistedValue)) {
                     userDefaultProperties.BootState = (BootState)persistedValue;
-                    // A saved assessment state is never resumed: it and any undefined value both
-                    // load as BootCompleted.
-                    if (userDefaultProperties.BootState == BootState.BootAssesment) {
-                        userDefaultProperties.BootState = BootState.BootCompleted;
+                    // A saved Processing state (also a fresh install's missing key) is never
+                    // resumed: it and any undefined value both load as ShowWelcome.
+                    if (userDefaultProperties.BootState == BootState.Processing) {
+                        userDefaultProperties.BootState = BootState.ShowWelcome;
                     }
                 } else {
-                    userDefaultProperties.BootState = BootState.BootCompleted;
+                    userDefaultProperties.BootState = BootState.ShowWelcome;
                 }
             }
 

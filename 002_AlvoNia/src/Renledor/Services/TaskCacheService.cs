@@ -26,9 +26,8 @@ namespace Renledor.Services
 				|| task.IsFaulted
 				|| task.IsCanceled) {
 				task = taskFunc ();
-				// TryAdd does not overwrite, so the old faulted or cancelled entry stays stored
-				// while the new task is returned.
-				_tasks.TryAdd (key, task);
+				// Overwrites a faulted or cancelled entry, so the retry is shared and cached.
+				_tasks [key] = task;
 			} else if (task.IsCompleted
 				&& !keepPredicate (task.Result)) {
 				// Have to remove before re adding else
@@ -43,6 +42,28 @@ namespace Renledor.Services
 				_tasks.TryRemove (key, out gtask);
 				task = taskFunc ();
 				_tasks.TryAdd (key, task);
+			}
+
+			return task;
+		}
+
+		/// <summary>
+		/// Returns the task stored under key, or starts a new one when there is none, it failed or
+		/// was cancelled, or forceStart is set and it has finished.
+		/// </summary>
+		public T Cache<T>(Func<T> taskFunc, string key, bool forceStart = false) where T : Task
+		{
+			Task gtask = null;
+			_tasks.TryGetValue (key, out gtask);
+
+			var task = gtask as T;
+
+			if (task == null
+				|| task.IsFaulted
+				|| task.IsCanceled
+				|| (task.IsCompleted && forceStart)) {
+				task = taskFunc ();
+				_tasks [key] = task;
 			}
 
 			return task;

@@ -1,0 +1,69 @@
+namespace AlvoNia
+{
+    using System;
+    using Android.App;
+    using Android.Content.PM;
+    using Android.OS;
+    using Xamarin.Forms;
+    using Xamarin.Forms.Platform.Android;
+    using MvvmCross.Core.ViewModels;
+    using MvvmCross.Core.Views;
+    using MvvmCross.Forms.Presenter.Core;
+    using MvvmCross.Platform;
+    using ObsaVik;
+    using ObsaVik.ViewModels;
+    using Renledor.Services;
+    using Helpers;
+
+    /// <summary>
+    /// Started by the splash once the services are up: hosts the Forms app, shows the screen the
+    /// boot state chose and passes a zenrozo link on to the user defaults.
+    /// </summary>
+    [Activity (
+        Label = "ZenroZo"
+        , ScreenOrientation = ScreenOrientation.Portrait
+        , Icon = "@drawable/icon")]
+    public class MvxNavigationActivity : FormsApplicationActivity
+    {
+        protected override void OnCreate (Bundle bundle)
+        {
+            base.OnCreate (bundle);
+
+            // Again for this activity, so the presenter's dialogs open on it and not on the
+            // finished splash.
+            Forms.Init (this, bundle);
+            var app = new MvxFormsApp ();
+            app.Resources = new SollaRix.AppResources ();
+            LoadApplication (app);
+            ((MvxPagePresenter)Mvx.Resolve<IMvxViewPresenter> ()).MvxFormsApp = app;
+
+            // A registered start shows the welcome root; the screen the boot state names goes on
+            // top of it, or alone when no start was registered.
+            if (App.HasRegisteredAppStart)
+                Mvx.Resolve<IMvxAppStart> ().Start ();
+            var model = App.AppStartNavigationModel;
+            if (model != null && model != typeof (WelcomeRootViewModel))
+                Mvx.Resolve<IMvxViewDispatcher> ().ShowViewModel (new MvxViewModelRequest (model, null, null, null));
+
+            if (Intent?.Data != null)
+            {
+                // Password reset links carry a token; activation links a code and an id.
+                var uri = new Uri (Intent.Data.ToString ());
+                if (UriHelpers.ParseResetPasswordUri (uri) != null)
+                    UserDefaults.SharedUserDefaults.ProcessResetPasswordUri (uri);
+                else
+                    UserDefaults.SharedUserDefaults.ProcessActivationUri (uri);
+            }
+        }
+
+        protected override void OnPause ()
+        {
+            base.OnPause ();
+
+            // Leaving the app while a full test runs counts as an interruption.
+            var userService = Mvx.Resolve<IUserService> ();
+            if (userService.ShouldCheckForInterrupts)
+                userService.InterruptAsync ();
+        }
+    }
+}
