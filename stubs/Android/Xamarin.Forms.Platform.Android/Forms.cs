@@ -69,9 +69,16 @@ namespace Xamarin.Forms.Platform.Android
         public override double ScalingFactor => 3;
     }
 
-    /// <summary>The platform's own resources (Device.Styles) that Application merges under the app's; none are used.</summary>
+    /// <summary>
+    /// The platform's own resources (Device.Styles) that Application merges under the app's; none are used. Each
+    /// Application asks for them as it is made, once it is Application.Current: the platform then shows its pages.
+    /// </summary>
     class SystemResourcesProvider : ISystemResourcesProvider
     {
-        public IResourceDictionary GetSystemResources() => new ResourceDictionary();
+        public IResourceDictionary GetSystemResources()
+        {
+            Platform.Attach(Application.Current);
+            return new ResourceDictionary();
+        }
     }
 }

@@ -1,21 +1,33 @@
-// Stand-in for the renderer side of Xamarin.Forms.Platform.Android: the renderer bases the app's renderers derive
-// from (ViewRenderer, EntryRenderer, ProgressBarRenderer), the image source handlers (reading the app's
-// Resources/drawable), ToAndroid, and ViewInitializedEventArgs. A renderer is itself the native view of its element.
+// Stand-in for the renderer side of Xamarin.Forms.Platform.Android: the Platform that creates the exported renderers
+// of shown pages' elements, the renderer bases the app's renderers derive from (ViewRenderer, EntryRenderer,
+// ProgressBarRenderer), the image source handlers (reading the app's Resources/drawable), ToAndroid, and
+// Forms.ViewInitialized. A renderer is itself the native view of its element.
 using System;
 using System.ComponentModel;
 using System.IO;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Threading.Tasks;
 using Android.Content;
 using Android.Graphics;
 using Android.Widget;
+using Xamarin.Forms.Internals;
 using AColor = Android.Graphics.Color;
 using AProgressBar = Android.Widget.ProgressBar;
 using AView = Android.Views.View;
 
 namespace Xamarin.Forms
 {
+    public static partial class Forms
+    {
+        /// <summary>Raised for each element that gets its renderer, with the renderer's native view.</summary>
+        public static event EventHandler<ViewInitializedEventArgs> ViewInitialized;
+
+        internal static void SendViewInitialized(VisualElement self, AView nativeView) =>
+            ViewInitialized?.Invoke(self, new ViewInitializedEventArgs { View = self, NativeView = nativeView });
+    }
+
     public class ViewInitializedEventArgs : EventArgs
     {
         public VisualElement View { get; internal set; }
@@ -40,13 +52,58 @@ namespace Xamarin.Forms.Platform.Android
     }
 
     /// <summary>What the platform knows of a renderer: its element, its native view, and how to give it an element.</summary>
-    public interface IVisualElementRenderer
+    public interface IVisualElementRenderer : IRegisterable
     {
         VisualElement Element { get; }
 
         AView View { get; }
 
         void SetElement(VisualElement element);
+    }
+
+    /// <summary>
+    /// What Android's Forms platform does for the pages it shows: the application's main page, pages pushed in it,
+    /// modals, and elements added to them later. Each element is backed by the platform (so Forms lays it out), and
+    /// one with an exported renderer gets it, once, made with the activity as its context and given the element.
+    /// </summary>
+    public static class Platform
+    {
+        static readonly ConditionalWeakTable<VisualElement, IVisualElementRenderer> s_renderers = new ConditionalWeakTable<VisualElement, IVisualElementRenderer>();
+
+        public static IVisualElementRenderer GetRenderer(VisualElement bindable) =>
+            s_renderers.TryGetValue(bindable, out var renderer) ? renderer : null;
+
+        internal static void Attach(Application application)
+        {
+            application.PropertyChanged += (sender, e) =>
+            {
+                if (e.PropertyName == nameof(Application.MainPage))
+                    Show(application.MainPage);
+            };
+            application.ModalPushed += (sender, e) => Show(e.Modal);
+            // Each descendant added is reported on its own.
+            application.DescendantAdded += (sender, e) => Render(e.Element);
+        }
+
+        static void Show(Element element)
+        {
+            Render(element);
+            foreach (var child in ((IElementController)element).LogicalChildren)
+                Show(child);
+        }
+
+        static void Render(Element element)
+        {
+            var visual = element as VisualElement;
+            if (visual == null || GetRenderer(visual) != null)
+                return;
+            visual.IsPlatformEnabled = true;
+            var renderer = Registrar.Registered.GetHandlerForObject<IVisualElementRenderer>(visual, Forms.Context);
+            if (renderer == null)
+                return;
+            s_renderers.Add(visual, renderer);
+            renderer.SetElement(visual);
+        }
     }
 
     public abstract class ViewRenderer<TView, TNativeView> : global::Android.Views.ViewGroup, IVisualElementRenderer
@@ -69,7 +126,7 @@ namespace Xamarin.Forms.Platform.Android
 
         AView IVisualElementRenderer.View => this;
 
-        /// <summary>Follows the element's property changes and tells the renderer of the change.</summary>
+        /// <summary>Follows the element's property changes and tells the renderer of the change, then announces the element.</summary>
         public void SetElement(VisualElement element)
         {
             var oldElement = Element;
@@ -79,6 +136,8 @@ namespace Xamarin.Forms.Platform.Android
             if (Element != null)
                 Element.PropertyChanged += OnElementPropertyChanged;
             OnElementChanged(new ElementChangedEventArgs<TView>(oldElement, Element));
+            if (Element != null)
+                Forms.SendViewInitialized(Element, (AView)Control ?? this);
         }
 
         protected void SetNativeControl(TNativeView control)
