@@ -17,7 +17,6 @@ using SollaRix.Services;
 using SollaRix.Views;
 using VelriLio;
 using Xamarin.Forms;
-using Xamarin.Forms.Internals;
 using Xamarin.Forms.Platform.Android;
 using Xunit;
 using Button = Android.Widget.Button;
@@ -47,12 +46,14 @@ namespace AlvoNia.Tests
         public void ColorProgressBarIsTintedWithItsBarColor()
         {
             Phone.Start();
+            var nav = Xamarin.Forms.Application.Current.MainPage.Navigation;
             var bar = new ColorProgressBar { BarColor = Color.Red };
-            var renderer = (ColorProgressBarRenderer)Activator.CreateInstance(Registrar.Registered.GetHandlerType(typeof(ColorProgressBar)));
-            renderer.SetElement(bar);
+            Phone.Run(() => nav.PushModalAsync(new ContentPage { Content = bar }));
+            var renderer = (ColorProgressBarRenderer)Platform.GetRenderer(bar);
             Assert.Equal(Color.Red.ToAndroid(), renderer.Control.IndeterminateDrawable.FilterColor);
             bar.BarColor = Color.Blue;
             Assert.Equal(Color.Blue.ToAndroid(), renderer.Control.ProgressDrawable.FilterColor);
+            Phone.Run(() => nav.PopModalAsync());
         }
 
         [Theory]

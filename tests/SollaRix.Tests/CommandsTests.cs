@@ -24,12 +24,9 @@ namespace SollaRix.Tests
     /// <summary>Each page's main command, run by tapping (or typing into) what the page shows for it.</summary>
     public class CommandsTests
     {
-        readonly List<string> _alerts = new List<string>();
-
         public CommandsTests()
         {
-            PagesTests.StartWithData();
-            Ui.Service<IUserFeedbackService>().On("ShowAlert", a => { _alerts.Add(((UserFeedbackDetails)a[0]).Message); return null; });
+            Ui.Start();
         }
 
         static ICommand CommandOf(Page page, string name) => (ICommand)page.BindingContext.GetType().GetProperty(name).GetValue(page.BindingContext);
@@ -45,7 +42,7 @@ namespace SollaRix.Tests
         [InlineData(typeof(DiversityPage), typeof(DiversityViewModel), "", "RowSelectedCommand", "DiversitySelectionViewModel")]
         public void TheMainCommandOpensTheNextPage(Type pageType, Type viewModelType, string parameters, string command, string next)
         {
-            var page = Ui.Open(pageType, viewModelType, PagesTests.Parameters(parameters));
+            var page = Ui.Open(pageType, viewModelType, Ui.Parameters(parameters));
 
             if (page is DiversityPage)
                 Ui.Find<ListView>(page, l => true).SelectedItem = ((IEnumerable<object>)Ui.Find<ListView>(page, l => true).ItemsSource).First();
@@ -61,7 +58,7 @@ namespace SollaRix.Tests
         [InlineData(typeof(ModalHonestyStatementPage), typeof(ModalHonestyStatementViewModel), "category=Verbal,type=Full", "CloseCommand", typeof(MvxClosePresentationHint))]
         public void TheMainCommandLeavesThePage(Type pageType, Type viewModelType, string parameters, string command, Type hint)
         {
-            var page = Ui.Open(pageType, viewModelType, PagesTests.Parameters(parameters));
+            var page = Ui.Open(pageType, viewModelType, Ui.Parameters(parameters));
 
             Ui.Tap(page, CommandOf(page, command));
 
@@ -75,6 +72,7 @@ namespace SollaRix.Tests
             var bar = Ui.Find<Views.BottomBarView>(page, v => true);
 
             Assert.Same(Application.Current.Resources["BottomBarViewButtonSelectedStyle"], Ui.Find<Button>(bar, b => b.StyleId == "TestsButton").Style);
+            Assert.Same(Application.Current.Resources["BottomBarViewButtonUnselectedStyle"], Ui.Find<Button>(bar, b => b.StyleId == "ProfileButton").Style);
             Ui.Tap(Ui.Find<Button>(bar, b => b.StyleId == "SchemesButton"));
 
             Assert.Equal(typeof(SchemesTableViewModel), Ui.Requests.Single().ViewModelType);
@@ -116,7 +114,7 @@ namespace SollaRix.Tests
                 .On("UKUniversities", a => Observable.Return<IEnumerable<string>>(new[] { "Oxford", "York" }))
                 .On("DegreeTypes", a => Observable.Return<IEnumerable<string>>(new[] { "BSc", "BA" }))
                 .On("DegreeGrades", a => Observable.Return<IEnumerable<string>>(new[] { "2:1", "First" }));
-            var page = Ui.Open(pageType, viewModelType, PagesTests.Parameters("initialJourney=true"));
+            var page = Ui.Open(pageType, viewModelType, Ui.Parameters("initialJourney=true"));
             var vm = (BaseProfileUniversityViewModel)page.BindingContext;
 
             foreach (var field in new[] { "UniversityTitleInfoEntryView", "CourseSubjectTypeTitleInfoEntryView", "ExpectedAchievedGradeTitleInfoEntryView", "GraduationYearTitleInfoEntryView" })
@@ -141,15 +139,13 @@ namespace SollaRix.Tests
         [InlineData(typeof(ResetPasswordPage), typeof(ResetPasswordViewModel), "ResetPasswordAndRedirectCommand", "ann@example.org", nameof(SimpleStrings.ResetPasswordUnknownErrorOccurredErrorMessage))]
         public void APostThatCannotReachTheServerIsReported(Type pageType, Type viewModelType, string command, string typed, string message)
         {
-            Ui.Service<IUserDefaultsStorageService>().On("Get", a => Task.FromResult(new UserDefaultProperties { Scheme = "http", Host = "localhost", Port = 1 }));
-            UserDefaults.SharedUserDefaults.UpdateFromFactory().Wait();
             var page = Ui.Open(pageType, viewModelType, null);
 
             Ui.Find<Entry>(page, e => true).Text = typed;
             Ui.Tap(page, CommandOf(page, command));
-            Ui.PumpUntil(() => _alerts.Count > 0);
+            Ui.PumpUntil(() => Ui.Alerts.Count > 0);
 
-            Assert.Equal(new[] { typeof(SimpleStrings).GetField(message).GetValue(null) }, _alerts);
+            Assert.Equal(new[] { typeof(SimpleStrings).GetField(message).GetValue(null) }, Ui.Alerts);
         }
 
         [Fact]

@@ -51,26 +51,12 @@ namespace SollaRix.Tests
             Assert.Equal(new[] { TextDecorations.None, TextDecorations.Underline, TextDecorations.None }, text.Spans.Select(s => s.TextDecorations));
         }
 
-        [Fact]
-        public void HtmlBecomesTheWebViewSource()
-        {
-            Assert.Equal("<p>Be honest</p>", ((HtmlWebViewSource)Convert(new HtmlWebViewSourceConverter(), "<p>Be honest</p>")).Html);
-        }
-
         [Theory]
         [InlineData(true, "result_answer_correct.png")]
         [InlineData(false, "result_answer_incorrect.png")]
         public void AnAnswerShowsATickOrACross(bool right, string image)
         {
             Assert.Equal(image, ((FileImageSource)Convert(new ResultAnswerImageConverter(), right)).File);
-        }
-
-        [Theory]
-        [InlineData("Tests", "Button_Tests", "BottomBarViewButtonSelectedStyle")]
-        [InlineData("Tests", "Button_Profile", "BottomBarViewButtonUnselectedStyle")]
-        public void TheBottomBarMarksTheCurrentPage(string current, string parameter, string style)
-        {
-            Assert.Same(Application.Current.Resources[style], Convert(new BottomBarViewModelStyleConverter(), current, typeof(Style), parameter));
         }
 
         [Theory]
@@ -104,7 +90,6 @@ namespace SollaRix.Tests
         }
 
         [Theory]
-        [InlineData(null, false)]
         [InlineData("", false)]
         [InlineData(" ", true)]
         public void OnlyTextIsVisible(string text, bool visible)

@@ -1,4 +1,5 @@
 using System;
+using System.CodeDom.Compiler;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reactive.Linq;
@@ -8,9 +9,12 @@ using MvvmCross.Core.ViewModels;
 using MvvmCross.Core.Views;
 using MvvmCross.Forms.Presenter.Core;
 using MvvmCross.Platform;
+using ObsaVik;
+using ObsaVik.ModelTypes;
 using Renledor.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
+using Page = Xamarin.Forms.Page;
 
 // Forms, the main loop and Mvx's IoC are static: the tests run one at a time.
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
@@ -40,11 +44,12 @@ namespace SollaRix.Tests
         }
     }
 
-    /// <summary>The device: Forms started on this thread, the app's resources, and records of navigation.</summary>
+    /// <summary>The device: Forms started on this thread, the app's resources, and records of navigation and alerts.</summary>
     public static class Ui
     {
         public static readonly List<MvxViewModelRequest> Requests = new List<MvxViewModelRequest>();
         public static readonly List<MvxPresentationHint> Hints = new List<MvxPresentationHint>();
+        public static readonly List<string> Alerts = new List<string>();
         static readonly Dictionary<Type, object> s_fakes = new Dictionary<Type, object>();
 
         class Activity : Android.Content.Context
@@ -64,13 +69,17 @@ namespace SollaRix.Tests
             public bool ChangePresentation(MvxPresentationHint hint) { Hints.Add(hint); return true; }
         }
 
-        /// <summary>A fresh start: fakes for the services, the real TestCompositeService over them.</summary>
+        /// <summary>
+        /// A fresh start: fakes for the services, the real TestCompositeService over them, the alerts recorded, an endpoint
+        /// nothing listens on (so a post fails at once), and a test's worth of data: a scored set with one pre-test screen, a scheme.
+        /// </summary>
         public static void Start()
         {
             Forms.Init(new Activity(), null);
             new MvxFormsApp { Resources = new AppResources() };
             Requests.Clear();
             Hints.Clear();
+            Alerts.Clear();
             var used = s_fakes.Keys.ToList();
             s_fakes.Clear();
             used.ForEach(type => Service(type));
@@ -81,7 +90,22 @@ namespace SollaRix.Tests
             Mvx.LazyConstructAndRegisterSingleton<ITestCompositeService, TestCompositeService>();
             DependencyService.Register<ObsaVik.ILocalize, Localize>();
             Service<ITaskCacheService>().On("Cache", a => ((Delegate)a[0]).DynamicInvoke());
+            Service<IUserFeedbackService>().On("ShowAlert", a => { Alerts.Add(((UserFeedbackDetails)a[0]).Message); return null; });
+            Service<IUserDefaultsStorageService>().On("Get", a => Task.FromResult(new UserDefaultProperties { Scheme = "http", Host = "localhost", Port = 1 }));
+            UserDefaults.SharedUserDefaults.UpdateFromFactory().Wait();
+            Service<IQuestionService>().On("QuestionSet", a => Observable.Return(new QuestionSet
+            {
+                Category = (QuestionSetCategory)a[0],
+                Type = (QuestionSetType)a[1],
+                Scores = new List<Score> { new Score { Percentile = 60 } },
+                PreTestScreens = new List<PreTestScreen> { new PreTestScreen { Html = "<p>Find a quiet place.</p>" } }
+            }));
+            Service<ISchemeService>().On("Scheme", a => Task.FromResult(new Scheme { Id = (string)a[0], Name = "Graduate scheme", Company = "Acme", HowToApply = "EMAIL" }));
         }
+
+        /// <summary>"name=value,…" as the request's parameters.</summary>
+        public static Dictionary<string, string> Parameters(string text) =>
+            text.Split(',', StringSplitOptions.RemoveEmptyEntries).Select(p => p.Split('=')).ToDictionary(p => p[0], p => p[1]);
 
         public static Fake<T> Service<T>() where T : class => (Fake<T>)(object)Service(typeof(T));
 
@@ -130,6 +154,7 @@ namespace SollaRix.Tests
         /// <summary>
         /// Opens the page as the app's presenter does: the page first, then the view model loaded for the
         /// request (Init with the parameters, Start) set as its BindingContext; then it is laid out and appears.
+        /// Every x:Name of its XAML must have been built (some pages swallow load errors).
         /// </summary>
         public static TPage Open<TPage>(Type viewModelType, object parameters = null) where TPage : Page, new()
         {
@@ -145,19 +170,15 @@ namespace SollaRix.Tests
             var request = new MvxViewModelRequest(viewModelType, new MvxBundle(parameters ?? new Dictionary<string, string>()), null, null);
             page.BindingContext = Mvx.Resolve<IMvxViewModelLoader>().LoadViewModel(request, null);
             Show(page);
+            Xunit.Assert.IsType(viewModelType, page.BindingContext);
+            var named = pageType.GetFields(BindingFlags.Instance | BindingFlags.NonPublic).Where(f => f.GetCustomAttribute<GeneratedCodeAttribute>() != null);
+            Xunit.Assert.All(named, f => Xunit.Assert.NotNull(f.GetValue(page)));
             return page;
         }
 
         public static void Show(Page page)
         {
-            // As the platform does once each element has its renderer: only then Forms measures and lays out.
-            foreach (var element in Descendants(page).OfType<VisualElement>())
-                element.IsPlatformEnabled = true;
-            page.DescendantAdded += (sender, e) =>
-            {
-                if (e.Element is VisualElement element)
-                    element.IsPlatformEnabled = true;
-            };
+            // The platform backs the main page's elements (so Forms lays them out) and gives each its renderer.
             Application.Current.MainPage = new NavigationPage(page);
             page.Layout(new Rectangle(0, 0, 360, 640));
             page.SendAppearing();

@@ -2,12 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reactive.Linq;
-using System.Threading.Tasks;
 using MvvmCross.Core.ViewModels;
 using ObsaVik;
 using ObsaVik.ModelTypes;
 using ObsaVik.ViewModels;
-using Renledor.Services;
 using SollaRix.Pages;
 using SollaRix.Pages.Schemes;
 using SollaRix.Pages.Settings;
@@ -20,26 +18,14 @@ namespace SollaRix.Tests
     /// <summary>The pages the first commit named but did not hold, opened with their view models.</summary>
     public class MissingPagesTests
     {
-        readonly List<string> _alerts = new List<string>();
-
         public MissingPagesTests()
         {
             Ui.Start();
-            Ui.Service<IUserFeedbackService>().On("ShowAlert", a => { _alerts.Add(((UserFeedbackDetails)a[0]).Message); return null; });
-            // An endpoint nothing listens on, so a post fails at once.
-            Ui.Service<IUserDefaultsStorageService>().On("Get", a => Task.FromResult(new UserDefaultProperties { Scheme = "http", Host = "localhost", Port = 1 }));
-            UserDefaults.SharedUserDefaults.UpdateFromFactory().Wait();
         }
 
         static Button ButtonOf(Element page, string text) => Ui.Find<Button>(page, b => b.Text == text);
 
         static void Type(Element page, string styleId, string text) => Ui.Find<Entry>(page, e => e.StyleId == styleId).Text = text;
-
-        void PumpUntilAlert()
-        {
-            for (var i = 0; i < 100 && _alerts.Count == 0; i++)
-                Ui.Pump();
-        }
 
         [Fact]
         public void WelcomeShowsTheFourScreensAndOpensLogin()
@@ -61,9 +47,9 @@ namespace SollaRix.Tests
             Type(page, "EmailEntry", "ann@x.org");
             Type(page, "PasswordEntry", "secret");
             Ui.Tap(login);
-            PumpUntilAlert();
+            Ui.PumpUntil(() => Ui.Alerts.Count > 0);
 
-            Assert.Equal(new[] { SimpleStrings.LoginUnknownErrorOccurredMessage }, _alerts);
+            Assert.Equal(new[] { SimpleStrings.LoginUnknownErrorOccurredMessage }, Ui.Alerts);
         }
 
         [Fact]
@@ -95,9 +81,9 @@ namespace SollaRix.Tests
             Type(page, "EmailEntry", "ann@x.org");
             password.Text = "secret";
             Ui.Tap(ButtonOf(page, SimpleStrings.SignUpButtonText));
-            PumpUntilAlert();
+            Ui.PumpUntil(() => Ui.Alerts.Count > 0);
 
-            Assert.Equal(new[] { SimpleStrings.SignupUnknownErrorOccurredMessage }, _alerts);
+            Assert.Equal(new[] { SimpleStrings.SignupUnknownErrorOccurredMessage }, Ui.Alerts);
         }
 
         [Fact]
@@ -110,9 +96,9 @@ namespace SollaRix.Tests
             Type(page, "PasswordEntry", "secret");
             Type(page, "RepeatPasswordEntry", "secret");
             Ui.Tap(ButtonOf(page, SimpleStrings.SubmitButtonText));
-            PumpUntilAlert();
+            Ui.PumpUntil(() => Ui.Alerts.Count > 0);
 
-            Assert.Equal(new[] { SimpleStrings.NewPasswordUnknownErrorOccurredErrorMessage }, _alerts);
+            Assert.Equal(new[] { SimpleStrings.NewPasswordUnknownErrorOccurredErrorMessage }, Ui.Alerts);
         }
 
         static Question Question(string id) => new Question
