@@ -10,7 +10,7 @@ using Xamarin.Forms;
 namespace SollaRix
 {
 	/// <summary>
-	/// Fills the question text and image and one button per answer of the current
+	/// Fills the passage, question text and image and one button per answer of the current
 	/// QuestionViewModel; its question and options are fields, which bindings cannot read. A first
 	/// tap highlights an answer and a second tap on it submits it.
 	/// </summary>
@@ -46,6 +46,9 @@ namespace SollaRix
 
 			var imageData = _shownQuestion.Question.ImageData;
 			_questionImage.Source = imageData == null ? null : ImageSource.FromStream(() => new MemoryStream(imageData));
+			// Verbal questions are asked about a passage, shown above the question.
+			_blurbText.Text = _shownQuestion.Question.Blurb;
+			_blurbText.IsVisible = !string.IsNullOrEmpty(_blurbText.Text);
 
 			ShowQuestionState();
 			_shownQuestion.PropertyChanged += QuestionViewModelPropertyChanged;

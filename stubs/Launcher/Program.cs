@@ -185,6 +185,15 @@ namespace Launcher
                     else
                         ((InputView)field.Item.Element).Text = rest.Substring(Math.Min(rest.Length, field.Name.Length + 1));
                     break;
+                case "swipe":
+                    // A swipe to the left shows a carousel's next item, to the right its previous one.
+                    var carousel = touchable.Select(i => i.Element).OfType<CarouselView>().FirstOrDefault();
+                    var count = carousel?.ItemsSource?.Cast<object>().Count() ?? 0;
+                    if (count == 0)
+                        Console.WriteLine("[phone] nothing to swipe");
+                    else
+                        carousel.Position = Math.Clamp(carousel.Position + (rest == "right" ? -1 : 1), 0, count - 1);
+                    break;
                 case "back":
                     if (!Back())
                         return false;
@@ -204,7 +213,7 @@ namespace Launcher
                     Top?.PerformPause();
                     return false;
                 default:
-                    Console.WriteLine("[phone] commands: tap <text>, type <field> <text>, select <row>, back, wait <seconds>, pause, resume, quit");
+                    Console.WriteLine("[phone] commands: tap <text>, type <field> <text>, select <row>, swipe [left|right], back, wait <seconds>, pause, resume, quit");
                     return true;
             }
             Settle();

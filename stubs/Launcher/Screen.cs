@@ -85,7 +85,7 @@ namespace Launcher
                     var names = new[] { placeholder, LastLabel(items, start), input.StyleId }.Where(n => !string.IsNullOrWhiteSpace(n)).Select(n => n.Trim()).ToArray();
                     var shown = (input as Entry)?.IsPassword == true ? new string('•', input.Text?.Length ?? 0) : input.Text;
                     items.Add(new Item { Kind = "entry", Text = $"{names.FirstOrDefault()}: \"{shown}\"", Names = names, Element = e,
-                        Tap = () => input.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, true) });
+                        Tap = () => input.Focus() });
                     break;
                 case Switch toggle:
                     var name = LastLabel(items, start) ?? toggle.StyleId;
@@ -142,6 +142,11 @@ namespace Launcher
                     var (group, index, cell) = (g, i, groups[g][i]);
                     items.Add(new Item { Kind = "row " + ++number, Text = CellText(cell), Names = new[] { number.ToString() }, Element = list,
                         Tap = () => list.NotifyRowTapped(group, index, cell) });
+                    // A switch in a row is touched on its own, not by selecting the row.
+                    var inner = new List<Item>();
+                    if (cell is ViewCell view && view.View != null)
+                        Walk(view.View, inner);
+                    items.AddRange(inner.Where(x => x.Kind == "switch"));
                 }
             }
         }

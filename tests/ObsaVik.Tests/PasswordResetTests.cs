@@ -65,10 +65,10 @@ namespace ObsaVik.Tests
 
         public void Dispose() => _listener.Close();
 
-        Task<UserFeedbackDetails> NextAlert()
+        Task<UserFeedbackDetails> NextAlert(string method = "ShowAlert")
         {
             var alert = new TaskCompletionSource<UserFeedbackDetails>(TaskCreationOptions.RunContinuationsAsynchronously);
-            _feedback.On("ShowAlert", a => { alert.TrySetResult((UserFeedbackDetails)a[0]); return null; });
+            _feedback.On(method, a => { alert.TrySetResult((UserFeedbackDetails)a[0]); return null; });
             return alert.Task.WaitAsync(TimeSpan.FromSeconds(20));
         }
 
@@ -106,7 +106,7 @@ namespace ObsaVik.Tests
             vm.Init("tok-9");
             vm.EmailAddress = "ann@x.org";
             vm.Password = vm.RepeatPassword = "secret1";
-            var alert = NextAlert();
+            var alert = NextAlert("ShowLink");
 
             vm.SubmitCommand.Execute(null);
 
@@ -124,7 +124,7 @@ namespace ObsaVik.Tests
             _configuration.On("get_UseEmailLinks", a => useEmailLinks);
             var vm = Mvx.IocConstruct<ResetPasswordViewModel>();
             vm.EmailAddress = "ann@x.org";
-            var alert = NextAlert();
+            var alert = NextAlert("ShowLink");
 
             vm.ResetPasswordAndRedirectCommand.Execute(null);
 

@@ -142,6 +142,9 @@ namespace SollaRix.Tests
             var page = Ui.Open(pageType, viewModelType, null);
 
             Ui.Find<Entry>(page, e => true).Text = typed;
+            // Submit is enabled once the user id stored at sign-up is there too.
+            if (page.BindingContext is ActivationCodeViewModel activation)
+                activation.UserId = "u-1";
             Ui.Tap(page, CommandOf(page, command));
             Ui.PumpUntil(() => Ui.Alerts.Count > 0);
 

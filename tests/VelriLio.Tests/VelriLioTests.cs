@@ -20,7 +20,7 @@ namespace VelriLio.Tests
     /// VelriLio through QuestionService and SchemeService, with RestService answered by a handler
     /// that gives the reply shapes of the server; each test has its own database.
     /// </summary>
-    public class VelriLioTests
+    public partial class VelriLioTests
     {
         /// <summary>Calls each IRestService member through its handler overload where it has one.</summary>
         public class HandlerRestService : DispatchProxy
@@ -36,8 +36,12 @@ namespace VelriLio.Tests
 
         class Server : HttpMessageHandler
         {
+            public static bool Unreachable;
+
             protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, System.Threading.CancellationToken token)
             {
+                if (Unreachable)
+                    throw new HttpRequestException("Network is unreachable");
                 var path = request.RequestUri.AbsolutePath;
                 if (path.StartsWith("/img/"))
                 {

@@ -37,23 +37,23 @@ namespace AlvoNia
             LoadApplication (app);
             ((MvxPagePresenter)Mvx.Resolve<IMvxViewPresenter> ()).MvxFormsApp = app;
 
+            // Password reset links carry a token; activation links a code and an id.
+            var uri = Intent?.Data != null ? new Uri (Intent.Data.ToString ()) : null;
+            var reset = uri != null && UriHelpers.ParseResetPasswordUri (uri) != null;
+
             // A registered start shows the welcome root; the screen the boot state names goes on
-            // top of it, or alone when no start was registered.
-            if (App.HasRegisteredAppStart)
+            // top of it, or alone when no start was registered. A reset link shows the welcome
+            // root and the new password screen instead.
+            if (App.HasRegisteredAppStart && !reset)
                 Mvx.Resolve<IMvxAppStart> ().Start ();
             var model = App.AppStartNavigationModel;
-            if (model != null && model != typeof (WelcomeRootViewModel))
+            if (model != null && model != typeof (WelcomeRootViewModel) && !reset)
                 Mvx.Resolve<IMvxViewDispatcher> ().ShowViewModel (new MvxViewModelRequest (model, null, null, null));
 
-            if (Intent?.Data != null)
-            {
-                // Password reset links carry a token; activation links a code and an id.
-                var uri = new Uri (Intent.Data.ToString ());
-                if (UriHelpers.ParseResetPasswordUri (uri) != null)
-                    UserDefaults.SharedUserDefaults.ProcessResetPasswordUri (uri);
-                else
-                    UserDefaults.SharedUserDefaults.ProcessActivationUri (uri);
-            }
+            if (reset)
+                UserDefaults.SharedUserDefaults.ProcessResetPasswordUri (uri);
+            else if (uri != null)
+                UserDefaults.SharedUserDefaults.ProcessActivationUri (uri);
         }
 
         protected override void OnPause ()

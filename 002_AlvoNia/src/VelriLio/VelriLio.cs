@@ -1769,7 +1769,7 @@ namespace VelriLio
             var contentData = new ContentData(slugs);
                 
             // The task takes the last result when the service stream completes. A service error
-            // faults the task instead of giving false.
+            // gives false, as for the other updates, so the stored pages are shown.
             return _restService
                 .GetContent(contentData)
                 .Select((res) =>
@@ -1780,6 +1780,10 @@ namespace VelriLio
                         PersistOrUpdateContent(res.Pages);
                     }
                     return result;
+                }).Catch<bool, Exception>(ex =>
+                {
+                    LogService.SharedLogService.Error(string.Format("Update content failed with exception {0}", ex));
+                    return Observable.Return(false);
                 }).ToTask();
         }
 

@@ -41,13 +41,12 @@ namespace ObsaVik
                 SubmitStatus = ApplicationSubmitStatus.Failed;
                 return;
             }
-            // The continuation reads tResult.Result, so if the task faulted this rethrows inside
-            // the continuation and SubmitStatus is never set.
+            // A faulted task (the server could not be reached) counts as a failed send.
             _schemeService.ApplyToScheme(_scheme).ContinueWith(tResult =>
             {
                 // The continuation may run off the main thread, so SubmitStatus can change on a
                 // background thread.
-                if (tResult.Result)
+                if (!tResult.IsFaulted && tResult.Result)
                 {
                     SubmitStatus = ApplicationSubmitStatus.Success;
                 }

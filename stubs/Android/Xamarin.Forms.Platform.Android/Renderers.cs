@@ -69,6 +69,7 @@ namespace Xamarin.Forms.Platform.Android
     public static class Platform
     {
         static readonly ConditionalWeakTable<VisualElement, IVisualElementRenderer> s_renderers = new ConditionalWeakTable<VisualElement, IVisualElementRenderer>();
+        static VisualElement s_focused;
 
         public static IVisualElementRenderer GetRenderer(VisualElement bindable) =>
             s_renderers.TryGetValue(bindable, out var renderer) ? renderer : null;
@@ -98,11 +99,25 @@ namespace Xamarin.Forms.Platform.Android
             if (visual == null || GetRenderer(visual) != null)
                 return;
             visual.IsPlatformEnabled = true;
+            visual.FocusChangeRequested -= OnFocusChangeRequested;
+            visual.FocusChangeRequested += OnFocusChangeRequested;
             var renderer = Registrar.Registered.GetHandlerForObject<IVisualElementRenderer>(visual, Forms.Context);
             if (renderer == null)
                 return;
             s_renderers.Add(visual, renderer);
             renderer.SetElement(visual);
+        }
+
+        /// <summary>As Android's window does: one view has the focus; Focus moves it there (the one that had it loses it), Unfocus clears it.</summary>
+        static void OnFocusChangeRequested(object sender, VisualElement.FocusRequestArgs e)
+        {
+            var visual = (VisualElement)sender;
+            if (e.Focus && s_focused != visual)
+                s_focused?.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, false);
+            if (e.Focus || s_focused == visual)
+                s_focused = e.Focus ? visual : null;
+            visual.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, e.Focus);
+            e.Result = true;
         }
     }
 

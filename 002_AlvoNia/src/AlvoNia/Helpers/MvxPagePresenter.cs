@@ -93,10 +93,12 @@ namespace AlvoNia.Helpers
 								var btnCancel = dialog.FindViewById(Resource.Id.actTwoButton) as Android.Widget.Button;
 								btnCancel.Text = SimpleStrings.Cancel;
 								// Cancel only dismisses; the test page stays and no navigation
-								// happens.
+								// happens, and the candidate has not quit, so a later
+								// interruption warns again.
 								btnCancel.Click += (object sender, EventArgs e) =>
 								{
 									dialog.Dismiss();
+									viewModel.DidQuit = false;
 								};
 								dialog.Window.SetBackgroundDrawable(new ColorDrawable(Android.Graphics.Color.Transparent));
 								dialog.Show();

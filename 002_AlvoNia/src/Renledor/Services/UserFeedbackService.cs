@@ -143,6 +143,7 @@ namespace Renledor.Services
             button.Click += (sender, e) =>
             {
                 dialog.Dismiss();
+                details.OkAction?.Invoke();
             };
             // A transparent window background lets the Popup layout draw its own edges instead of
             // the default dialog frame.

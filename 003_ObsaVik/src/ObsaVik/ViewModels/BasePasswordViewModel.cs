@@ -73,7 +73,8 @@ namespace ObsaVik.ViewModels
                     ShowNetworkSpinner = false;
                     if (response.Success)
                     {
-                        InvokeOnMainThread(() => _userFeedbackPlugin.ShowAlert(new UserFeedbackDetails {
+                        // As the activation code resend does: the link dialog is the one that shows a title.
+                        InvokeOnMainThread(() => _userFeedbackPlugin.ShowLink(new UserFeedbackDetails {
                             Title = title,
                             Message = message,
                             Ok = SimpleStrings.MessageAlertDismissButtonText,
