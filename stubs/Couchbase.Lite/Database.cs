@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Threading.Tasks;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
@@ -176,7 +175,7 @@ namespace Couchbase.Lite
             lock (Lock)
             {
                 var rows = new List<QueryRow>();
-                foreach (var revision in _current.Values.Where(r => !r.Deleted).OrderBy(r => r.DocumentId, StringComparer.Ordinal))
+                foreach (var revision in _current.Values.Where(r => !r.Deleted))
                 {
                     if (query.View == null)
                     {

@@ -22,7 +22,6 @@ namespace Couchbase.Lite
     {
         readonly Database _database;
         MapDelegate _map;
-        string _version;
 
         internal View(Database database)
         {
@@ -31,23 +30,20 @@ namespace Couchbase.Lite
 
         internal ReduceDelegate Reduce { get; private set; }
 
-        public bool SetMap(MapDelegate map, string version)
+        public void SetMap(MapDelegate map, string version)
         {
-            return SetMapReduce(map, null, version);
+            SetMapReduce(map, null, version);
         }
 
         /// <summary>
-        /// True when the version differs from the one set before.
+        /// The index is not kept, so the version is not needed.
         /// </summary>
-        public bool SetMapReduce(MapDelegate map, ReduceDelegate reduce, string version)
+        public void SetMapReduce(MapDelegate map, ReduceDelegate reduce, string version)
         {
             lock (_database.Lock)
             {
-                var changed = version != _version;
                 _map = map;
                 Reduce = reduce;
-                _version = version;
-                return changed;
             }
         }
 
@@ -126,7 +122,6 @@ namespace Couchbase.Lite
         {
             StartKey = query.StartKey;
             EndKey = query.EndKey;
-            IndexUpdateMode = query.IndexUpdateMode;
         }
 
         public event EventHandler<QueryChangeEventArgs> Changed;

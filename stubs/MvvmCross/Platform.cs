@@ -229,16 +229,11 @@ namespace MvvmCross.Platform.Platform
     public enum MvxTraceLevel
     {
         Diagnostic,
-        Warning,
         Error
     }
 
     public interface IMvxTrace
     {
-        void Trace(MvxTraceLevel level, string tag, Func<string> message);
-
-        void Trace(MvxTraceLevel level, string tag, string message);
-
         void Trace(MvxTraceLevel level, string tag, string message, params object[] args);
     }
 }

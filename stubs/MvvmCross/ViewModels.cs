@@ -180,7 +180,6 @@ namespace MvvmCross.Core.ViewModels
             ViewModelType = viewModelType;
             ParameterValues = parameterBundle?.Data;
             PresentationValues = presentationBundle?.Data;
-            RequestedBy = requestedBy;
         }
 
         public Type ViewModelType { get; set; }
@@ -188,8 +187,6 @@ namespace MvvmCross.Core.ViewModels
         public IDictionary<string, string> ParameterValues { get; set; }
 
         public IDictionary<string, string> PresentationValues { get; set; }
-
-        public MvxRequestedBy RequestedBy { get; set; }
     }
 
     public class MvxViewModelRequest<TViewModel> : MvxViewModelRequest where TViewModel : IMvxViewModel

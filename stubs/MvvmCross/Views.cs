@@ -1,7 +1,5 @@
 // Stands in for MvvmCross.Core.Views and MvvmCross.Forms.Presenter.Core (4.x): the view dispatcher that hands
 // requests and presentation hints to the registered presenter on the main thread, and the Forms presenter base.
-using System;
-using System.Collections.Generic;
 using MvvmCross.Core;
 using MvvmCross.Core.ViewModels;
 using MvvmCross.Core.Views;
@@ -54,8 +52,6 @@ namespace MvvmCross.Forms.Presenter.Core
 
     public abstract class MvxFormsPagePresenter : IMvxViewPresenter
     {
-        readonly Dictionary<Type, Func<MvxPresentationHint, bool>> _hintHandlers = new Dictionary<Type, Func<MvxPresentationHint, bool>>();
-
         protected MvxFormsPagePresenter()
         {
         }
@@ -77,17 +73,8 @@ namespace MvvmCross.Forms.Presenter.Core
                 MvxFormsApp.MainPage.Navigation.PopAsync();
         }
 
-        public void AddPresentationHintHandler<THint>(Func<THint, bool> handler) where THint : MvxPresentationHint
-        {
-            _hintHandlers[typeof(THint)] = hint => handler((THint)hint);
-        }
-
-        /// <summary>True when a handler added for the hint's type handled it.</summary>
-        protected bool HandlePresentationChange(MvxPresentationHint hint)
-        {
-            Func<MvxPresentationHint, bool> handler;
-            return _hintHandlers.TryGetValue(hint.GetType(), out handler) && handler(hint);
-        }
+        /// <summary>True when a hint handler handled the hint; the app adds none.</summary>
+        protected bool HandlePresentationChange(MvxPresentationHint hint) => false;
 
         protected virtual void CustomPlatformInitialization(NavigationPage mainPage)
         {

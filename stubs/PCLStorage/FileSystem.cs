@@ -18,11 +18,6 @@ namespace PCLStorage
         FolderExists
     }
 
-    public interface IFileSystem
-    {
-        IFolder LocalStorage { get; }
-    }
-
     public interface IFolder
     {
         string Path { get; }
@@ -43,13 +38,13 @@ namespace PCLStorage
         Task<string> ReadAllTextAsync();
     }
 
-    public class FileSystem : IFileSystem
+    public class FileSystem
     {
         /// <summary>The app's files folder; the host may point it elsewhere before first use.</summary>
         public static string LocalStoragePath { get; set; } =
             System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "AlvoNia");
 
-        public static IFileSystem Current { get; } = new FileSystem();
+        public static FileSystem Current { get; } = new FileSystem();
 
         public IFolder LocalStorage
         {

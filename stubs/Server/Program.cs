@@ -235,11 +235,12 @@ namespace Server
                 }
                 if (answers.Count == 0) return Error(400, "The test has no answers.");
                 var u = Me(c);
+                var testId = (string)collection["id"];
                 var scores = Test(collection, set, answers);
-                u.Scores[(string)collection["id"]] = scores;
-                u.Completed[(string)collection["id"]] = DateTime.UtcNow;
+                u.Scores[testId] = scores;
+                u.Completed[testId] = DateTime.UtcNow;
                 store.Save();
-                return Json(new JsonObject { ["scores"] = scores.DeepClone(), ["dateCompleted"] = u.Completed[(string)collection["id"]].ToString("yyyy-MM-ddTHH:mm:ssZ") });
+                return Json(new JsonObject { ["scores"] = scores.DeepClone(), ["dateCompleted"] = u.Completed[testId].ToString("yyyy-MM-ddTHH:mm:ssZ") });
             });
 
             // Schemes.
@@ -261,19 +262,20 @@ namespace Server
             });
             Post("/schemes/{schemeId}/apply", true, (c, b) =>
             {
-                var scheme = store.Schemes.Cast<JsonObject>().FirstOrDefault(x => x["id"].ToJsonString() == Route(c, "schemeId"));
+                var id = Route(c, "schemeId");
+                var scheme = store.Schemes.Cast<JsonObject>().FirstOrDefault(x => x["id"].ToJsonString() == id);
                 if (scheme == null) return Error(404, "Unknown scheme.");
                 var u = Me(c);
-                if (!u.Applied.ContainsKey(Route(c, "schemeId")))
+                if (!u.Applied.ContainsKey(id))
                 {
-                    u.Applied[Route(c, "schemeId")] = DateTime.UtcNow;
+                    u.Applied[id] = DateTime.UtcNow;
                     // An e-mail application goes to the employer with the applicant's profile and scores.
                     if (((string)scheme["howToApply"]).ToUpper() == "EMAIL")
                         store.Mail((string)scheme["applyEmail"], $"Application: {scheme["schemeName"]}",
                             $"Profile:\n{Profile(u).ToJsonString()}\nScores:\n{JsonSerializer.Serialize(u.Scores)}");
                     store.Save();
                 }
-                return Json(new JsonObject { ["schemeId"] = Route(c, "schemeId"), ["applied"] = u.Applied[Route(c, "schemeId")].ToString("yyyy-MM-ddTHH:mm:ssZ") });
+                return Json(new JsonObject { ["schemeId"] = id, ["applied"] = u.Applied[id].ToString("yyyy-MM-ddTHH:mm:ssZ") });
             });
             return app;
         }

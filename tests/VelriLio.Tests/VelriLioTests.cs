@@ -20,7 +20,7 @@ namespace VelriLio.Tests
     /// VelriLio through QuestionService and SchemeService, with RestService answered by a handler
     /// that gives the reply shapes of the server; each test has its own database.
     /// </summary>
-    public partial class VelriLioTests
+    public class VelriLioTests
     {
         /// <summary>Calls each IRestService member through its handler overload where it has one.</summary>
         public class HandlerRestService : DispatchProxy
@@ -255,6 +255,22 @@ namespace VelriLio.Tests
             Assert.Equal("<p>About</p>", await First(questions.AboutZenroZoText()));
             Assert.Equal("<p>Terms</p>", await First(questions.TermsAndConditionsText()));
             Assert.Equal("<html></html>", await First(questions.FaqText()));
+        }
+
+        [Fact]
+        public async Task ContentStaysAsStoredWhenTheServerCannotBeReached()
+        {
+            var (questions, _) = await OpenAsync();
+            Server.Unreachable = true;
+            try
+            {
+                Assert.False(await questions.UpdateContentPagesAsync());
+            }
+            finally
+            {
+                Server.Unreachable = false;
+            }
+            Assert.Equal("<html></html>", await First(questions.AboutZenroZoText()));
         }
 
         [Fact]

@@ -44,15 +44,18 @@ namespace AlvoNia
             // A registered start shows the welcome root; the screen the boot state names goes on
             // top of it, or alone when no start was registered. A reset link shows the welcome
             // root and the new password screen instead.
-            if (App.HasRegisteredAppStart && !reset)
+            if (reset)
+            {
+                UserDefaults.SharedUserDefaults.ProcessResetPasswordUri (uri);
+                return;
+            }
+            if (App.HasRegisteredAppStart)
                 Mvx.Resolve<IMvxAppStart> ().Start ();
             var model = App.AppStartNavigationModel;
-            if (model != null && model != typeof (WelcomeRootViewModel) && !reset)
+            if (model != null && model != typeof (WelcomeRootViewModel))
                 Mvx.Resolve<IMvxViewDispatcher> ().ShowViewModel (new MvxViewModelRequest (model, null, null, null));
 
-            if (reset)
-                UserDefaults.SharedUserDefaults.ProcessResetPasswordUri (uri);
-            else if (uri != null)
+            if (uri != null)
                 UserDefaults.SharedUserDefaults.ProcessActivationUri (uri);
         }
 

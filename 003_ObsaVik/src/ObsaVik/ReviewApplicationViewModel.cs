@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Reactive.Linq;
-using System.Reactive.Threading.Tasks;
 using System.Threading.Tasks;
 using DORTALIX.Commands;
 using DORTALIX.ViewModels;
@@ -80,23 +78,9 @@ namespace ObsaVik
         /// </summary>
         async Task<List<KeyValuePair<QuestionSetCategory, string>>> ScoresAsync()
         {
-            var scores = new List<KeyValuePair<QuestionSetCategory, string>>();
-            if (!await _questionService.HasQuestionSets().Take(1).ToTask())
-                return scores;
-
-            var questionSets = await _questionService.QuestionSets().Take(1).ToTask();
-            foreach (var category in s_resultsOrder)
-            {
-                List<QuestionSet> sets;
-                if (!questionSets.TryGetValue(category.ToDatabaseName(), out sets))
-                    continue;
-                var full = sets.FirstOrDefault(x => x.Type == QuestionSetType.Full && x.Scores != null && x.Scores.Count > 0);
-                if (full == null)
-                    continue;
-                var value = category == QuestionSetCategory.Personality ? SimpleStrings.TestCompleted : full.Scores[0].Percentile + "%";
-                scores.Add(new KeyValuePair<QuestionSetCategory, string>(category, value));
-            }
-            return scores;
+            var finished = await SelectTestsHexagonViewModel.FinishedFullSetsAsync(_questionService);
+            return s_resultsOrder.Where(finished.ContainsKey).Select(category => new KeyValuePair<QuestionSetCategory, string>(category,
+                category == QuestionSetCategory.Personality ? SimpleStrings.TestCompleted : finished[category].Scores[0].Percentile + "%")).ToList();
         }
 
         public Scheme ApplyingForScheme { get; private set; }

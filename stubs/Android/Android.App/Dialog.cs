@@ -96,7 +96,7 @@ namespace Android.App
                 var positive = new Button(_context) { Id = Resource.Id.Button1, Text = _positiveText, Visibility = _positiveText == null ? ViewStates.Gone : ViewStates.Visible };
                 positive.Click += (sender, e) =>
                 {
-                    _positiveHandler?.Invoke(dialog, new DialogClickEventArgs(-1));
+                    _positiveHandler?.Invoke(dialog, new DialogClickEventArgs());
                     dialog.Dismiss();
                 };
                 content.AddView(positive);

@@ -51,18 +51,15 @@ namespace Android.Content.PM
     [Flags]
     public enum PackageInfoFlags
     {
-        Activities = 1,
     }
 
     public enum ScreenOrientation
     {
-        Unspecified = -1,
         Portrait = 1,
     }
 
     public enum LaunchMode
     {
-        Multiple = 0,
         SingleTask = 2,
     }
 }

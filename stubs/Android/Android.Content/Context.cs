@@ -1,5 +1,4 @@
 // Stand-in for Android.Content.Context: the app's view of the device (package, resources, assets, preferences, activities).
-using System;
 using Android.App;
 using Android.Content.PM;
 using Android.Content.Res;
@@ -24,7 +23,5 @@ namespace Android.Content
         /// The system starts the activity: the intent is queued in Application.StartedActivities for the launcher.
         /// </summary>
         public virtual void StartActivity(Intent intent) => Application.StartedActivities.Enqueue(intent);
-
-        public void StartActivity(Type type) => StartActivity(new Intent(this, type));
     }
 }

@@ -27,39 +27,22 @@ namespace Android.Content
 
         public Android.Net.Uri Data { get; set; }
 
-        public ActivityFlags Flags { get; private set; }
+        /// <summary>The launcher starts a new activity for every intent, so the flags are not kept.</summary>
+        public Intent AddFlags(ActivityFlags flags) => this;
 
-        public Intent AddFlags(ActivityFlags flags)
+        /// <summary>Copies the other intent's action and data where this one has none, the data also when FillInFlags.Data asks.</summary>
+        public void FillIn(Intent other, FillInFlags flags)
         {
-            Flags |= flags;
-            return this;
-        }
-
-        /// <summary>
-        /// Copies the other intent's action and data where this one has none, the data also when FillInFlags.Data asks;
-        /// returns what changed.
-        /// </summary>
-        public FillInFlags FillIn(Intent other, FillInFlags flags)
-        {
-            FillInFlags changed = 0;
             if (other.Action != null && (Action == null || flags.HasFlag(FillInFlags.Action)))
-            {
                 Action = other.Action;
-                changed |= FillInFlags.Action;
-            }
             if (other.Data != null && (Data == null || flags.HasFlag(FillInFlags.Data)))
-            {
                 Data = other.Data;
-                changed |= FillInFlags.Data;
-            }
-            return changed;
         }
     }
 
     [Flags]
     public enum ActivityFlags
     {
-        NewTask = 0x10000000,
         SingleTop = 0x20000000,
     }
 
@@ -77,12 +60,5 @@ namespace Android.Content
 
     public class DialogClickEventArgs : EventArgs
     {
-        public DialogClickEventArgs(int which)
-        {
-            Which = which;
-        }
-
-        /// <summary>The button clicked: -1 positive, -2 negative, -3 neutral.</summary>
-        public int Which { get; }
     }
 }

@@ -4,13 +4,8 @@ namespace Android.Graphics.Drawables
     public abstract class Drawable
     {
         public Color? FilterColor { get; private set; }
-        public PorterDuff.Mode FilterMode { get; private set; }
 
-        public void SetColorFilter(Color color, PorterDuff.Mode mode)
-        {
-            FilterColor = color;
-            FilterMode = mode;
-        }
+        public void SetColorFilter(Color color, PorterDuff.Mode mode) => FilterColor = color;
     }
 
     public class ColorDrawable : Drawable
@@ -31,13 +26,10 @@ namespace Android.Graphics.Drawables
         }
 
         public Bitmap Bitmap { get; }
-        public Shader.TileMode TileModeX { get; private set; }
-        public Shader.TileMode TileModeY { get; private set; }
 
+        /// <summary>Nothing is painted on the stand-in, so the tiling is not kept.</summary>
         public void SetTileModeXY(Shader.TileMode xmode, Shader.TileMode ymode)
         {
-            TileModeX = xmode;
-            TileModeY = ymode;
         }
     }
 

@@ -42,9 +42,7 @@ namespace Android.Graphics
     {
         public enum TileMode
         {
-            Clamp,
-            Repeat,
-            Mirror,
+            Repeat = 1,
         }
     }
 

@@ -71,19 +71,14 @@ namespace Android.Views
         }
     }
 
+    /// <summary>A dialog's window; the stand-in draws no window, so its features and background are not kept.</summary>
     public class Window
     {
-        public WindowFeatures Features { get; private set; }
+        public bool RequestFeature(WindowFeatures featureId) => true;
 
-        public Drawable Background { get; private set; }
-
-        public bool RequestFeature(WindowFeatures featureId)
+        public void SetBackgroundDrawable(Drawable drawable)
         {
-            Features |= featureId;
-            return true;
         }
-
-        public void SetBackgroundDrawable(Drawable drawable) => Background = drawable;
     }
 
     [Flags]

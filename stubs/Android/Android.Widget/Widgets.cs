@@ -29,9 +29,8 @@ namespace Android.Widget
             get { return _text; }
             set
             {
-                var before = _text?.Length ?? 0;
                 _text = value;
-                TextChanged?.Invoke(this, new TextChangedEventArgs(value, 0, before, value?.Length ?? 0));
+                TextChanged?.Invoke(this, new TextChangedEventArgs());
             }
         }
 
@@ -81,7 +80,7 @@ namespace Android.Widget
                 if (_checked == value)
                     return;
                 _checked = value;
-                CheckedChange?.Invoke(this, new CheckedChangeEventArgs(value));
+                CheckedChange?.Invoke(this, new CheckedChangeEventArgs());
             }
         }
 
@@ -89,12 +88,6 @@ namespace Android.Widget
 
         public class CheckedChangeEventArgs : EventArgs
         {
-            public CheckedChangeEventArgs(bool isChecked)
-            {
-                IsChecked = isChecked;
-            }
-
-            public bool IsChecked { get; }
         }
     }
 
@@ -137,7 +130,7 @@ namespace Android.Widget
             set
             {
                 base.Progress = value;
-                ProgressChanged?.Invoke(this, new ProgressChangedEventArgs(this, value, false));
+                ProgressChanged?.Invoke(this, new ProgressChangedEventArgs());
             }
         }
 
@@ -145,16 +138,6 @@ namespace Android.Widget
 
         public class ProgressChangedEventArgs : EventArgs
         {
-            public ProgressChangedEventArgs(SeekBar seekBar, int progress, bool fromUser)
-            {
-                SeekBar = seekBar;
-                Progress = progress;
-                FromUser = fromUser;
-            }
-
-            public SeekBar SeekBar { get; }
-            public int Progress { get; }
-            public bool FromUser { get; }
         }
     }
 }

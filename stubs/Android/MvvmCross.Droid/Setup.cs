@@ -18,10 +18,7 @@ namespace MvvmCross.Droid.Platform
     {
         protected MvxAndroidSetup(Context applicationContext)
         {
-            ApplicationContext = applicationContext;
         }
-
-        public Context ApplicationContext { get; }
 
         /// <summary>On the UI thread: first chance, then the debug trace.</summary>
         public virtual void InitializePrimary()

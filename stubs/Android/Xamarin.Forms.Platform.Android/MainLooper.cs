@@ -1,5 +1,5 @@
 // Stands in for Android's main thread (its Looper): one queue of work run in order on the thread that Forms.Init
-// was called on. The launcher (or a test) runs the loop with Loop or Pump; posts come from any thread.
+// was called on. The launcher (or a test) runs it with Pump; posts come from any thread.
 using System;
 using System.Collections.Concurrent;
 using System.Threading;
@@ -21,13 +21,6 @@ namespace Xamarin.Forms.Platform.Android
         {
             s_thread = Thread.CurrentThread;
             SynchronizationContext.SetSynchronizationContext(s_context);
-        }
-
-        /// <summary>Runs the queue until the token is cancelled. An exception in posted work ends the loop, as a crash would.</summary>
-        public static void Loop(CancellationToken token)
-        {
-            foreach (var action in s_queue.GetConsumingEnumerable(token))
-                action();
         }
 
         /// <summary>Runs queued work until nothing more arrives within <paramref name="idle"/>.</summary>

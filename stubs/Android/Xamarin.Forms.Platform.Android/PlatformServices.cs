@@ -107,7 +107,7 @@ namespace Xamarin.Forms.Platform.Android
         }
 
         public IIsolatedStorageFile GetUserStoreForApplication() =>
-            new FolderStorage(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "AlvoNia", "files"));
+            new FolderStorage(Path.Combine(global::Android.App.Application.DataFolder, "files"));
 
         /// <summary>The phone would hand the link to its browser; here it is reported on the console.</summary>
         public void OpenUriAction(Uri uri) => Console.WriteLine("[open] " + uri);

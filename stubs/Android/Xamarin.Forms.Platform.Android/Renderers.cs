@@ -40,15 +40,12 @@ namespace Xamarin.Forms.Platform.Android
 {
     public class ElementChangedEventArgs<TElement> : EventArgs where TElement : Element
     {
-        public ElementChangedEventArgs(TElement oldElement, TElement newElement)
+        public ElementChangedEventArgs(TElement newElement)
         {
-            OldElement = oldElement;
             NewElement = newElement;
         }
 
         public TElement NewElement { get; private set; }
-
-        public TElement OldElement { get; private set; }
     }
 
     /// <summary>What the platform knows of a renderer: its element, its native view, and how to give it an element.</summary>
@@ -150,7 +147,7 @@ namespace Xamarin.Forms.Platform.Android
             Element = (TView)element;
             if (Element != null)
                 Element.PropertyChanged += OnElementPropertyChanged;
-            OnElementChanged(new ElementChangedEventArgs<TView>(oldElement, Element));
+            OnElementChanged(new ElementChangedEventArgs<TView>(Element));
             if (Element != null)
                 Forms.SendViewInitialized(Element, (AView)Control ?? this);
         }

@@ -33,7 +33,7 @@ namespace ObsaVik.ViewModels
         });
 
         ITestCompositeService _services;
-        IList<string> _imageNames = ImageNamesFor(new HashSet<QuestionSetCategory>());
+        IList<string> _imageNames = ImageNamesFor(new Dictionary<QuestionSetCategory, QuestionSet>());
         TestProgress _testProgress;
         bool _locked;
         bool _showNetworkSpinner;
@@ -98,20 +98,7 @@ namespace ObsaVik.ViewModels
             await _services.TaskCacheService.Cache(_services.QuestionService.UpdateQuestionSetsAsync,
                 TaskCacheServiceKeys.QuestionServiceUpdateQuestionSets, TaskCacheServiceKeys.SuccessPredicate);
 
-            var done = new HashSet<QuestionSetCategory>();
-            if (await _services.QuestionService.HasQuestionSets().Take(1).ToTask())
-            {
-                var questionSets = await _services.QuestionService.QuestionSets().Take(1).ToTask();
-                foreach (var category in s_categories)
-                {
-                    List<QuestionSet> sets;
-                    if (questionSets.TryGetValue(category.ToDatabaseName(), out sets)
-                        && sets.Any(x => x.Type == QuestionSetType.Full && x.Scores != null && x.Scores.Count > 0))
-                    {
-                        done.Add(category);
-                    }
-                }
-            }
+            var done = await FinishedFullSetsAsync(_services.QuestionService);
 
             Locked = _services.UserService.CurrentUser.IsLocked();
             ImageNames = ImageNamesFor(done);
@@ -128,9 +115,30 @@ namespace ObsaVik.ViewModels
             ShowNetworkSpinner = false;
         }
 
-        static IList<string> ImageNamesFor(ISet<QuestionSetCategory> done)
+        /// <summary>
+        /// The full set of each category whose full test has scores; none before the sets are stored.
+        /// </summary>
+        internal static async Task<Dictionary<QuestionSetCategory, QuestionSet>> FinishedFullSetsAsync(IQuestionService questionService)
         {
-            return s_categories.Select(c => "Hexagon" + c.ToUserInterfaceName() + (done.Contains(c) ? "Done" : string.Empty)).ToList();
+            var finished = new Dictionary<QuestionSetCategory, QuestionSet>();
+            if (!await questionService.HasQuestionSets().Take(1).ToTask())
+                return finished;
+
+            var questionSets = await questionService.QuestionSets().Take(1).ToTask();
+            foreach (var category in s_categories)
+            {
+                List<QuestionSet> sets;
+                var full = questionSets.TryGetValue(category.ToDatabaseName(), out sets)
+                    ? sets.FirstOrDefault(x => x.Type == QuestionSetType.Full && x.Scores != null && x.Scores.Count > 0) : null;
+                if (full != null)
+                    finished.Add(category, full);
+            }
+            return finished;
+        }
+
+        static IList<string> ImageNamesFor(IDictionary<QuestionSetCategory, QuestionSet> done)
+        {
+            return s_categories.Select(c => "Hexagon" + c.ToUserInterfaceName() + (done.ContainsKey(c) ? "Done" : string.Empty)).ToList();
         }
     }
 }
