@@ -18,17 +18,6 @@ namespace AlvoNia
 	public partial class Resource
 	{
 		
-		public partial class Drawable
-		{
-			
-			// aapt resource value: 0x7F020000
-			public const int icon = 2130837504;
-			
-			private Drawable()
-			{
-			}
-		}
-		
 		public partial class Layout
 		{
 			
@@ -39,17 +28,6 @@ namespace AlvoNia
 			public const int Popup = 2130903041;
 			
 			private Layout()
-			{
-			}
-		}
-		
-		public partial class Style
-		{
-			
-			// aapt resource value: 0x7F040000
-			public const int Theme_Splash = 2130968576;
-			
-			private Style()
 			{
 			}
 		}

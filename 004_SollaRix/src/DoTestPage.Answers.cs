@@ -10,9 +10,9 @@ using Xamarin.Forms;
 namespace SollaRix
 {
 	/// <summary>
-	/// Fills the passage, question text and image and one button per answer of the current
-	/// QuestionViewModel; its question and options are fields, which bindings cannot read. A first
-	/// tap highlights an answer and a second tap on it submits it.
+	/// Fills the passage, question text and image, action text and one button per answer of the
+	/// current QuestionViewModel; its question and options are fields, which bindings cannot read.
+	/// A first tap highlights an answer and a second tap on it submits it.
 	/// </summary>
 	public partial class DoTestPage
 	{
@@ -49,6 +49,8 @@ namespace SollaRix
 			// Verbal questions are asked about a passage, shown above the question.
 			_blurbText.Text = _shownQuestion.Question.Blurb;
 			_blurbText.IsVisible = !string.IsNullOrEmpty(_blurbText.Text);
+			// A scenario's action is its question's text; an explanation shows in the scenario's place.
+			_actionText.Text = _shownQuestion.Question.HeroText;
 
 			ShowQuestionState();
 			_shownQuestion.PropertyChanged += QuestionViewModelPropertyChanged;

@@ -38,11 +38,6 @@ namespace MvvmCross.Platform
             return instance;
         }
 
-        public static bool CanResolve<T>() where T : class
-        {
-            return CanResolve(typeof(T));
-        }
-
         public static bool CanResolve(Type type)
         {
             lock (s_lock)

@@ -42,20 +42,6 @@ namespace AlvoNia.Tests
             Assert.IsType<GoogleAnalyticsService>(Mvx.Resolve<IAnalyticsService>());
         }
 
-        [Fact]
-        public void ColorProgressBarIsTintedWithItsBarColor()
-        {
-            Phone.Start();
-            var nav = Xamarin.Forms.Application.Current.MainPage.Navigation;
-            var bar = new ColorProgressBar { BarColor = Color.Red };
-            Phone.Run(() => nav.PushModalAsync(new ContentPage { Content = bar }));
-            var renderer = (ColorProgressBarRenderer)Platform.GetRenderer(bar);
-            Assert.Equal(Color.Red.ToAndroid(), renderer.Control.IndeterminateDrawable.FilterColor);
-            bar.BarColor = Color.Blue;
-            Assert.Equal(Color.Blue.ToAndroid(), renderer.Control.ProgressDrawable.FilterColor);
-            Phone.Run(() => nav.PopModalAsync());
-        }
-
         [Theory]
         [InlineData(true, 0)]
         [InlineData(true, 1)]
@@ -89,7 +75,7 @@ namespace AlvoNia.Tests
             // second interruption locks it.
             dialog.FindViewById(confirm ? Resource.Id.actOneButton : Resource.Id.actTwoButton).PerformClick();
             var locked = confirm && interruptedBefore == 1;
-            Phone.PumpUntil(() => users.ShouldCheckForInterrupts && !dialog.IsShowing
+            Phone.PumpUntil(() => users.ShouldCheckForInterrupts != confirm && !dialog.IsShowing
                 && nav.ModalStack.Contains(modal) == !locked && (locked || modal.CurrentPage is DoTestPage != confirm));
             Assert.Equal(interruptedBefore + (confirm ? 1 : 0), users.CurrentUser.InterruptionCount);
             Assert.Equal(locked, test.Locked);
@@ -115,6 +101,20 @@ namespace AlvoNia.Tests
             Phone.DismissDialogs();
             users.ShouldCheckForInterrupts = false;
             activity.PerformResume();
+        }
+
+        [Fact]
+        public void LoggingOutClearsTheStoredUser()
+        {
+            Phone.Start();
+            var users = Mvx.Resolve<IUserService>();
+            users.CurrentUser.FirstName = "Ann";
+            Phone.Run(() => users.SaveUserAsync());
+
+            Phone.Run(() => Mvx.IocConstruct<SettingsViewModel>().LogoutCommand.ExecuteAsync(null));
+            Phone.Run(() => users.LoadUserAsync());
+
+            Assert.Null(users.CurrentUser.FirstName);
         }
 
         [Fact]

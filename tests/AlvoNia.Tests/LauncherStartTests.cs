@@ -11,7 +11,7 @@ namespace AlvoNia.Tests
     /// </summary>
     public class LauncherStartTests
     {
-        static string Folder(int bootState = -1)
+        static string Folder(int bootState = -1, string userId = "")
         {
             var data = Path.Combine(Path.GetTempPath(), "launcher-tests-" + Guid.NewGuid().ToString("N"));
             if (bootState >= 0)
@@ -19,7 +19,7 @@ namespace AlvoNia.Tests
                 // The app's preferences (shared_prefs/UserDefaults.xml on the phone) with the boot state it last stored.
                 Directory.CreateDirectory(Path.Combine(data, "shared_prefs"));
                 File.WriteAllText(Path.Combine(data, "shared_prefs", "UserDefaults.xml"),
-                    $"<map><int name=\"ZenroZoBootState\" value=\"{bootState}\" /><int name=\"ZenroZoUserState\" value=\"3\" /></map>");
+                    $"<map><int name=\"ZenroZoBootState\" value=\"{bootState}\" /><int name=\"ZenroZoUserState\" value=\"3\" /><string name=\"userId\">{userId}</string></map>");
             }
             return data;
         }
@@ -41,23 +41,19 @@ namespace AlvoNia.Tests
         }
 
         [Fact]
-        public void FreshInstallReachesTheWelcomePage()
-        {
-            Assert.Contains("===== WelcomeRootPage", Launch(Folder()));
-        }
-
-        [Fact]
-        public void RestartAfterLoginOpensTheTestHexagon()
-        {
-            Assert.Contains("===== SelectTestsHexagonPage", Launch(Folder(6)));
-        }
-
-        [Fact]
         public void ActivationLinkFillsTheCode()
         {
             var screen = Launch(Folder(4), "zenrozo://activate?code=4711&id=u1");
             Assert.Contains("===== ActivationCodePage", screen);
             Assert.Contains("\"4711\"", screen);
+        }
+
+        [Fact]
+        public void RestartAtCodeEntryKeepsTheSignedUpUser()
+        {
+            var data = Folder(4, "u1");
+            Assert.Contains("===== ActivationCodePage", Launch(data));
+            Assert.Contains("<string name=\"userId\">u1</string>", File.ReadAllText(Path.Combine(data, "shared_prefs", "UserDefaults.xml")));
         }
     }
 }

@@ -13,7 +13,7 @@ namespace ObsaVik.Tests
         [InlineData(QuestionSetCategory.Personality, typeof(TextQuestionFiveAnswersSymmetricViewModel), 5)]
         [InlineData(QuestionSetCategory.Numerical, typeof(TextQuestionFiveAnswersAsymmetricViewModel), 5)]
         [InlineData(QuestionSetCategory.Verbal, typeof(TextQuestionFourAnswersViewModel), 4)]
-        [InlineData(QuestionSetCategory.CriticalThinking, typeof(TextQuestionFourAnswersViewModel), 4)]
+        [InlineData(QuestionSetCategory.CriticalThinking, typeof(TextQuestionFiveAnswersSymmetricViewModel), 5)]
         [InlineData(QuestionSetCategory.SituationalJudgement, typeof(SituationalJudgementViewModel), 4)]
         public void CreatePicksTheAnswerViewForTheCategory(QuestionSetCategory category, Type type, int buttons)
         {

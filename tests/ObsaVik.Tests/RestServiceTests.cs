@@ -55,7 +55,7 @@ namespace ObsaVik.Tests
 
         public RestServiceTests()
         {
-            if (!Mvx.CanResolve<ILogService>()) Mvx.RegisterSingleton<ILogService>(new Log());
+            if (!Mvx.CanResolve(typeof(ILogService))) Mvx.RegisterSingleton<ILogService>(new Log());
             Mvx.RegisterSingleton<IUserDefaultsStorageService>(new Storage());
             UserDefaults.SharedUserDefaults.UpdateFromFactory().Wait();
         }

@@ -54,7 +54,7 @@ namespace ObsaVik.Tests
 
         public static RecordingDispatcher Register()
         {
-            if (!Mvx.CanResolve<ILogService>())
+            if (!Mvx.CanResolve(typeof(ILogService)))
             {
                 ILogService log;
                 Fake<ILogService>.Create(out log);

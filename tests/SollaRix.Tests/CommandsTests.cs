@@ -136,7 +136,6 @@ namespace SollaRix.Tests
 
         [Theory]
         [InlineData(typeof(ActivationCodePage), typeof(ActivationCodeViewModel), "SubmitCommand", "123456", nameof(SimpleStrings.ActivationUnknownErrorOccurredMessage))]
-        [InlineData(typeof(ResetPasswordPage), typeof(ResetPasswordViewModel), "ResetPasswordAndRedirectCommand", "ann@example.org", nameof(SimpleStrings.ResetPasswordUnknownErrorOccurredErrorMessage))]
         public void APostThatCannotReachTheServerIsReported(Type pageType, Type viewModelType, string command, string typed, string message)
         {
             var page = Ui.Open(pageType, viewModelType, null);

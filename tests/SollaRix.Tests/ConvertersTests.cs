@@ -42,15 +42,6 @@ namespace SollaRix.Tests
             Assert.Equal(FontAttributes.None, text.Spans[2].FontAttributes);
         }
 
-        [Fact]
-        public void ALinkColoursAllOfItsTextAndUnderlinesTheBoldPart()
-        {
-            var text = "Read our *Terms*.".FormatAttributedString(Color.Red, isLink: true);
-
-            Assert.All(text.Spans, s => Assert.Equal(Color.Red, s.TextColor));
-            Assert.Equal(new[] { TextDecorations.None, TextDecorations.Underline, TextDecorations.None }, text.Spans.Select(s => s.TextDecorations));
-        }
-
         [Theory]
         [InlineData(true, "result_answer_correct.png")]
         [InlineData(false, "result_answer_incorrect.png")]

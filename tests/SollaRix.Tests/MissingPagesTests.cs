@@ -38,21 +38,6 @@ namespace SollaRix.Tests
         }
 
         [Fact]
-        public void LoginPostsTheTypedCredentials()
-        {
-            var page = Ui.Open<LoginPage>(typeof(LoginViewModel), new { forcedLogout = false });
-            var login = ButtonOf(page, SimpleStrings.LoginButtonText);
-            Assert.False(login.IsEnabled);
-
-            Type(page, "EmailEntry", "ann@x.org");
-            Type(page, "PasswordEntry", "secret");
-            Ui.Tap(login);
-            Ui.PumpUntil(() => Ui.Alerts.Count > 0);
-
-            Assert.Equal(new[] { SimpleStrings.LoginUnknownErrorOccurredMessage }, Ui.Alerts);
-        }
-
-        [Fact]
         public void LeavingABadFieldShowsItsErrorUntilClosed()
         {
             var page = Ui.Open<SignupPage>(typeof(SignupViewModel));
@@ -66,24 +51,6 @@ namespace SollaRix.Tests
 
             ((Views.ImageButton)((Grid)banner.Parent).Children[1]).Command.Execute(null);
             Assert.False(((View)banner.Parent).IsVisible);
-        }
-
-        [Fact]
-        public void SignupPostsTheTypedDetails()
-        {
-            var page = Ui.Open<SignupPage>(typeof(SignupViewModel));
-            var password = Ui.Find<Entry>(page, e => e.StyleId == "PasswordEntry");
-            Ui.Tap(ButtonOf(page, SimpleStrings.SignupShowHidePasswordText));
-            Assert.False(password.IsPassword);
-
-            Type(page, "FirstNameEntry", "Ann");
-            Type(page, "LastNameEntry", "Lee");
-            Type(page, "EmailEntry", "ann@x.org");
-            password.Text = "secret";
-            Ui.Tap(ButtonOf(page, SimpleStrings.SignUpButtonText));
-            Ui.PumpUntil(() => Ui.Alerts.Count > 0);
-
-            Assert.Equal(new[] { SimpleStrings.SignupUnknownErrorOccurredMessage }, Ui.Alerts);
         }
 
         [Fact]

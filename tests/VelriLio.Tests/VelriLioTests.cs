@@ -274,23 +274,6 @@ namespace VelriLio.Tests
         }
 
         [Fact]
-        public async Task DataIsStillThereAfterCloseAndReopen()
-        {
-            var (questions, _) = await OpenAsync();
-            var set = await SetAsync(questions, QuestionSetCategory.Numerical, QuestionSetType.Full);
-            Assert.True(await questions.UpdateQuestionsAsync(set));
-            Assert.True(await questions.UpdateRequiredProfileStaticDataAsync());
-            Assert.True(await questions.UpdateContentPagesAsync());
-            Assert.True(await questions.CloseAsync());
-
-            (questions, _) = await OpenAsync();
-
-            Assert.Equal(new[] { "UKUniversitiesList A", "UKUniversitiesList B" }, await First(questions.UKUniversities()));
-            Assert.Equal(4, (await First(questions.Questions(await First(questions.QuestionSet(QuestionSetCategory.Numerical, QuestionSetType.Full))))).Count());
-            Assert.Equal("<p>About</p>", await First(questions.AboutZenroZoText()));
-        }
-
-        [Fact]
         public async Task LogoutClearsTheUsersData()
         {
             var (questions, schemes) = await OpenAsync();

@@ -42,16 +42,17 @@ namespace AlvoNia
             var reset = uri != null && UriHelpers.ParseResetPasswordUri (uri) != null;
 
             // A registered start shows the welcome root; the screen the boot state names goes on
-            // top of it, or alone when no start was registered. A reset link shows the welcome
-            // root and the new password screen instead.
+            // top of it, or alone when no start was registered or it is the code entry (the
+            // welcome root logs out, which would drop the signed-up user id). A reset link shows
+            // the welcome root and the new password screen instead.
             if (reset)
             {
                 UserDefaults.SharedUserDefaults.ProcessResetPasswordUri (uri);
                 return;
             }
-            if (App.HasRegisteredAppStart)
-                Mvx.Resolve<IMvxAppStart> ().Start ();
             var model = App.AppStartNavigationModel;
+            if (App.HasRegisteredAppStart && model != typeof (ActivationCodeViewModel))
+                Mvx.Resolve<IMvxAppStart> ().Start ();
             if (model != null && model != typeof (WelcomeRootViewModel))
                 Mvx.Resolve<IMvxViewDispatcher> ().ShowViewModel (new MvxViewModelRequest (model, null, null, null));
 
@@ -63,10 +64,14 @@ namespace AlvoNia
         {
             base.OnPause ();
 
-            // Leaving the app while a full test runs counts as an interruption.
+            // Leaving the app while a full test runs counts as one interruption; the test closes
+            // after its alert, so checks stay off.
             var userService = Mvx.Resolve<IUserService> ();
             if (userService.ShouldCheckForInterrupts)
+            {
+                userService.ShouldCheckForInterrupts = false;
                 userService.InterruptAsync ();
+            }
         }
     }
 }

@@ -19,31 +19,31 @@ namespace ObsaVik
     /// (stubs/Server) follows the routes below.
     /// </summary>
     /// <remarks>
-    /// Routes (bodies are each request type's JsonContent as JSON; reply shapes: shared gaps api.md §n).
+    /// Routes (bodies are each request type's JsonContent as JSON).
     /// Auth yes = header "Authorization: Bearer {accessToken}" (UserDefaults.AccessToken()).
     /// {userId} = UserDefaults.UserId() unless the request data names it.
     ///
     ///  verb   path                                  auth  body                          reply
-    ///  POST   /users/signup                         no    SignupData                    §4 {"id"}; error.details.messages.email
-    ///  POST   /users/activate                       no    ActivationCodeData            §4 {"message":{"id","userId"}}
-    ///  POST   /users/{userId}/resendActivationCode  no    ResendActivationCodeData      §4 (body not read); {userId} = data.UserId
-    ///  POST   /users/login                          no    LoginCredentialsData          §4 {"id","userId","user":{...}}
-    ///  POST   /users/guest                          no    GuestUserData                 §4 {"accessToken","id","email","userType"}
-    ///  POST   /users/resetPassword                  no    ResetPasswordData             §4 (body not read)
-    ///  POST   /users/newPassword                    no    NewPasswordData               §4 (body not read)
-    ///  GET    /lists/{slug}                         yes   -                             §5 [{"slug","data":[...]}]; slug = UKUniversitiesList,
-    ///                                                                                      degreeGrouping, expectedGrades, graduationYear, gender,
-    ///                                                                                      ethnicity, sexualOrientation, religion, dob
-    ///  GET    /questionSets                         yes   -                             §6 [{"id","scores","questionSets":[...]}] (scores of this user)
-    ///  GET    /questionSets/{setId}/questions       yes   -                             §6 [question...]; {setId} = QuestionsData.QuestionSetId
-    ///  GET    /scenarios                            yes   -                             §6 [{"id","slug","label","text"}]
-    ///  GET    /content?filter={json}                no    ContentData as ?filter=       §6 [{"id","slug","html","type","label","lastUpdated"}]
-    ///  GET    /users/{userId}/profile               yes   -                             §7 UserDto keys
-    ///  POST   /users/{userId}/profile               yes   IUserProfile.UserProfilePostProperties (partial, merged)  §7 (body not read)
-    ///  POST   /schemes/match                        yes   -                             §8 [scheme...] matched for the token's user
-    ///  GET    /schemes/applied                      yes   -                             §8 [scheme...] applied to by the token's user
-    ///  POST   /schemes/{schemeId}/apply             yes   -                             §8 (body not read)
-    ///  POST   /tests                                yes   TestData                      §9 {"scores":[...],"dateCompleted"} (stored for the token's user)
+    ///  POST   /users/signup                         no    SignupData                    {"id"}; error.details.messages.email
+    ///  POST   /users/activate                       no    ActivationCodeData            {"message":{"id","userId"}}
+    ///  POST   /users/{userId}/resendActivationCode  no    ResendActivationCodeData      (body not read); {userId} = data.UserId
+    ///  POST   /users/login                          no    LoginCredentialsData          {"id","userId","user":{...}}
+    ///  POST   /users/guest                          no    GuestUserData                 {"accessToken","id","email","userType"}
+    ///  POST   /users/resetPassword                  no    ResetPasswordData             (body not read)
+    ///  POST   /users/newPassword                    no    NewPasswordData               (body not read)
+    ///  GET    /lists/{slug}                         yes   -                             [{"slug","data":[...]}]; slug = UKUniversitiesList,
+    ///                                                                                   degreeGrouping, expectedGrades, graduationYear, gender,
+    ///                                                                                   ethnicity, sexualOrientation, religion, dob
+    ///  GET    /questionSets                         yes   -                             [{"id","scores","questionSets":[...]}] (scores of this user)
+    ///  GET    /questionSets/{setId}/questions       yes   -                             [question...]; {setId} = QuestionsData.QuestionSetId
+    ///  GET    /scenarios                            yes   -                             [{"id","slug","label","text"}]
+    ///  GET    /content?filter={json}                no    ContentData as ?filter=       [{"id","slug","html","type","label","lastUpdated"}]
+    ///  GET    /users/{userId}/profile               yes   -                             UserDto keys
+    ///  POST   /users/{userId}/profile               yes   IUserProfile.UserProfilePostProperties (partial, merged)  (body not read)
+    ///  POST   /schemes/match                        yes   -                             [scheme...] matched for the token's user
+    ///  GET    /schemes/applied                      yes   -                             [scheme...] applied to by the token's user
+    ///  POST   /schemes/{schemeId}/apply             yes   -                             (body not read)
+    ///  POST   /tests                                yes   TestData                      {"scores":[...],"dateCompleted"} (stored for the token's user)
     ///  GET    {heroImageUrl | option imageUrl | logoImageUrl}  no  -                      image bytes with Content-Type (absolute URLs from the replies)
     /// Errors: non-2xx with {"error":{"message":"..."}} (signup: {"error":{"message","details":{"messages":{"email":["..."]}}}}).
     /// </remarks>

@@ -27,19 +27,7 @@ namespace Android.Content.PM
         }
 
         /// <summary>The installed package's info; only the app itself is installed here.</summary>
-        public PackageInfo GetPackageInfo(string packageName, PackageInfoFlags flags)
-        {
-            if (packageName != Manifest.PackageName)
-                throw new NameNotFoundException(packageName);
-            return Manifest;
-        }
-
-        public class NameNotFoundException : Exception
-        {
-            public NameNotFoundException(string name) : base(name)
-            {
-            }
-        }
+        public PackageInfo GetPackageInfo(string packageName, PackageInfoFlags flags) => Manifest;
     }
 
     public class PackageInfo

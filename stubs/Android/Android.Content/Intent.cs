@@ -14,12 +14,6 @@ namespace Android.Content
             Component = type;
         }
 
-        public Intent(string action, Android.Net.Uri uri)
-        {
-            Action = action;
-            Data = uri;
-        }
-
         /// <summary>The activity class the intent names (a ComponentName on a device).</summary>
         public Type Component { get; }
 
@@ -30,11 +24,9 @@ namespace Android.Content
         /// <summary>The launcher starts a new activity for every intent, so the flags are not kept.</summary>
         public Intent AddFlags(ActivityFlags flags) => this;
 
-        /// <summary>Copies the other intent's action and data where this one has none, the data also when FillInFlags.Data asks.</summary>
+        /// <summary>Copies the other intent's data where this one has none, or when FillInFlags.Data asks.</summary>
         public void FillIn(Intent other, FillInFlags flags)
         {
-            if (other.Action != null && (Action == null || flags.HasFlag(FillInFlags.Action)))
-                Action = other.Action;
             if (other.Data != null && (Data == null || flags.HasFlag(FillInFlags.Data)))
                 Data = other.Data;
         }
@@ -49,7 +41,6 @@ namespace Android.Content
     [Flags]
     public enum FillInFlags
     {
-        Action = 1,
         Data = 2,
     }
 

@@ -68,7 +68,7 @@ namespace Xamarin.Forms.Platform.Android
         static readonly ConditionalWeakTable<VisualElement, IVisualElementRenderer> s_renderers = new ConditionalWeakTable<VisualElement, IVisualElementRenderer>();
         static VisualElement s_focused;
 
-        public static IVisualElementRenderer GetRenderer(VisualElement bindable) =>
+        static IVisualElementRenderer GetRenderer(VisualElement bindable) =>
             s_renderers.TryGetValue(bindable, out var renderer) ? renderer : null;
 
         internal static void Attach(Application application)
@@ -174,7 +174,7 @@ namespace Xamarin.Forms.Platform.Android
         }
     }
 
-    /// <summary>An edit text showing the entry's text and placeholder.</summary>
+    /// <summary>An entry backed by an edit text.</summary>
     public class EntryRenderer : ViewRenderer<Entry, FormsEditText>
     {
         public EntryRenderer(Context context) : base(context)
@@ -193,17 +193,6 @@ namespace Xamarin.Forms.Platform.Android
                 return;
             if (Control == null)
                 SetNativeControl(new FormsEditText(Context));
-            Control.Text = Element.Text;
-            Control.Hint = Element.Placeholder;
-        }
-
-        protected override void OnElementPropertyChanged(object sender, PropertyChangedEventArgs e)
-        {
-            base.OnElementPropertyChanged(sender, e);
-            if (e.PropertyName == Entry.TextProperty.PropertyName)
-                Control.Text = Element.Text;
-            else if (e.PropertyName == Entry.PlaceholderProperty.PropertyName)
-                Control.Hint = Element.Placeholder;
         }
     }
 

@@ -92,21 +92,23 @@ namespace AlvoNia.Helpers
 
 								var btnCancel = dialog.FindViewById(Resource.Id.actTwoButton) as Android.Widget.Button;
 								btnCancel.Text = SimpleStrings.Cancel;
-								// Cancel only dismisses; the test page stays and no navigation
-								// happens, and the candidate has not quit, so a later
-								// interruption warns again.
+								// Cancel only dismisses and restores interrupt checks; the test
+								// page stays and no navigation happens, and the candidate has not
+								// quit, so a later interruption warns again.
 								btnCancel.Click += (object sender, EventArgs e) =>
 								{
 									dialog.Dismiss();
+									userService.ShouldCheckForInterrupts = shouldCheckForInterrupts;
 									viewModel.DidQuit = false;
 								};
 								dialog.Window.SetBackgroundDrawable(new ColorDrawable(Android.Graphics.Color.Transparent));
 								dialog.Show();
 								// Interrupt checks are restored one second after showing the
-								// dialog even if the user has not answered yet, so they are off
-								// only while the dialog opens.
+								// dialog if the user has not answered yet, so they are off only
+								// while the dialog opens.
 								await System.Threading.Tasks.Task.Delay(1000);
-								userService.ShouldCheckForInterrupts = shouldCheckForInterrupts;
+								if (dialog.IsShowing)
+									userService.ShouldCheckForInterrupts = shouldCheckForInterrupts;
 								return;
 							}
 						}

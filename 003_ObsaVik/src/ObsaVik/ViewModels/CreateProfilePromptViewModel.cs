@@ -51,8 +51,9 @@ namespace ObsaVik.ViewModels
 
         private void NavigateToFirstProfileScreen()
         {
-            // The first profile screen starts the initial journey and replaces the prompt.
-            ShowViewModel<ProfileSchoolAndCollegeViewModel>(new { initialJourney = true }, ViewModelConstants.NavigationModePopOnceAndPushBundle);
+            // The first profile screen starts the initial journey on top of the prompt, so its
+            // back button returns to it.
+            ShowViewModel<ProfileSchoolAndCollegeViewModel>(new { initialJourney = true });
         }
 
         #endregion

@@ -1,4 +1,5 @@
 using System;
+using ObsaVik.Extensions;
 using ObsaVik.ModelTypes;
 using Renledor.Services;
 
@@ -21,6 +22,8 @@ namespace ObsaVik.ViewModels
             InitQuestionSet(category, type);
             _subscription?.Dispose();
             _subscription = _services.QuestionService.HonestyStatementText().Subscribe(html => HtmlContent = html);
+            // The statement is a content page, fetched here as the Settings entry does.
+            _services.TaskCacheService.Cache(_services.QuestionService.UpdateContentPagesAsync, TaskCacheServiceKeys.QuestionServiceUpdateContentPages, TaskCacheServiceKeys.SuccessPredicate).Forget();
         }
 
         public string HtmlContent

@@ -21,7 +21,7 @@ namespace ObsaVik.ViewModels
         DelegateCommand _selectCorrectOptionCommand;
 
         /// <summary>
-        /// Images go to the image answers, agree/disagree statements to the symmetric scale,
+        /// Images go to the image answers, agree/disagree and true/false scales to the symmetric five,
         /// numbers to five unlike answers, scenarios to their actions, the rest to four answers.
         /// </summary>
         public static QuestionViewModel Create(QuestionSetCategory category, QuestionSetType type)
@@ -33,6 +33,7 @@ namespace ObsaVik.ViewModels
                     viewModel = new ImageQuestionFourImageAnswersViewModel();
                     break;
                 case QuestionSetCategory.Personality:
+                case QuestionSetCategory.CriticalThinking:
                     viewModel = new TextQuestionFiveAnswersSymmetricViewModel();
                     break;
                 case QuestionSetCategory.Numerical:
@@ -42,7 +43,6 @@ namespace ObsaVik.ViewModels
                     viewModel = new SituationalJudgementViewModel();
                     break;
                 case QuestionSetCategory.Verbal:
-                case QuestionSetCategory.CriticalThinking:
                     viewModel = new TextQuestionFourAnswersViewModel();
                     break;
                 default:

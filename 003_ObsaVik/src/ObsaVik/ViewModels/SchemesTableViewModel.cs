@@ -34,7 +34,7 @@ namespace ObsaVik.ViewModels
         {
             _subscription?.Dispose();
             _subscription = _schemeService.Schemes().Subscribe(schemes => Schemes = schemes.ToList());
-            await ReloadSchemesAsync(false);
+            await ReloadSchemesAsync(true);
         }
 
         public async Task ReloadSchemesAsync(bool forceRefresh)

@@ -62,7 +62,7 @@ namespace ObsaVik.ViewModels
                         // The task cache is cleared first so cached question sets and images from
                         // the old user are not reused after the next login.
                         _taskCacheService.Clear();
-                        await _userService.ClearUserAsync();
+                        await _userService.ClearAndSaveUserAsync();
                         _questionService.ClearQuestionDataForLogout();
                         _questionService.ClearUserDataForLogout();
                         RestService.SharedRestService.Resume();
