@@ -93,9 +93,10 @@ namespace Launcher
                         Tap = () => toggle.IsToggled = !toggle.IsToggled });
                     break;
                 case WebView web:
-                    Add(items, "web", web.Source is HtmlWebViewSource html ? Strip(html.Html) : (web.Source as UrlWebViewSource)?.Url, e);
+                    var html = (web.Source as HtmlWebViewSource)?.Html;
+                    Add(items, "web", html != null ? Strip(html) : (web.Source as UrlWebViewSource)?.Url, e);
                     // A touch on the page follows its link: the web view is told it navigates there.
-                    var link = Regex.Match((web.Source as HtmlWebViewSource)?.Html ?? "", "href=\"([^\"]+)\"");
+                    var link = Regex.Match(html ?? "", "href=\"([^\"]+)\"");
                     if (link.Success && items.Count > 0 && items[items.Count - 1].Element == e)
                         items[items.Count - 1].Tap = () => ((IWebViewController)web).SendNavigating(new WebNavigatingEventArgs(WebNavigationEvent.NewPage, web.Source, link.Groups[1].Value));
                     break;

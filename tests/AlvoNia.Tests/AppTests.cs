@@ -43,50 +43,6 @@ namespace AlvoNia.Tests
         }
 
         [Theory]
-        [InlineData(true, 0)]
-        [InlineData(true, 1)]
-        [InlineData(false, 0)]
-        public void ClosingAFullTestAsksFirst(bool confirm, int interruptedBefore)
-        {
-            Phone.Start();
-            var nav = Xamarin.Forms.Application.Current.MainPage.Navigation;
-            var users = Mvx.Resolve<IUserService>();
-            users.CurrentUser.InterruptionCount = interruptedBefore;
-            var test = Mvx.IocConstruct<DoTestViewModel>();
-            // As a full situational judgement test stands once started.
-            test.Category = QuestionSetCategory.SituationalJudgement;
-            test.Type = QuestionSetType.Full;
-            test.Scenario = new Scenario { Questions = new List<Question>() };
-            test.AlertBeforeClose = true;
-            test.AlertMessageBeforeClose = "Leave the test?";
-            users.ShouldCheckForInterrupts = true;
-            var modal = new NavigationPage(new ContentPage());
-            Phone.Run(async () => { await nav.PushModalAsync(modal); await modal.PushAsync(new DoTestPage { BindingContext = test }); });
-
-            test.CloseCommand.Execute(null);
-            Phone.PumpUntil(() => Dialog.Current != null);
-            var dialog = Dialog.Current;
-            string Text(int id) => ((TextView)dialog.FindViewById(id)).Text;
-            Assert.Equal(new[] { SimpleStrings.Warning, "Leave the test?", SimpleStrings.MessageAlertDismissButtonText, SimpleStrings.Cancel },
-                new[] { Text(Resource.Id.msgTitle), Text(Resource.Id.msgText), Text(Resource.Id.actOneButton), Text(Resource.Id.actTwoButton) });
-            Assert.False(users.ShouldCheckForInterrupts);
-
-            // Confirming counts the interruption and closes the test page, or the whole test once the
-            // second interruption locks it.
-            dialog.FindViewById(confirm ? Resource.Id.actOneButton : Resource.Id.actTwoButton).PerformClick();
-            var locked = confirm && interruptedBefore == 1;
-            Phone.PumpUntil(() => users.ShouldCheckForInterrupts != confirm && !dialog.IsShowing
-                && nav.ModalStack.Contains(modal) == !locked && (locked || modal.CurrentPage is DoTestPage != confirm));
-            Assert.Equal(interruptedBefore + (confirm ? 1 : 0), users.CurrentUser.InterruptionCount);
-            Assert.Equal(locked, test.Locked);
-
-            Phone.DismissDialogs();
-            users.ShouldCheckForInterrupts = false;
-            if (!locked)
-                Phone.Run(() => nav.PopModalAsync());
-        }
-
-        [Theory]
         [InlineData(true, 1)]
         [InlineData(false, 0)]
         public void LeavingTheAppDuringAFullTestCountsAsAnInterruption(bool fullTestRunning, int counted)

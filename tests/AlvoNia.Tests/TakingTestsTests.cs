@@ -42,6 +42,39 @@ namespace AlvoNia.Tests
                 Phone.Run(() => nav.PopModalAsync());
         }
 
+        [Theory]
+        [InlineData(true, 0)]
+        [InlineData(true, 1)]
+        [InlineData(false, 0)]
+        public void ClosingAFullTestAsksFirst(bool confirm, int interruptedBefore)
+        {
+            Phone.Start();
+            var nav = Xamarin.Forms.Application.Current.MainPage.Navigation;
+            var users = Mvx.Resolve<IUserService>();
+            var test = StartFullTest(out var modal);
+            users.CurrentUser.InterruptionCount = interruptedBefore;
+            test.AlertMessageBeforeClose = "Leave the test?";
+
+            test.CloseCommand.Execute(null);
+            Phone.PumpUntil(() => Dialog.Current != null);
+            var dialog = Dialog.Current;
+            string Text(int id) => ((TextView)dialog.FindViewById(id)).Text;
+            Assert.Equal(new[] { SimpleStrings.Warning, "Leave the test?", SimpleStrings.MessageAlertDismissButtonText, SimpleStrings.Cancel },
+                new[] { Text(Resource.Id.msgTitle), Text(Resource.Id.msgText), Text(Resource.Id.actOneButton), Text(Resource.Id.actTwoButton) });
+            Assert.False(users.ShouldCheckForInterrupts);
+
+            // Confirming counts the interruption and closes the test page, or the whole test once the
+            // second interruption locks it.
+            dialog.FindViewById(confirm ? Resource.Id.actOneButton : Resource.Id.actTwoButton).PerformClick();
+            var locked = confirm && interruptedBefore == 1;
+            Phone.PumpUntil(() => users.ShouldCheckForInterrupts != confirm && !dialog.IsShowing
+                && nav.ModalStack.Contains(modal) == !locked && (locked || modal.CurrentPage is DoTestPage != confirm));
+            Assert.Equal(interruptedBefore + (confirm ? 1 : 0), users.CurrentUser.InterruptionCount);
+            Assert.Equal(locked, test.Locked);
+
+            CloseTheModal(modal);
+        }
+
         [Fact]
         public void LeavingTheAppAfterCancellingTheCloseDialogStillWarns()
         {
