@@ -29,7 +29,10 @@ namespace SollaRix
             Subscribe();
 
             // This records the baseline index for later question-change animations.
-            _previousScenarioIndex = _viewModel.CurrentScenarioIndex;
+            if (_viewModel != null)
+            {
+                _previousScenarioIndex = _viewModel.CurrentScenarioIndex;
+            }
         }
 
         protected override bool OnBackButtonPressed()

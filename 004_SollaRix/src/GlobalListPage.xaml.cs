@@ -114,8 +114,9 @@ namespace SollaRix
         void OnSearchTextChanged(object sender, TextChangedEventArgs e)
         {
             // Filters the full list each time, not the shown one, so deleting search text brings
-            // items back. Case is ignored, so "oxf" matches "Oxford".
-            var filteredItems = _items.Where(i => i.IndexOf(e.NewTextValue, StringComparison.OrdinalIgnoreCase) >= 0);
+            // items back. Case is ignored, so "oxf" matches "Oxford". Until the list has loaded
+            // there is nothing to filter.
+            var filteredItems = _items?.Where(i => i.IndexOf(e.NewTextValue, StringComparison.OrdinalIgnoreCase) >= 0);
             listView.ItemsSource = filteredItems;
         }
     }

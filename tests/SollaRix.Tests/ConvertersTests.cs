@@ -89,6 +89,12 @@ namespace SollaRix.Tests
         }
 
         [Fact]
+        public void PersonalityParagraphsBeforeTheirViewModelShowTheWaitingText()
+        {
+            Assert.Equal(ObsaVik.SimpleStrings.CalculatingResultsText, Convert(new PersonalityParagraphsConverter(), null));
+        }
+
+        [Fact]
         public void AnUnknownWebViewCommandIsRejected()
         {
             var action = (Action<string>)Convert(new HybridWebViewNavigationActionConverter(), new object());

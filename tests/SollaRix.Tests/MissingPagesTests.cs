@@ -109,6 +109,14 @@ namespace SollaRix.Tests
         }
 
         [Fact]
+        public void ATestPageLetsGoOfItsViewModel()
+        {
+            var page = OpenTest(QuestionSetType.Practice);
+
+            Assert.Null(Record.Exception(() => page.BindingContext = null));
+        }
+
+        [Fact]
         public void AScenarioShowsItsTextAndMovesToTheNextUnansweredAction()
         {
             var page = OpenTest(QuestionSetType.Practice, QuestionSetCategory.SituationalJudgement);

@@ -20,7 +20,7 @@ namespace SollaRix.Converters
             QuestionSetCategory category = QuestionSetCategory.Personality;
             var viewModel = value as PersonalityResultsViewModel;
 
-            if (viewModel.PersonalityParagraphs == null || viewModel.PersonalityParagraphs.Count <= 0)
+            if (viewModel?.PersonalityParagraphs == null || viewModel.PersonalityParagraphs.Count <= 0)
                 return SimpleStrings.CalculatingResultsText;
 
             // Numbering starts at 1 and advances inside the Select, so it depends on string.Join

@@ -19,8 +19,7 @@ namespace SollaRix.MarkupExtensions
 
         public TranslateExtension()
         {
-            // The culture is read but never passed to GetString, so lookup uses the current UI
-            // culture.
+            // The app's culture from the localization service; strings are looked up in it.
             _ci = DependencyService.Get<ILocalize>().GetCurrentCultureInfo();
         }
 
@@ -36,7 +35,7 @@ namespace SollaRix.MarkupExtensions
             try
             {
                 ResourceManager resmgr = SimpleStrings.ResourceManager;
-                translation = resmgr.GetString(Text);
+                translation = resmgr.GetString(Text, _ci);
             }
             catch (Exception)
             {

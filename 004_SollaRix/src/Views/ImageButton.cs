@@ -12,7 +12,7 @@ namespace SollaRix.Views
         #region ImageSource BindableProperty support
 
         public static readonly BindableProperty ImageSourceProperty =
-			BindableProperty.Create("Image", typeof(ImageSource), typeof(ImageButton),
+			BindableProperty.Create("ImageSource", typeof(ImageSource), typeof(ImageButton),
 									default(ImageSource), BindingMode.OneWay,
 									propertyChanged: ImageSourcePropertyChanged);
 
@@ -60,7 +60,11 @@ namespace SollaRix.Views
                         _originalCommand.Execute(obj);
                     }
                     Button.IsEnabled = true;
-                });
+                }, (obj) => _originalCommand == null || _originalCommand.CanExecute(obj));
+                // The Button asks the wrapper, so the assigned command's CanExecute and its changes
+                // reach it through the wrapper.
+                if (value != null)
+                    value.CanExecuteChanged += (sender, e) => disableExecutionCommand.ChangeCanExecute();
                 SetValue(CommandProperty, disableExecutionCommand);
             }
         }
@@ -79,7 +83,7 @@ namespace SollaRix.Views
         #region CommandParameter BindableProperty
 
         public static readonly BindableProperty CommandParameterProperty =
-            BindableProperty.Create("CommandParameterProperty", typeof(object), typeof(ImageButton), default(object), BindingMode.OneWay, propertyChanged: CommandParameterPropertyChanged);
+            BindableProperty.Create("CommandParameter", typeof(object), typeof(ImageButton), default(object), BindingMode.OneWay, propertyChanged: CommandParameterPropertyChanged);
 
         public object CommandParameter
         {

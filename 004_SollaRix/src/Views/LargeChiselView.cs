@@ -34,7 +34,7 @@ namespace SollaRix.Views
         this.Children.Add(this.HeroBackgroundImage, Constraint.RelativeToParent(parent => 0), Constraint.RelativeToParent(parent => 0), Constraint.RelativeToParent(parent =>
         {
           return parent.Width;
-        }), Constraint.RelativeToParent(parent => 10));
+        }), Constraint.RelativeToParent(parent => heroImageHeight(parent)));
 
         this.Children.Add(this.HeroImage, Constraint.RelativeToParent(parent => 0), Constraint.RelativeToParent(parent => 0), Constraint.RelativeToParent(parent =>
         {
@@ -105,7 +105,12 @@ namespace SollaRix.Views
     private static void TitleViewChanged (BindableObject bindable, object oldValue, object newValue)
     {
       var @this = bindable as LargeChiselView;
+      var oldView = oldValue as View;
       var newView = newValue as View;
+
+      if (oldView != null) {
+        @this.TitleContainer.Children.Remove (oldView);
+      }
 
       if (newView != null) {
         @this.TitleContainer.Children.Add (newView);
@@ -150,7 +155,12 @@ namespace SollaRix.Views
     private static void MainTextChanged (BindableObject bindable, object oldValue, object newValue)
     {
       var @this = bindable as LargeChiselView;
+      var oldView = oldValue as View;
       var newView = newValue as View;
+
+      if (oldView != null) {
+        @this.MainTextContainer.Children.Remove (oldView);
+      }
 
       if (newView != null) {
         @this.MainTextContainer.Children.Add (newView);

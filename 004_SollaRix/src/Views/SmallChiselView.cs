@@ -27,13 +27,13 @@ namespace SollaRix.Views
 			);
 
 			// Children are added in this order so the hero images are added after Container; the
-			// height constraint of 10 keeps the background a thin strip.
+			// background takes the hero image's height, so it fills the area behind it.
 			Children.Add(
 				HeroBackgroundImage,
 				Constraint.RelativeToParent(parent => { return 0; }),
 				Constraint.RelativeToParent(parent => { return 0; }),
 				Constraint.RelativeToParent(parent => { return parent.Width; }),
-				Constraint.RelativeToParent(parent => { return 10; })
+				Constraint.RelativeToParent(parent => { return heroImageHeight(parent); })
 			);
 
 			Children.Add(

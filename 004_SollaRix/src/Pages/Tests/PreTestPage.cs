@@ -112,9 +112,12 @@ namespace SollaRix.Pages.Tests
 	    {
 	        base.OnAppearing();
 	        Subscribe();
-            // Shows the current web view again after OnWebViewNavigated hid it. Throws if no view
-            // has been chosen yet, so the binding context must have provided Html first.
-            _currentWebView.IsVisible = true;
+            // Shows the current web view again after OnWebViewNavigated hid it. None has been
+            // chosen yet while the binding context has provided no Html.
+            if (_currentWebView != null)
+            {
+                _currentWebView.IsVisible = true;
+            }
 	    }
 
 	    protected override void OnDisappearing()

@@ -23,10 +23,12 @@ namespace SollaRix.Ui.Views
         }
 
         public static readonly BindableProperty TypeOfUniversityProperty =
-            BindableProperty.Create("UniversityType", typeof(UniversityType), typeof(CheckBoxView), default(UniversityType), propertyChanged: TypeOfUniversityPropertyChanged);
+            BindableProperty.Create("TypeOfUniversity", typeof(UniversityType), typeof(CheckBoxView), default(UniversityType), propertyChanged: TypeOfUniversityPropertyChanged);
 
         private static void TypeOfUniversityPropertyChanged(BindableObject bindable, object oldValue, object newValue)
         {
+            // The tap sends the type as its parameter, so the tap handler is made again with the new type.
+            CommandChanged(bindable, null, null);
         }
 
         public UniversityType TypeOfUniversity

@@ -45,7 +45,7 @@ namespace SollaRix.Ui.Views
 		/// </summary>
 		public static readonly BindableProperty ItemsSourceProperty =
 			BindableProperty.Create (propertyName: "ItemsSource", returnType: typeof(IList<View>), declaringType: typeof(RadialButtonView),
-				defaultValue: default(View), propertyChanged: ItemsSourceChanged, defaultBindingMode: BindingMode.OneWay);
+				defaultValue: default(View), propertyChanged: ItemsSourceChanged, propertyChanging: ItemsSourceChanging, defaultBindingMode: BindingMode.OneWay);
 
 		/// <summary>
 		/// Aspect ratio of every item, width to height; only the ratio 120/107 is used, so a
@@ -55,8 +55,10 @@ namespace SollaRix.Ui.Views
 		private static double s_itemAspectHeight = 120.0;
 		/// <summary>
 		/// These dictionaries are static, so all RadialButtonView instances share one set of cached
-		/// angles, sizes and centres.
+		/// angles, sizes and centres; they hold those of s_dictionariesOwner, the instance they were
+		/// last initialised for (held weakly, so it does not keep its page alive).
 		/// </summary>
+		private static WeakReference s_dictionariesOwner;
 		private static readonly Dictionary<int, double> s_angleToItemCenterDictionary = new Dictionary<int, double> ();
 		private static readonly Dictionary<string, double> s_itemDimensionsDictionary = new Dictionary<string, double> ();
 		private static readonly Dictionary<string, double> s_parentDimensionsDictionary = new Dictionary<string, double> ();
@@ -96,11 +98,12 @@ namespace SollaRix.Ui.Views
 		private static void CenterItemChanged (BindableObject bindable, object oldValue, object newValue)
 		{
 			var control = (RadialButtonView)bindable;
+			// The previous centre view is removed first, so a new value replaces it and null clears it.
+			if (oldValue != null)
+				control.Children.Remove ((View)oldValue);
 			if (newValue == null)
 				return;
 			var view = (View)newValue;
-			// The centre view is added with constraints and never removed here, so each non-null
-			// assignment adds another child; a null value leaves earlier centre views in place.
 			control.Children.Add (view,
 				Constraint.RelativeToParent((parent) => GetCenterViewX(control, parent)),
 				Constraint.RelativeToParent((parent) => GetCenterViewY(control, parent)),
@@ -212,8 +215,8 @@ namespace SollaRix.Ui.Views
 
 			var itemSourceCount = rbv.ItemsSource.Count;
 
-			// Each call adds every item again as a new child, so a later size change or
-			// ItemsSource change adds the same views once more.
+			// Each call sets every item's constraints again; a view already among the children is
+			// not added a second time.
 			foreach (var view in rbv.ItemsSource) {
 				rbv.Children.Add (view, 
 					Constraint.RelativeToParent ((parent) => GetViewX (rbv, parent, itemSourceCount, rbv.ItemsSource.IndexOf (view))),
@@ -227,6 +230,15 @@ namespace SollaRix.Ui.Views
 		{
 			var control = (RadialButtonView)bindable;
 			RecomputeItems (control);
+		}
+
+		private static void ItemsSourceChanging (BindableObject bindable, object oldValue, object newValue)
+		{
+			var control = (RadialButtonView)bindable;
+			// The old list's views leave while it is still the list their constraints look them up in.
+			if (oldValue != null)
+				foreach (var view in (IList<View>)oldValue)
+					control.Children.Remove (view);
 		}
 
 		private static double GetViewX(RadialButtonView control, VisualElement parent, int itemSourceCount, int itemIndex) {
@@ -271,6 +283,7 @@ namespace SollaRix.Ui.Views
 		//		item index |-> angle in degrees between tangential line and distance to center
 		//		item index |-> rectangular coords
 		private static void InitialiseDictionaries(RadialButtonView control, double itemAspectWidth, double itemAspectHeight) {
+			s_dictionariesOwner = new WeakReference (control);
 			InitialiseAnglesFromParentCenterToItemCenterDictionary (control.ItemsSource.Count);
 			InitialiseParentDimensionsDictionary ();
 			InitialiseItemDimensionsDictionary (itemAspectWidth, itemAspectHeight);
@@ -328,6 +341,10 @@ namespace SollaRix.Ui.Views
 			default:
 				break;
 			}
+
+			// Caches filled for another instance are reinitialised for this one before use.
+			if (s_dictionariesOwner?.Target != control)
+				InitialiseDictionaries (control, s_itemAspectWidth, s_itemAspectHeight);
 
 			// Once set, the item size is kept until the dictionaries are reinitialised, so a later
 			// size change does not resize items unless RecomputeItems ran first.
