@@ -68,6 +68,18 @@ namespace ObsaVik.Tests
         }
 
         [Fact]
+        public async Task ACodeAndUserIdHandedToTheCodeScreenAreReadyToSubmit()
+        {
+            await StoredDefaults.Load(BootState.ShowEnterVerficationCode);
+            var vm = Mvx.IocConstruct<ActivationCodeViewModel>();
+
+            vm.Init("204633", "u9");
+            vm.Start();
+
+            Assert.Equal(("204633", "u9", true), (vm.Code, vm.UserId, vm.SubmitButtonEnabled));
+        }
+
+        [Fact]
         public async Task AnUnreachableServerShowsTheLoginErrorAndAllowsARetry()
         {
             await StoredDefaults.Load(BootState.ShowLogin, port: 1);

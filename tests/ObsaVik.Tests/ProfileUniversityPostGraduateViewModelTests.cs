@@ -1,9 +1,12 @@
+using System.Collections.Generic;
 using System.Linq;
+using System.Reactive.Subjects;
 using System.Threading.Tasks;
 using AutoMapper;
 using MvvmCross.Platform;
 using ObsaVik.ViewModels;
 using Renledor.Services;
+using Renledor.ViewModels;
 using Xunit;
 
 namespace ObsaVik.Tests
@@ -12,12 +15,13 @@ namespace ObsaVik.Tests
     {
         readonly RecordingDispatcher _dispatcher = RecordingDispatcher.Register();
         readonly Fake<IUserService> _users;
+        readonly Fake<IQuestionService> _questions;
         readonly ProfileUniversityPostGraduateViewModel _vm;
 
         public ProfileUniversityPostGraduateViewModelTests()
         {
             IQuestionService questions; ITaskCacheService cache; IUserService users;
-            Fake<IQuestionService>.Create(out questions);
+            _questions = Fake<IQuestionService>.Create(out questions);
             Fake<ITaskCacheService>.Create(out cache).On("Cache", a => Task.FromResult(true));
             _users = Fake<IUserService>.Create(out users)
                 .On("get_CurrentUser", a => new User { PostGraduateUniversity = "Leeds", PostGraduateDegreeType = "MSc", PostGraduateSubject = "Maths", PostGraduateGrade = "Merit" })
@@ -48,6 +52,24 @@ namespace ObsaVik.Tests
 
             _vm.DegreeSubject = "";
             Assert.False(_vm.EnableNextButton);
+        }
+
+        [Fact]
+        public void ListsThatArriveAfterTheScreenOpensAreShownAndSearched()
+        {
+            var list = new Subject<IEnumerable<string>>();
+            _questions.On("GenderData", a => list).On("UKUniversities", a => list);
+            var diversity = new DiversitySelectionViewModel(Mvx.Resolve<IQuestionService>(), null, null, null);
+            diversity.Init(DiversityCategory.DivGenderIdentity);
+            var raised = new List<string>();
+            diversity.PropertyChanged += (s, e) => raised.Add(e.PropertyName);
+            var search = new UKUniversitySearchViewModel(Mvx.Resolve<IQuestionService>());
+            search.Init("University", "leeds");
+
+            list.OnNext(new[] { "University of Leeds", "University of York" });
+
+            Assert.Contains("Items", raised);
+            Assert.Equal(new[] { "University of Leeds" }, search.Items);
         }
     }
 }

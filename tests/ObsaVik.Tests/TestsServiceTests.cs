@@ -1,7 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net.Http;
 using System.Reactive.Linq;
+using System.Threading;
+using System.Threading.Tasks;
 using MvvmCross.Core.ViewModels;
 using MvvmCross.Platform;
 using ObsaVik.ModelTypes;
@@ -18,13 +21,15 @@ namespace ObsaVik.Tests
         readonly RecordingDispatcher _dispatcher = RecordingDispatcher.Register();
         readonly Fake<IQuestionService> _questions;
         readonly IQuestionService _questionService;
+        readonly Fake<ITaskCacheService> _cache;
+        readonly Fake<IUserFeedbackService> _feedback;
 
         public TestsServiceTests()
         {
             ITaskCacheService cache; IUserService users; IUserFeedbackService feedback;
-            Fake<ITaskCacheService>.Create(out cache).On("Cache", a => ((Delegate)a[0]).DynamicInvoke());
-            Fake<IUserService>.Create(out users);
-            Fake<IUserFeedbackService>.Create(out feedback);
+            _cache = Fake<ITaskCacheService>.Create(out cache).On("Cache", a => ((Delegate)a[0]).DynamicInvoke());
+            Fake<IUserService>.Create(out users).On("get_CurrentUser", a => new User());
+            _feedback = Fake<IUserFeedbackService>.Create(out feedback);
             _questions = Fake<IQuestionService>.Create(out _questionService);
             Mvx.RegisterSingleton(cache);
             Mvx.RegisterSingleton(users);
@@ -92,6 +97,22 @@ namespace ObsaVik.Tests
             Assert.Equal(expected, new StatisticsService().RaschAbilityEstimate(0, 0, right, asked), 4);
         }
 
+        [Theory]
+        [InlineData(2)]
+        [InlineData(0)]
+        public void AnImageTestAsksOnlyTheQuestionsWhoseImageIsHeld(int held)
+        {
+            var questions = new[] { Q("a", -0.3), Q("b", 0.3), Q("c", 1.0) };
+            foreach (var question in questions.Take(held))
+                question.ImageData = new byte[1];
+            var service = Serve(QuestionSetCategory.InductiveReasoning, QuestionSetType.Full, questions);
+
+            Assert.Equal((held, held > 0), (service.TotalQuestionCount, ((AbstractTestsService)service).DoQuestionsExist));
+            for (var i = 0; i < 3; i++)
+                service.Next();
+            Assert.DoesNotContain(null, service.AnsweredQuestions);
+        }
+
         [Fact]
         public void SequentialTestServesQuestionsInIdOrder()
         {
@@ -103,15 +124,20 @@ namespace ObsaVik.Tests
             Assert.Equal(new[] { "1.2", "1.4", "1.4.a", "1.4.b", "1.10", null }, served);
         }
 
-        [Fact]
-        public void ATestWithoutQuestionsClosesWithAnError()
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void ATestWithoutQuestionsOrWhoseLoadFailsClosesWithAnError(bool loadFails)
         {
             Offer(QuestionSetCategory.Personality, QuestionSetType.Full);
+            if (loadFails)
+                _questions.On("Questions", a => Observable.Throw<IEnumerable<Question>>(new HttpRequestException("Network is unreachable")));
             var vm = Mvx.IocConstruct<DoTestViewModel>();
 
             vm.Init(QuestionSetCategory.Personality, QuestionSetType.Full);
 
-            Assert.False(((AbstractTestsService)TestsServiceFactory.Current).DoQuestionsExist);
+            if (!loadFails)
+                Assert.False(((AbstractTestsService)TestsServiceFactory.Current).DoQuestionsExist);
             Assert.Equal(SimpleStrings.DoTestViewModelAlertError, vm.AlertMessageBeforeClose);
             Assert.Same(vm, Assert.IsType<MvxClosePresentationHint>(Assert.Single(_dispatcher.Hints)).ViewModelToClose);
         }
@@ -141,6 +167,48 @@ namespace ObsaVik.Tests
             var results = Assert.Single(_dispatcher.Requests);
             Assert.Equal(typeof(PracticeResultsViewModel), results.ViewModelType);
             Assert.Equal("SituationalJudgement", results.ParameterValues["category"]);
+        }
+
+        [Fact]
+        public void ATimedScenarioTestEndsOnceWhenTheLastCountdownRunsOut()
+        {
+            var scenarios = new List<Scenario> { new Scenario { Id = 1, Questions = new List<Question> { Q("1.1") } } };
+            var set = new QuestionSet { Category = QuestionSetCategory.SituationalJudgement, Type = QuestionSetType.Practice, TimePerQuestion = 1 };
+            _questions.On("QuestionSet", a => Observable.Return(set))
+                .On("Questions", a => Observable.Return<IEnumerable<Question>>(scenarios[0].Questions))
+                .On("Scenarios", a => Observable.Return<IEnumerable<Scenario>>(scenarios));
+
+            Mvx.IocConstruct<DoTestViewModel>().Init(QuestionSetCategory.SituationalJudgement, QuestionSetType.Practice);
+
+            Assert.True(SpinWait.SpinUntil(() => _dispatcher.Requests.Count > 0, 5000));
+            Thread.Sleep(2000);
+            Assert.Single(_dispatcher.Requests);
+        }
+
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public async Task AFailedDownloadIsShownAndLeavesNoLoadPending(bool setFails)
+        {
+            await StoredDefaults.Load(BootState.ShowTestHexagon);
+            var loads = new List<Task>();
+            _cache.On("Cache", a => { var load = (Task)((Delegate)a[0]).DynamicInvoke(); loads.Add(load); return load; });
+            Offer(QuestionSetCategory.Numerical, QuestionSetType.Practice, Q("a"));
+            var error = new HttpRequestException("Network is unreachable");
+            _questions.On("QuestionSets", a => Observable.Return(new List<QuestionSet>())).On("UpdateQuestionsAsync", a => Task.FromResult(false));
+            if (setFails)
+                _questions.On("QuestionSet", a => Observable.Throw<QuestionSet>(error));
+            else
+                _questions.On("Questions", a => Observable.Throw<IEnumerable<Question>>(error));
+            var vm = Mvx.IocConstruct<SelectTestViewModel>();
+            await vm.Init(QuestionSetCategory.Numerical, QuestionSetType.None);
+
+            vm.PracticeTestCommand.Execute(null);
+
+            Assert.True(SpinWait.SpinUntil(() => vm.EnableSelectTestButtons, 5000));
+            var alert = (UserFeedbackDetails)_feedback.Calls.Single(c => c.Item1 == "ShowAlert").Item2[0];
+            Assert.Equal(SimpleStrings.DownloadQuestionsUnknownErrorKey, alert.Message);
+            Assert.All(loads, load => Assert.True(load.IsCompleted));
         }
     }
 }

@@ -114,19 +114,20 @@ namespace ObsaVik
 
 				if (questionSetCategory.HasImages())
 				{
-					// Only image-backed questions with a cached image are kept, and
-					// DoQuestionsExist was computed before this filter was applied.
+					// Only image-backed questions with a cached image are kept, so DoQuestionsExist
+					// is counted again after this filter.
 					_questionList = _questionList.Where(question => question.HasCachedImage).ToList();
+					DoQuestionsExist = _questionList.Any();
 				}
             }
 
 
 
             // Adaptive sets with a QuestionsPerTest value ask only that many questions, so the
-            // total can be below the list size, for example 20 out of 150.
+            // total can be below the list size, for example 20 out of 150, but never above it.
             if (QuestionSet.QuestionsPerTest != null && QuestionSet.IsAdaptive(QuestionSet))
             {
-                TotalQuestionCount = (int)QuestionSet.QuestionsPerTest;
+                TotalQuestionCount = Math.Min((int)QuestionSet.QuestionsPerTest, _questionList.Count);
             } else
             {
                 TotalQuestionCount = _questionList.Count();

@@ -77,9 +77,8 @@ namespace ObsaVik
 
 				foreach (var question in _answeredQuestions)
 				{
-					// The first question seeds the estimate with its difficulty; an estimate that
-					// lands exactly on zero is reseeded from the current question.
-					if (Math.Abs(estimate) < double.Epsilon)
+					// The first question seeds the estimate with its difficulty.
+					if (question == _answeredQuestions[0])
 					{
 						estimate = question.Difficulty.Value;
 					}

@@ -246,10 +246,10 @@ namespace ObsaVik
             string key = TaskCacheServiceKeys.Questions (set);
             var tcs = new TaskCompletionSource<IEnumerable<Question>> ();
             // Take(1) completes the task with the first emitted set and then drops the
-            // subscription; TrySetResult tolerates any further call.
+            // subscription; TrySetResult tolerates any further call. An error faults the task.
             _services.QuestionService.Questions (set).Take (1).Subscribe (questions => {
                 tcs.TrySetResult (questions);
-            });
+            }, ex => tcs.TrySetException (ex));
             // The cache receives the task at once and the result fills in later; Forget drops the
             // returned task, so it is not awaited here.
             _services.TaskCacheService.Cache (() => tcs.Task, key, false).Forget ();

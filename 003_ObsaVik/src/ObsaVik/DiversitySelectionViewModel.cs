@@ -63,9 +63,9 @@ namespace ObsaVik
 				observableData = _questionService.ReligionData();
 			}
 
-			// Items is replaced when the data arrives, with no change notification, and an unknown
-			// category leaves observableData null.
-			_disposeBag.Add(observableData.Subscribe(x => _items = x.ToList<string>()));
+			// Items is replaced and raised when the data arrives, and an unknown category leaves
+			// observableData null.
+			_disposeBag.Add(observableData.Subscribe(x => { _items = x.ToList<string>(); RaisePropertyChanged("Items"); }));
 
 		}
 

@@ -255,10 +255,14 @@ namespace ObsaVik.ViewModels {
                 }));
 
             if (!string.IsNullOrEmpty(_pendingActivationCode)) {
-                // Assigning directly does not submit, unlike the subscription above. The
-                // deep-linked user ID is kept on this object, while the post uses the UserId
-                // property.
+                // Assigning directly does not submit, unlike the subscription above. A deep-linked
+                // user ID replaces the stored one, as the post uses the UserId property, and the
+                // submit button follows both.
                 ActivationCode = new ActivationCode() { Code = _pendingActivationCode, UserId = _pendingUserId };
+                if (!string.IsNullOrEmpty(_pendingUserId)) {
+                    UserId = _pendingUserId;
+                }
+                SubmitButtonEnabled = CalcSubmitButtonStatus();
             }
         }
 

@@ -99,9 +99,12 @@ namespace ObsaVik.ViewModels
             BottomBarPage currentPage = s_history.Last();
             s_history.Remove(currentPage);
 
-            // Only the root was left, so it has been removed and false is returned.
+            // Only the root was left, so it is put back and false is returned.
             if (s_history.Count == 0)
+            {
+                s_history.Add(currentPage);
                 return false;
+            }
 
             switch (s_history.Last())
             {

@@ -514,10 +514,16 @@ namespace ObsaVik.ViewModels
 			// the user's choice is tracked by scenario not by test
 			if (Category.HasScenarios())
 			{
+				// After the last scenario the test goes to its results, and no countdown follows.
+				bool hasNextScenario = _scenarioIndex + 1 < _scenarios.Count();
+
 				GoToNextScenario();
 
 				// Restarts the per-question countdown for the new scenario.
-				StartTimer();
+				if (hasNextScenario)
+				{
+					StartTimer();
+				}
 			}
 			else if (_currentQuestionIndex + 1 < _testService.TotalQuestionCount)
 			{
@@ -710,6 +716,9 @@ namespace ObsaVik.ViewModels
 			}
 			catch (Exception)
 			{
+				// A failed load cannot run the test either, so the view closes with the same alert.
+				AlertMessageBeforeClose = SimpleStrings.DoTestViewModelAlertError;
+				CloseViewModel();
 			}
 		}
 

@@ -71,6 +71,11 @@ namespace ObsaVik.ViewModels
                         // In case the login credentials are changed up from some other user, once
                         // authenticated, clear the local DB and throw it to the logged in user...
                         var ret = await _userService.ClearUserAsync();
+                        // A profile that could not be cleared still holds the previous user's
+                        // data, so the new e-mail is not saved over it.
+                        if( !ret ) {
+                            return false;
+                        }
                         _userService.CurrentUser.Email = EmailAddress;
                         return await _userService.SaveUserAsync();
                     }
@@ -320,6 +325,8 @@ namespace ObsaVik.ViewModels
                 // navigation.
                 if (EnableSignUp == false)
                 {
+                    // Nothing was done, so the one-time command is re-armed.
+                    _signupCommand.Reset();
                     return;
                 }
 

@@ -132,14 +132,20 @@ namespace ObsaVik.ViewModels
 
                 // Only inductive reasoning sets need images; the start button stays disabled until
                 // the download succeeds, and progress reports drive Progress while it runs.
-                var success = await _services.TaskCacheService.Cache(
-                    () => _services.QuestionService.UpdateQuestionImagesAsync(set), 
-                    TaskCacheServiceKeys.QuestionServiceUpdateQuestionImages(set), 
-                    TaskCacheServiceKeys.SuccessPredicate);
-                CanStartTest = success;
-                // The progress subscription ends only after the download finishes, whether or not
-                // it succeeded; an exception from the await skips this.
-                progressDisposable.Dispose();
+                try
+                {
+                    var success = await _services.TaskCacheService.Cache(
+                        () => _services.QuestionService.UpdateQuestionImagesAsync(set), 
+                        TaskCacheServiceKeys.QuestionServiceUpdateQuestionImages(set), 
+                        TaskCacheServiceKeys.SuccessPredicate);
+                    CanStartTest = success;
+                }
+                finally
+                {
+                    // The progress subscription ends once the download finishes, whether it
+                    // succeeded, failed or threw.
+                    progressDisposable.Dispose();
+                }
             }
             else
             {

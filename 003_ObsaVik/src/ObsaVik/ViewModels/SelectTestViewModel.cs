@@ -114,8 +114,15 @@ namespace ObsaVik.ViewModels
                 EnableSelectTestButtons = false;
                 var id = TaskCacheServiceKeys.QuestionSet(Category, type);
                 // The set comes through the task cache, so a repeat visit can reuse an earlier
-                // download of the same category and type.
-                var set = await _services.TaskCacheService.Cache(() => _services.QuestionService.QuestionSet(Category, type).ToTask(), id, false);
+                // download of the same category and type. A failed download is reported like the
+                // ones below.
+                QuestionSet set;
+                try {
+                    set = await _services.TaskCacheService.Cache(() => _services.QuestionService.QuestionSet(Category, type).ToTask(), id, false);
+                } catch (Exception ex) {
+                    ErrorHandleFailedDownload (type, ex);
+                    return;
+                }
                 // A full test that already has scores goes straight to results and downloads
                 // nothing more. The buttons stay disabled on this path.
                 if (type == QuestionSetType.Full && set.Scores != null && set.Scores.Count > 0) {

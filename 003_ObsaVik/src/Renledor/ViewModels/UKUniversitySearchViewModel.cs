@@ -35,6 +35,9 @@ namespace Renledor.ViewModels
 
         private void UpdateSearch()
         {
+            // Before the list has loaded there is nothing to filter; its arrival runs this again.
+            if (_allUniversities == null)
+                return;
             // A blank term shows every university.
             if (string.IsNullOrWhiteSpace(_searchTerm))
             {
