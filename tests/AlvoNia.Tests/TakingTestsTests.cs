@@ -113,8 +113,9 @@ namespace AlvoNia.Tests
             Phone.PumpUntil(() => Dialog.Current != null);
             Dialog.Current.FindViewById(confirmedQuit ? Resource.Id.actOneButton : Android.Resource.Id.Button1).PerformClick();
             Phone.PumpUntil(() => !nav.ModalStack.Contains(modal) || !(modal.CurrentPage is DoTestPage));
-            // Past the close dialog's one-second restore.
-            MainLooper.Pump(TimeSpan.FromSeconds(1.5));
+            // Past the close dialog's one-second restore (the interruption upload's retries keep the loop busy).
+            var past = DateTime.UtcNow.AddSeconds(1.5);
+            Phone.PumpUntil(() => DateTime.UtcNow > past);
             activity.PerformPause();
             activity.PerformResume();
 
