@@ -117,6 +117,16 @@ namespace ObsaVik.Tests
         }
 
         [Fact]
+        public async Task SuccessfulRepliesWithoutTheirKeysFailOrReachOnError()
+        {
+            var activation = await _rest.PostActivationCode(new ActivationCodeData { ActivationCode = "123456", UserId = "u1" },
+                new Handler(r => Json(HttpStatusCode.OK, "{}"))).ToTask();
+            Assert.False(activation.Success);
+
+            await Assert.ThrowsAsync<KeyNotFoundException>(() => _rest.GetSchemesApplied(new Handler(r => Json(HttpStatusCode.OK, "[{}]"))).ToTask());
+        }
+
+        [Fact]
         public async Task QuestionImagesAreDownloadedAndFailuresKept()
         {
             var handler = new Handler(r => r.RequestUri.AbsolutePath == "/images/missing.png"

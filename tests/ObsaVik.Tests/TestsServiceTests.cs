@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reactive.Linq;
+using System.Threading.Tasks;
 using MvvmCross.Core.ViewModels;
 using MvvmCross.Platform;
 using ObsaVik.ModelTypes;
@@ -90,6 +91,30 @@ namespace ObsaVik.Tests
         public void RaschEstimateIsTheLogOddsOfRightToWrong(int right, int asked, double expected)
         {
             Assert.Equal(expected, new StatisticsService().RaschAbilityEstimate(0, 0, right, asked), 4);
+        }
+
+        [Fact]
+        public async Task AnInterruptionDuringAnUploadLeavesNoNegativePendingCount()
+        {
+            var post = new TaskCompletionSource<bool>();
+            var pending = new List<int>();
+            ILocalDataService storage; IUserRestService rest;
+            Fake<ILocalDataService>.Create(out storage).On("SaveAsync", a =>
+            {
+                if ((string)a[0] == "PendingInterruption") pending.Add((int)a[1]);
+                return Task.FromResult(true);
+            });
+            var uploads = Fake<IUserRestService>.Create(out rest).On("PostInterruptionCountAsync", a => post.Task);
+            var users = new UserService(storage, rest, null);
+
+            await users.InterruptAsync();
+            await users.InterruptAsync();
+            Assert.Single(uploads.Calls);
+            post.SetResult(true);
+            for (var i = 0; i < 100 && pending.Last() != 0; i++)
+                await Task.Delay(20);
+
+            Assert.Equal(new[] { 1, 2, 1, 0 }, pending);
         }
 
         [Fact]

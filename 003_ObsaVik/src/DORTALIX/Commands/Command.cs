@@ -34,11 +34,13 @@ namespace DORTALIX.Commands
         {
             // The flag is set and listeners notified before the work runs, and it is cleared in
             // finally even on failure.
+            if (!CanExecute((T)parameter))
+                return;
             _isExecuting = true;
             try
             {
                 RaiseCanExecuteChanged();
-                Execute((T)parameter);
+                InternalExecute((T)parameter);
             }
             finally
             {

@@ -6,8 +6,8 @@ namespace ObsaVik.Extensions
     {
         public static void SwallowException(this Task task)
         {
-            // The empty continuation observes the task, so a fault is not reported as unobserved.
-            task.ContinueWith(_ => { });
+            // The continuation reads the exception, so a fault is not reported as unobserved.
+            task.ContinueWith(t => { var ignored = t.Exception; });
         }
 
         public static void Forget(this Task task)

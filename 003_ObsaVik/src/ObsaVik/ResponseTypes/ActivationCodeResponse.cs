@@ -25,7 +25,7 @@ namespace ObsaVik.ResponseTypes
             if (Success)
             {
                 var responseObject = JsonConvert.DeserializeObject<Dictionary<string, object>>(responseJson);
-                var messageObject = JsonUtility.JObjectOrDotNetConversion<Dictionary<string, object>>(responseObject[_messageKey]);
+                var messageObject = JsonUtility.JObjectOrDotNetConversion<Dictionary<string, object>>(responseObject.GetValueOrFallback<object>(_messageKey, null));
 
                 // Without a "message" object holding the token key, the reply counts as failed
                 // even though the HTTP status said success; ErrorKey is not set on that path.

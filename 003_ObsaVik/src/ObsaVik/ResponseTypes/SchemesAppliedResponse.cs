@@ -20,9 +20,9 @@ namespace ObsaVik.ResponseTypes
             this.DownloadDate = DateTime.Today;
         }
 
-        protected override async void AssignFromHttpResponseContent(HttpContent responseContent)
+        protected override void AssignFromHttpResponseContent(HttpContent responseContent)
         {
-            var messageString = await responseContent.ReadAsStringAsync();
+            var messageString = responseContent.ReadAsStringAsync().Result;
             if (this.Success)
             {
                 // The body must be a JSON array of scheme objects, and every element needs an

@@ -17,6 +17,7 @@ namespace Renledor.Services
         private ILocalDataService _storageService;
         private IUserRestService _restService;
         private Task _initTask;
+        private Task _postInterruptionTask;
 
         private int _pendingInterruptionCount = 0;
 
@@ -171,8 +172,9 @@ namespace Renledor.Services
             await SaveUserAsync();
 
             // Not awaited, so the caller returns while the upload keeps retrying in the
-            // background.
-            CheckPostInterruptionAsync().Forget();
+            // background. An upload still running posts this interruption too, so only one runs.
+            if (_postInterruptionTask == null || _postInterruptionTask.IsCompleted)
+                _postInterruptionTask = CheckPostInterruptionAsync();
         }
 
         public async Task CheckPostInterruptionAsync()
