@@ -114,6 +114,30 @@ namespace ObsaVik.Tests
         }
 
         [Fact]
+        public async Task AnInterruptionDuringAnUploadLeavesNoNegativePendingCount()
+        {
+            var post = new TaskCompletionSource<bool>();
+            var pending = new List<int>();
+            ILocalDataService storage; IUserRestService rest;
+            Fake<ILocalDataService>.Create(out storage).On("SaveAsync", a =>
+            {
+                if ((string)a[0] == "PendingInterruption") pending.Add((int)a[1]);
+                return Task.FromResult(true);
+            });
+            var uploads = Fake<IUserRestService>.Create(out rest).On("PostInterruptionCountAsync", a => post.Task);
+            var users = new UserService(storage, rest, null);
+
+            await users.InterruptAsync();
+            await users.InterruptAsync();
+            Assert.Single(uploads.Calls);
+            post.SetResult(true);
+            for (var i = 0; i < 100 && pending.Last() != 0; i++)
+                await Task.Delay(20);
+
+            Assert.Equal(new[] { 1, 2, 1, 0 }, pending);
+        }
+
+        [Fact]
         public void SequentialTestServesQuestionsInIdOrder()
         {
             var service = Serve(QuestionSetCategory.Personality, QuestionSetType.Practice, Q("1.10"), Q("1.2"), Q("1.4.b"), Q("1.4"), Q("1.4.a"));
