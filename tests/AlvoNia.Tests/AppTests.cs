@@ -73,6 +73,28 @@ namespace AlvoNia.Tests
             Assert.Null(users.CurrentUser.FirstName);
         }
 
+        class Configuration : IConfigurationService
+        {
+            public string EndpointFileName => "Endpoint-Missing";
+            public bool UseEmailLinks => false;
+        }
+
+        [Fact]
+        public async System.Threading.Tasks.Task ReadingTheSettingsWithoutTheEndpointAssetFails()
+        {
+            Phone.Start();
+            var configuration = Mvx.Resolve<IConfigurationService>();
+            Mvx.RegisterSingleton<IConfigurationService>(new Configuration());
+            try
+            {
+                await Assert.ThrowsAsync<System.IO.FileNotFoundException>(() => new AlvoNia.Storage.UserDefaultsStorage().Get().WaitAsync(TimeSpan.FromSeconds(10)));
+            }
+            finally
+            {
+                Mvx.RegisterSingleton(configuration);
+            }
+        }
+
         [Fact]
         public void AlertShowsItsMessageAndOkRunsItsAction()
         {

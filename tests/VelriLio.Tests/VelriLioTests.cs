@@ -89,7 +89,7 @@ namespace VelriLio.Tests
                 """,
             ["/questionSets/ir-full/questions"] = $$"""
                 [{"id":"i.1","questionSetId":"ir-full","heroImageUrl":"http://localhost:5080/img/i1.png","options":[{"label":"a","index":0},{"label":"b","index":-1,"imageUrl":"http://localhost:5080/img/i1b.png"}]},
-                 {"id":"i.2","questionSetId":"ir-full","difficulty":0.5,"options":{{Options}}}]
+                 {"id":"i.2","questionSetId":"ir-full","difficulty":0.5,"options":[{"label":"a","index":0,"imageUrl":"http://localhost:5080/img/i2a.png"},{"label":"b","index":-1}]}]
                 """,
             ["/scenarios"] = """[{"id":1,"slug":"s1","label":"One","text":"First"},{"id":2,"slug":"s2","label":"Two","text":"Second"},{"id":3,"slug":"s3","label":"Three","text":"Unused"}]""",
             ["/content"] = """[{"id":"1","slug":"aboutUs","html":"<p>About</p>","type":"page","label":"About","lastUpdated":"today"},{"id":"2","slug":"TnCs","html":"<p>Terms</p>","type":"page","label":"Terms","lastUpdated":"today"}]""",
@@ -167,6 +167,36 @@ namespace VelriLio.Tests
         }
 
         [Fact]
+        public async Task AReopenSetsUpAgainAndRunsTheWritesQueuedWhileClosed()
+        {
+            // A stored list document without its list makes the first open fail part way.
+            var folder = Path.Combine(PCLStorage.FileSystem.LocalStoragePath, _name + ".cblite");
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(Path.Combine(folder, "knownUniversities.json"), """{"_id":"knownUniversities","_rev":"1-a"}""");
+            var questions = new QuestionService(new VelriLio(_name, Rest, new EventLoopScheduler()));
+            Assert.False(await questions.OpenAsync());
+            Couchbase.Lite.Manager.SharedInstance.GetDatabase(_name).GetDocument("knownUniversities").Delete();
+            Assert.True(await questions.OpenAsync());
+            Assert.Equal("<html></html>", await First(questions.AboutZenroZoText()));
+
+            Assert.True(await questions.CloseAsync());
+            var update = questions.UpdateQuestionSetsAsync();
+            Assert.NotSame(update, await Task.WhenAny(update, Task.Delay(1000)));
+            Assert.True(await questions.OpenAsync());
+            Assert.True(await update.WaitAsync(TimeSpan.FromSeconds(10)));
+        }
+
+        [Fact]
+        public async Task AFailedWriteAnswersFalse()
+        {
+            var (questions, _) = await OpenAsync();
+            // With its folder gone, the database's next commit cannot write its files.
+            Directory.Delete(Path.Combine(PCLStorage.FileSystem.LocalStoragePath, _name + ".cblite"), true);
+
+            Assert.False(await questions.UpdateQuestionSetsAsync().WaitAsync(TimeSpan.FromSeconds(10)));
+        }
+
+        [Fact]
         public async Task QuestionSetsAreGroupedByCategory()
         {
             var (questions, _) = await OpenAsync();
@@ -211,6 +241,7 @@ namespace VelriLio.Tests
             Assert.Equal(("image/png", "/img/i1.png"), (stored["i.1"].ImageMediaType, System.Text.Encoding.UTF8.GetString(stored["i.1"].ImageData)));
             Assert.Equal("/img/i1b.png", System.Text.Encoding.UTF8.GetString(stored["i.1"].Options[1].ImageData));
             Assert.False(stored["i.2"].HasCachedImage);
+            Assert.Equal("/img/i2a.png", System.Text.Encoding.UTF8.GetString(stored["i.2"].Options[0].ImageData));
         }
 
         [Fact]

@@ -53,6 +53,9 @@ namespace AlvoNia
         // same process.
         private static bool _servicesStarted;
 
+        // Static too: Forms.ViewInitialized is a static event, so its handler is added once per process.
+        private static bool _viewInitializedHandled;
+
         // As in the base InitializationComplete, only a splash in front goes on, and only once.
         private bool _isResumed, _navigationStarted;
 
@@ -70,15 +73,19 @@ namespace AlvoNia
             // Forms must be initialised before the ViewInitialized handler below can be attached.
             Forms.Init (this, bundle);
 
-            Forms.ViewInitialized += (sender, e) =>
+            if (!_viewInitializedHandled)
             {
-                // Copies the Forms StyleId to the native content description so views carry that
-                // identifier; views without a StyleId keep their own.
-                if (!string.IsNullOrWhiteSpace (e.View.StyleId))
+                _viewInitializedHandled = true;
+                Forms.ViewInitialized += (sender, e) =>
                 {
-                    e.NativeView.ContentDescription = e.View.StyleId;
-                }
-            };
+                    // Copies the Forms StyleId to the native content description so views carry that
+                    // identifier; views without a StyleId keep their own.
+                    if (!string.IsNullOrWhiteSpace (e.View.StyleId))
+                    {
+                        e.NativeView.ContentDescription = e.View.StyleId;
+                    }
+                };
+            }
         }
 
         protected override void OnResume ()

@@ -208,26 +208,26 @@ namespace VelriLio
 
 			document.Update(revision =>
 			{
-				// Option images are written only inside this branch, so they are stored only when
-				// the question's own image is cached.
+				// The question's own image is written when cached; the option images below are written
+				// whether or not it is.
 				if (question.HasCachedImage)
 				{
 					revision.SetAttachment(question.ImageAttachmentName(), question.ImageMediaType, question.ImageData);
+				}
 
-					// Numbering starts at 1 and advances for every option, including ones without
-					// a cached image, so the number always matches the option's position in the
-					// list. DeserialisedOptions counts the same way; for example, the third
-					// option's image is stored as optionImageAttachment3 even if the first two
-					// have none.
-					int optionNumber = 1;
-					foreach (var option in question.Options)
+				// Numbering starts at 1 and advances for every option, including ones without
+				// a cached image, so the number always matches the option's position in the
+				// list. DeserialisedOptions counts the same way; for example, the third
+				// option's image is stored as optionImageAttachment3 even if the first two
+				// have none.
+				int optionNumber = 1;
+				foreach (var option in question.Options)
+				{
+					if (option.HasCachedImage)
 					{
-						if (option.HasCachedImage)
-						{
-							revision.SetAttachment(option.ImageAttachmentName(optionNumber), option.ImageMediaType, option.ImageData);
-						}
-						optionNumber++;
+						revision.SetAttachment(option.ImageAttachmentName(optionNumber), option.ImageMediaType, option.ImageData);
 					}
+					optionNumber++;
 				}
 				return true;
 			});

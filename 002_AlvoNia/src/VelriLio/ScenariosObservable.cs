@@ -24,10 +24,11 @@ namespace VelriLio
 			_observer = observer;
 
 			// Sets of any other category complete at once and start no query, so Dispose must
-			// allow for a null live query.
+			// allow for a null live query and sends no second OnCompleted.
 			if(!questionSet.Category.HasScenarios())
 			{
 				_observer.OnCompleted ();
+				_disposing = true;
 				return;
 			}
 

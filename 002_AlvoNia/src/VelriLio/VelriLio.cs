@@ -179,11 +179,11 @@ namespace VelriLio
         #endregion
 
         #region Scheduling helpers
-        IDisposable ScheduleActionSafely(Action action)
+        IDisposable ScheduleActionSafely(Action action, IObserver<bool> result = null)
         {
             // Each write waits until the database has been opened at least once, so updates queued
             // before OpenAsync are held, not lost. Exceptions are reported to Insights and
-            // swallowed, so they never reach the caller.
+            // swallowed, so they never reach the caller; a caller's result is answered with false.
             return _scheduler.Schedule(async () =>
             {
                 // The task only ever completes with true here, so the else branch only reports a
@@ -198,6 +198,8 @@ namespace VelriLio
                     catch (Exception ex)
                     {
                         Insights.Report(ex);
+                        result?.OnNext(false);
+                        result?.OnCompleted();
                     }
                 }
                 else
@@ -212,7 +214,8 @@ namespace VelriLio
         {
             // Open and close bypass the readiness wait because OpenAsync is what marks the
             // database as ready. Waiting here would block the scheduler forever. A failure answers
-            // the caller's result with false, so its task does not wait forever.
+            // the caller's result with false, so its task does not wait forever, and leaves the
+            // database unset, so the next open sets it up again.
             return _scheduler.Schedule(() =>
             {
                 try
@@ -223,6 +226,7 @@ namespace VelriLio
                 {
                     LogService.SharedLogService.Error(string.Format("Database action raised exception {0}", ex));
                     Insights.Report(ex);
+                    _db = null;
                     result.OnNext(false);
                     result.OnCompleted();
                 }
@@ -795,10 +799,10 @@ namespace VelriLio
                     return retval;
                 });
                 // The result is only pushed if the action runs without throwing. An exception is
-                // swallowed by ScheduleActionSafely and the task never completes.
+                // swallowed by ScheduleActionSafely, which answers false.
                 observableResult.OnNext(transactionResult);
                 observableResult.OnCompleted();
-            });
+            }, observableResult);
             return observableResult.ToTask();
         }
 
@@ -845,7 +849,7 @@ namespace VelriLio
                 });
                 observableResult.OnNext(transactionResult);
                 observableResult.OnCompleted();
-            });
+            }, observableResult);
             return observableResult.ToTask();
         }
 
@@ -917,7 +921,7 @@ namespace VelriLio
                 });
                 observableResult.OnNext(transactionResult);
                 observableResult.OnCompleted();
-            });
+            }, observableResult);
             return observableResult.ToTask();
         }
 
@@ -938,14 +942,15 @@ namespace VelriLio
                 foreach (var content in contents)
                 {
                     // A slug not set up at open gets a new stream, but only after this runs.
-                    // Readers asking earlier get an error.
+                    // Readers asking earlier get an error. The stream goes into a copy, so readers
+                    // on other threads never see the dictionary change under them.
                     if (_pages.ContainsKey(content.Slug))
                     {
                         _pages[content.Slug].OnNext(content.Html);
                     }
                     else
                     {
-                        _pages.Add(content.Slug, new BehaviorSubject<string>(content.Html));
+                        _pages = new Dictionary<string, ISubject<string>>(_pages) { { content.Slug, new BehaviorSubject<string>(content.Html) } };
                     }
                 }
             });
@@ -1012,7 +1017,7 @@ namespace VelriLio
                 });
                 observableResult.OnNext(transactionResult);
                 observableResult.OnCompleted();
-            });
+            }, observableResult);
             return observableResult.ToTask();
         }
 
@@ -1112,7 +1117,7 @@ namespace VelriLio
                 observableResult.OnNext(true);
                 observableResult.OnCompleted();
 
-            });
+            }, observableResult);
             return observableResult.ToTask();
         }
 

@@ -47,13 +47,14 @@ namespace AlvoNia.Renderers
                 return;
             }
 
-            if (Element.Source != null)
+            var source = Element.Source;
+            if (source != null)
             {
-                var result = await LoadImageSourceAsync(Element.Source);
+                var result = await LoadImageSourceAsync(source);
 
                 // Checked again after the await, since the native view may be gone once loading
-                // finishes.
-                if (Control == null)
+                // finishes, or the source changed and its own load sets the background.
+                if (Control == null || Element?.Source != source)
                 {
                     return;
                 }

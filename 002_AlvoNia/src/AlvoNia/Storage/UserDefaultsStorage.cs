@@ -38,17 +38,21 @@ namespace AlvoNia.Storage
                 var observableResult = new AsyncSubject<UserDefaultProperties> ();
                 _scheduler.Schedule (() =>
                 {
-                    UserDefaultProperties properties = new UserDefaultProperties ();
-                    // Order matters only for the endpoint read, which resolves the configuration
-                    // service and opens an asset; if it throws, OnNext is never called and the
-                    // awaiting caller waits forever.
-                    ReadBootState (ref properties);
-                    ReadUserState (ref properties);
-                    ReadEndpoint (ref properties);
-                    ReadAccessToken (ref properties);
-                    ReadUserId (ref properties);
-                    observableResult.OnNext (properties);
-                    observableResult.OnCompleted ();
+                    try {
+                        UserDefaultProperties properties = new UserDefaultProperties ();
+                        // Order matters only for the endpoint read, which resolves the configuration
+                        // service and opens an asset; if it throws, the awaiting caller gets the
+                        // exception.
+                        ReadBootState (ref properties);
+                        ReadUserState (ref properties);
+                        ReadEndpoint (ref properties);
+                        ReadAccessToken (ref properties);
+                        ReadUserId (ref properties);
+                        observableResult.OnNext (properties);
+                        observableResult.OnCompleted ();
+                    } catch (Exception e) {
+                        observableResult.OnError (e);
+                    }
                 });
                 UserDefaultProperties result = await observableResult;
                 return result;
