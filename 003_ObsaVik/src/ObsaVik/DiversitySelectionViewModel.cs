@@ -65,7 +65,7 @@ namespace ObsaVik
 
 			// Items is replaced and raised when the data arrives, and an unknown category leaves
 			// observableData null.
-			_disposeBag.Add(observableData.Subscribe(x => { _items = x.ToList<string>(); RaisePropertyChanged("Items"); }));
+			_disposeBag.Add(observableData.Subscribe(x => SetProperty(ref _items, x.ToList<string>(), nameof(Items))));
 
 		}
 

@@ -514,13 +514,13 @@ namespace ObsaVik.ViewModels
 			// the user's choice is tracked by scenario not by test
 			if (Category.HasScenarios())
 			{
-				// After the last scenario the test goes to its results, and no countdown follows.
-				bool hasNextScenario = _scenarioIndex + 1 < _scenarios.Count();
+				var scenarioIndex = _scenarioIndex;
 
 				GoToNextScenario();
 
-				// Restarts the per-question countdown for the new scenario.
-				if (hasNextScenario)
+				// Restarts the per-question countdown for the new scenario; after the last one the
+				// test has gone to its results, and no countdown follows.
+				if (_scenarioIndex != scenarioIndex)
 				{
 					StartTimer();
 				}
