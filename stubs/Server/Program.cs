@@ -1,5 +1,5 @@
 // Stands in for the app's back end, which cannot be had: the routes the client's RestService
-// (003_ObsaVik/src/ObsaVik/RestService.cs, route table at its top) calls, doing the real work on the data in data/ and on
+// (ObsaVik/src/ObsaVik/RestService.cs, route table at its top) calls, doing the real work on the data in data/ and on
 // accounts kept in a runtime state folder. Options: --port (default 5080), --state (default <temp>/AlvoNiaServer),
 // --data (default data/ beside the binary). Listens on 127.0.0.1 only.
 using System;

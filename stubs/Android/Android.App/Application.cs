@@ -14,7 +14,7 @@ namespace Android.App
         static string s_appFolder, s_dataFolder;
 
         /// <summary>
-        /// The app's project folder (002_AlvoNia: AndroidManifest.xml, Assets, Resources): found by walking up from
+        /// The app's project folder (AlvoNia: AndroidManifest.xml, Assets, Resources): found by walking up from
         /// the running binary to the repository, or set by the launcher.
         /// </summary>
         public static string AppFolder
@@ -22,8 +22,8 @@ namespace Android.App
             get
             {
                 for (var dir = AppContext.BaseDirectory; s_appFolder == null && dir != null; dir = Path.GetDirectoryName(dir))
-                    if (File.Exists(Path.Combine(dir, "002_AlvoNia", "AndroidManifest.xml")))
-                        s_appFolder = Path.Combine(dir, "002_AlvoNia");
+                    if (File.Exists(Path.Combine(dir, "AlvoNia", "AndroidManifest.xml")))
+                        s_appFolder = Path.Combine(dir, "AlvoNia");
                 return s_appFolder;
             }
             set { s_appFolder = value; }

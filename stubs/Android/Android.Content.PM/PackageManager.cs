@@ -12,7 +12,7 @@ namespace Android.Content.PM
         static readonly XNamespace s_android = "http://schemas.android.com/apk/res/android";
         static PackageInfo s_manifest;
 
-        /// <summary>The package and version that 002_AlvoNia/AndroidManifest.xml declares.</summary>
+        /// <summary>The package and version that AlvoNia/AndroidManifest.xml declares.</summary>
         internal static PackageInfo Manifest
         {
             get

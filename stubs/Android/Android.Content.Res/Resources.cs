@@ -1,5 +1,5 @@
 // Stand-in for Android.Content.Res.Resources and AssetManager: a phone's display, the app's resource ids (read from
-// the Resource class its [ResourceDesigner] names) and its assets, read from 002_AlvoNia/Assets.
+// the Resource class its [ResourceDesigner] names) and its assets, read from AlvoNia/Assets.
 using System;
 using System.IO;
 using System.Linq;

@@ -1,5 +1,5 @@
 // Stand-in for Android.Views.LayoutInflater: builds views from the app's layout files in
-// 002_AlvoNia/Resources/layout, giving each view the id the app's Resource class has for its android:id.
+// AlvoNia/Resources/layout, giving each view the id the app's Resource class has for its android:id.
 using System;
 using System.IO;
 using System.Xml.Linq;
