@@ -47,15 +47,13 @@ namespace AlvoNia
         int ConvertPixelsToDp (Context context, int pixelValue)
         {
             var scale = context.Resources.DisplayMetrics.Density;
-            int dps = (int)(pixelValue / scale);
-            return dps;
+            return (int)(pixelValue / scale);
         }
 
         int ConvertPixelsToDp (Context context, float pixelValue)
         {
             var scale = context.Resources.DisplayMetrics.Density;
-            int dps = (int)(pixelValue / scale);
-            return dps;
+            return (int)(pixelValue / scale);
         }
 
         private GoogleAnalyticsService _analyticsService;

@@ -21,7 +21,7 @@ namespace AlvoNia.Renderers
             if (Control != null)
             {
                 // Fixes font issue, but not cursor issue
-                ((TextView)Control).Typeface = null;
+                Control.Typeface = null;
             }
 
             base.OnDraw(canvas);

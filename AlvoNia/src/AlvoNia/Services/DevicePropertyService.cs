@@ -24,11 +24,10 @@ namespace AlvoNia.Services
             get {
                 // Small means at most 365 dp wide and at most 600 dp tall; for example 360 by 592
                 // dp is small, 360 by 640 dp is not.
-                var hasSmallScreenSize = ScreenWidthDP <= 365
+                return ScreenWidthDP <= 365
                     /*if screen width dp is smaller than iPhone 6 then 
                     it has a small screen*/
                     && !(ScreenHeightDP > 600);
-                return hasSmallScreenSize;
             }
         }
     }

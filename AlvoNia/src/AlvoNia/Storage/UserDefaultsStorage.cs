@@ -54,13 +54,11 @@ namespace AlvoNia.Storage
                         observableResult.OnError (e);
                     }
                 });
-                UserDefaultProperties result = await observableResult;
-                return result;
+                return await observableResult;
             }
 
             public async Task<bool> Persist (UserDefaultProperties userDefaults)
             {
-                bool result = false;
                 var observableResult = new AsyncSubject<bool> ();
                 _scheduler.Schedule (() =>
                 {
@@ -87,8 +85,7 @@ namespace AlvoNia.Storage
                     observableResult.OnNext (edit.Commit ());
                     observableResult.OnCompleted ();
                 });
-                result = await observableResult;
-                return result;
+                return await observableResult;
             }
 
             private void ReadUserState (ref UserDefaultProperties userDefaultProperties)
