@@ -65,11 +65,11 @@ namespace AlvoNia.Helpers
 								dialog.Window.RequestFeature(WindowFeatures.NoTitle);
 								dialog.SetContentView(Resource.Layout.activity_message);
 
-								var tv1 = dialog.FindViewById(Resource.Id.msgTitle) as TextView;
-								tv1.Text = ObsaVik.SimpleStrings.Warning;
+								var titleView = dialog.FindViewById(Resource.Id.msgTitle) as TextView;
+								titleView.Text = ObsaVik.SimpleStrings.Warning;
 
-								var tv2 = dialog.FindViewById(Resource.Id.msgText) as TextView;
-								tv2.Text = viewModel.AlertMessageBeforeClose;
+								var messageView = dialog.FindViewById(Resource.Id.msgText) as TextView;
+								messageView.Text = viewModel.AlertMessageBeforeClose;
 								var btn = dialog.FindViewById(Resource.Id.actOneButton) as Android.Widget.Button;
 								btn.Text = ObsaVik.SimpleStrings.MessageAlertDismissButtonText;
 								// Confirming restores interrupt checks, lets the view model run

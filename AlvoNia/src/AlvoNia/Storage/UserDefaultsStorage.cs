@@ -122,11 +122,11 @@ namespace AlvoNia.Storage
                 var configurationService = Mvx.Resolve<IConfigurationService> ();
                 // The endpoint comes from a bundled asset named by the configuration service, for
                 // example a name of prod reads prod.json, not from preferences.
-                string start = $"{configurationService.EndpointFileName}.json";
+                string endpointFileName = $"{configurationService.EndpointFileName}.json";
                 string json;
                 // Assets.Open throws when the file is absent, and that exception stops the whole
                 // Get.
-                using (var source = new StreamReader(Android.App.Application.Context.Assets.Open(start))) {
+                using (var source = new StreamReader(Android.App.Application.Context.Assets.Open(endpointFileName))) {
                     json = source.ReadToEnd().Trim();
                 }
                 var endpointSetting = Newtonsoft.Json.JsonConvert.DeserializeObject<AlvoNia.Models.Endpoint>(json);

@@ -17,10 +17,10 @@ namespace Renledor.Services
 		/// </summary>
 		public Task<T> Cache<T>(Func<Task<T>> taskFunc, string key, Func<T, bool> keepPredicate, bool forceStart = false)
 		{
-			Task gtask = null;
-			_tasks.TryGetValue (key, out gtask);
+			Task cachedTask = null;
+			_tasks.TryGetValue (key, out cachedTask);
 
-			var task = gtask as Task<T>;
+			var task = cachedTask as Task<T>;
 
 			if (task == null
 				|| task.IsFaulted
@@ -32,14 +32,14 @@ namespace Renledor.Services
 				&& !keepPredicate (task.Result)) {
 				// Have to remove before re adding else
 				// will always remove new task instead
-				_tasks.TryRemove (key, out gtask);
+				_tasks.TryRemove (key, out cachedTask);
 				task = taskFunc ();
 				_tasks.TryAdd (key, task);	
 			} else if (task.IsCompleted
 				&& forceStart) {
 				// Have to remove before re adding else
 				// will always remove new task instead
-				_tasks.TryRemove (key, out gtask);
+				_tasks.TryRemove (key, out cachedTask);
 				task = taskFunc ();
 				_tasks.TryAdd (key, task);
 			}
@@ -53,10 +53,10 @@ namespace Renledor.Services
 		/// </summary>
 		public T Cache<T>(Func<T> taskFunc, string key, bool forceStart = false) where T : Task
 		{
-			Task gtask = null;
-			_tasks.TryGetValue (key, out gtask);
+			Task cachedTask = null;
+			_tasks.TryGetValue (key, out cachedTask);
 
-			var task = gtask as T;
+			var task = cachedTask as T;
 
 			if (task == null
 				|| task.IsFaulted

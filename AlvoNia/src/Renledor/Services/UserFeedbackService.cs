@@ -115,16 +115,16 @@ namespace Renledor.Services
             TextView messageTextView = dialog.FindViewById(Resource.Id.alert_message) as TextView;
             messageTextView.Text = details.Message;
 
-            Android.Widget.Button button2 = dialog.FindViewById(Resource.Id.reviewLinkButton) as Android.Widget.Button;
+            Android.Widget.Button linkButton = dialog.FindViewById(Resource.Id.reviewLinkButton) as Android.Widget.Button;
             // The link button appears only when both the label and the URL are non-empty.
             if (string.IsNullOrEmpty(details.LinkLabel) || string.IsNullOrEmpty(details.LinkUrlString))
             {
-                button2.Visibility = ViewStates.Gone;
+                linkButton.Visibility = ViewStates.Gone;
             } else
             { 
-                button2.Visibility = ViewStates.Visible;
-                button2.Text = details.LinkLabel;
-                button2.Click += (sender, e) =>
+                linkButton.Visibility = ViewStates.Visible;
+                linkButton.Text = details.LinkLabel;
+                linkButton.Click += (sender, e) =>
                 {
                     // LinkAction runs before the URL opens, so if it throws, the URL is not
                     // opened. Errors are logged, and the dialog is dismissed either way.
