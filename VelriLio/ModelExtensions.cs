@@ -26,7 +26,7 @@ namespace VelriLio
 		const string _showInterruptionsScreenKey = "showInterruptionsScreen";
 		const string _showDoneScreenKey = "showDoneScreen";
 		const string _normGroupMeanKey = "normGroupMean";
-		const string _normGroupMeanSD = "normGroupSD";
+		const string _normGroupSDKey = "normGroupSD";
 		const string _timePerQuestionKey = "timePerQuestion";
 		const string _questionsPerTestKey = "questionsPerTest";
 		const string _guestPermittedKey = "guestPermitted";
@@ -113,7 +113,7 @@ namespace VelriLio
 				revision.Properties.SetIfExists(_questionSetTypeKey, questionSet.Type.ToString());
 				revision.Properties.SetIfExists(_algorithmKey, questionSet.Algorithm);
 				revision.Properties.SetIfExists(_normGroupMeanKey, questionSet.NormGroupMean);
-				revision.Properties.SetIfExists(_normGroupMeanSD, questionSet.NormGroupSD);
+				revision.Properties.SetIfExists(_normGroupSDKey, questionSet.NormGroupSD);
 				revision.Properties.SetIfExists(_timePerQuestionKey, questionSet.TimePerQuestion);
 				revision.Properties.SetIfExists(_questionsPerTestKey, questionSet.QuestionsPerTest);
 				revision.Properties.SetIfExists(_scoresKey, questionSet.Scores);
@@ -146,7 +146,7 @@ namespace VelriLio
 			document.UserProperties.AssignIfExists(ref questionSet.TestId, _testIdKey);
 			document.UserProperties.AssignIfExists(ref questionSet.Algorithm, _algorithmKey);
 			document.UserProperties.AssignIfExists(ref questionSet.NormGroupMean, _normGroupMeanKey);
-			document.UserProperties.AssignIfExists(ref questionSet.NormGroupSD, _normGroupMeanSD);
+			document.UserProperties.AssignIfExists(ref questionSet.NormGroupSD, _normGroupSDKey);
 			document.UserProperties.AssignIfExists(ref questionSet.TimePerQuestion, _timePerQuestionKey);
 			document.UserProperties.AssignIfExists(ref questionSet.QuestionsPerTest, _questionsPerTestKey);
 			document.UserProperties.AssignIfExists(ref questionSet.GuestPermitted, _guestPermittedKey);

@@ -247,8 +247,7 @@ namespace VelriLio
 
 				var persistProgress = _database.ImagePersistProgress;
 
-				var combinedProgress =
-					downloadProgress.CombineLatest (persistProgress, (d, p) => {
+				return downloadProgress.CombineLatest (persistProgress, (d, p) => {
 						var progress = new Progress { Current = d.Current + p.Current };
 
 						// While the persist total is still 0, it is assumed to match the download
@@ -262,8 +261,6 @@ namespace VelriLio
 
 						return progress;
 					});
-
-				return combinedProgress;
 			}
 		}
 

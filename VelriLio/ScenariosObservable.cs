@@ -93,10 +93,10 @@ namespace VelriLio
 			
 			foreach (var row in rows)
 			{
-				var s = ScenarioFromDocument(row.Document);
+				var scenario = ScenarioFromDocument(row.Document);
 
 				// Scenarios with no matching questions are dropped.
-				if (s.Questions != null && s.Questions.Count() > 0)
+				if (scenario.Questions != null && scenario.Questions.Count() > 0)
 					scenarios.Add(ScenarioFromDocument(row.Document));
 			}
 

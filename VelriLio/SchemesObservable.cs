@@ -42,17 +42,17 @@ namespace VelriLio
 				// Fancy removal of soft delete
 				Scheme scheme = SchemeFromDocument (row.Document);
 				// Soft-deleted schemes are kept only when the user applied to them.
-				bool applied = !scheme.Deleted || scheme.UserApplied;
-				if (applied) {
+				bool keep = !scheme.Deleted || scheme.UserApplied;
+				if (keep) {
 					schemes.Add(SchemeFromDocument(row.Document));
 				}
 			}
 
 			// Sorted lazily; the ordering runs each time the observer enumerates it.
-			var json = schemes.OrderByDescending (scheme => scheme.WeightingScore);
+			var sortedSchemes = schemes.OrderByDescending (scheme => scheme.WeightingScore);
 
 			// Sent even when empty, unlike the question and scenario lists.
-			_observer.OnNext(json);
+			_observer.OnNext(sortedSchemes);
 		}
 
 		void LiveQueryFired(object sender, QueryChangeEventArgs changed)
