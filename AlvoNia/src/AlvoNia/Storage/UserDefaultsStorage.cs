@@ -54,13 +54,11 @@ namespace AlvoNia.Storage
                         observableResult.OnError (e);
                     }
                 });
-                UserDefaultProperties result = await observableResult;
-                return result;
+                return await observableResult;
             }
 
             public async Task<bool> Persist (UserDefaultProperties userDefaults)
             {
-                bool result = false;
                 var observableResult = new AsyncSubject<bool> ();
                 _scheduler.Schedule (() =>
                 {
@@ -87,8 +85,7 @@ namespace AlvoNia.Storage
                     observableResult.OnNext (edit.Commit ());
                     observableResult.OnCompleted ();
                 });
-                result = await observableResult;
-                return result;
+                return await observableResult;
             }
 
             private void ReadUserState (ref UserDefaultProperties userDefaultProperties)
@@ -125,11 +122,11 @@ namespace AlvoNia.Storage
                 var configurationService = Mvx.Resolve<IConfigurationService> ();
                 // The endpoint comes from a bundled asset named by the configuration service, for
                 // example a name of prod reads prod.json, not from preferences.
-                string start = $"{configurationService.EndpointFileName}.json";
+                string endpointFileName = $"{configurationService.EndpointFileName}.json";
                 string json;
                 // Assets.Open throws when the file is absent, and that exception stops the whole
                 // Get.
-                using (var source = new StreamReader(Android.App.Application.Context.Assets.Open(start))) {
+                using (var source = new StreamReader(Android.App.Application.Context.Assets.Open(endpointFileName))) {
                     json = source.ReadToEnd().Trim();
                 }
                 var endpointSetting = Newtonsoft.Json.JsonConvert.DeserializeObject<AlvoNia.Models.Endpoint>(json);
