@@ -285,7 +285,7 @@ namespace MvvmCross.Core.ViewModels
 
         /// <summary>
         /// By name, ignoring case. A lone class parameter is built and filled property by property; a lone simple
-        /// parameter with no name match takes the only value there is (a wrapped value such as gp&lt;T&gt;).
+        /// parameter with no name match takes the only value there is (a wrapped value such as NavigationParameter&lt;T&gt;).
         /// </summary>
         static object Argument(ParameterInfo parameter, int count, IDictionary<string, string> values)
         {

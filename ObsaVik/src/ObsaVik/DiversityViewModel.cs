@@ -81,7 +81,7 @@ namespace ObsaVik
 						{
 							// An unmatched name yields the enum default.
 							DiversityCategory divCat = typedItem.GetCategoryFromString<DiversityCategory>();
-							ShowViewModel<DiversitySelectionViewModel>(new gp<DiversityCategory>(divCat));
+							ShowViewModel<DiversitySelectionViewModel>(new NavigationParameter<DiversityCategory>(divCat));
 						}
 					);
 				}

@@ -3,9 +3,9 @@ namespace DORTALIX.ViewModels
     /// <summary>
     /// Wraps one navigation parameter; the view-model loader hands Value to a one-parameter Init.
     /// </summary>
-    public class gp<T>
+    public class NavigationParameter<T>
     {
-        public gp(T value)
+        public NavigationParameter(T value)
         {
             Value = value;
         }
