@@ -112,7 +112,7 @@ namespace Renledor.Services
             {
                 get
                 {
-                    return UserProfileProperties as IDictionary<string, object>;
+                    return UserProfileProperties;
                 }
             }
 
@@ -120,7 +120,7 @@ namespace Renledor.Services
             {
                 get
                 {
-                    return UserProfileProperties as IDictionary<string, object>;
+                    return UserProfileProperties;
                 }
             }
 
@@ -233,7 +233,7 @@ namespace Renledor.Services
                 get
                 {
                     var dto = Mapper.Map<UserDto>(this);
-                    var dictionary = dto.AsPostDictionary() as IDictionary<string, object>;
+                    var dictionary = dto.AsPostDictionary();
 
                     // The interruption count is removed so that posting the profile cannot
                     // overwrite the server's count; it goes only through
