@@ -28,15 +28,15 @@ namespace ObsaVik.ResponseTypes
 		/// <summary>
 		/// Fields whose key is missing keep the defaults of a new Page.
 		/// </summary>
-		ObsaVik.ModelTypes.Page Build (Dictionary<string, object> questionJson)
+		ObsaVik.ModelTypes.Page Build (Dictionary<string, object> pageJson)
 		{
 			ObsaVik.ModelTypes.Page page = new ObsaVik.ModelTypes.Page ();
-			questionJson.AssignIfExists (ref page.Id, _idKey);
-			questionJson.AssignIfExists (ref page.Slug, _slugKey);
-			questionJson.AssignIfExists (ref page.Html, _htmlKey);
-			questionJson.AssignIfExists (ref page.Type, _contentTypeKey);
-			questionJson.AssignIfExists (ref page.Label, _labelKey);
-			questionJson.AssignIfExists (ref page.LastUpdated, _lastUpdatedKey);
+			pageJson.AssignIfExists (ref page.Id, _idKey);
+			pageJson.AssignIfExists (ref page.Slug, _slugKey);
+			pageJson.AssignIfExists (ref page.Html, _htmlKey);
+			pageJson.AssignIfExists (ref page.Type, _contentTypeKey);
+			pageJson.AssignIfExists (ref page.Label, _labelKey);
+			pageJson.AssignIfExists (ref page.LastUpdated, _lastUpdatedKey);
 
 			return page;
 		}
@@ -52,7 +52,7 @@ namespace ObsaVik.ResponseTypes
 			{
 				var jsonResponse = JsonConvert.DeserializeObject<List<Dictionary<string, object>>> (responseString);
 
-				Pages = jsonResponse.Select (objnDict => Build (objnDict)).ToList ();
+				Pages = jsonResponse.Select (pageDict => Build (pageDict)).ToList ();
 			}
 			else
 			{

@@ -28,7 +28,7 @@ namespace ObsaVik.ResponseTypes
                 // Each indexer throws if its key is absent, so all four fields must be in a
                 // successful reply.
                 AccessToken = JsonUtility.JObjectOrDotNetConversion<string>(responseObject[_guestUserAccessTokenKey]);
-                UserId = JsonUtility.JObjectOrDotNetConversion<string>(responseObject[_signupResponseUserIdKey]);
+                UserId = JsonUtility.JObjectOrDotNetConversion<string>(responseObject[_userIdKey]);
                 EmailAddress = JsonUtility.JObjectOrDotNetConversion<string>(responseObject[_emailAddressKey]);
                 UserType = JsonUtility.JObjectOrDotNetConversion<string>(responseObject[_userTypeKey]);
             }
@@ -57,7 +57,7 @@ namespace ObsaVik.ResponseTypes
         #region Constant Declarations
 
         private const string _guestUserAccessTokenKey = "accessToken";
-        private const string _signupResponseUserIdKey = "id";
+        private const string _userIdKey = "id";
         private const string _emailAddressKey = "email";
         private const string _userTypeKey = "userType";
 
