@@ -184,9 +184,7 @@ namespace ObsaVik
 			int observedScore = ObservedScore;
 			int maxPossibleScore = MaximumPossibleScoreSoFar;
 
-			double raschAbilityEstimate = _statisticsService.RaschAbilityEstimate(mean, sampleVariance, observedScore, maxPossibleScore);
-
-			return raschAbilityEstimate;
+			return _statisticsService.RaschAbilityEstimate(mean, sampleVariance, observedScore, maxPossibleScore);
 		}
 
 		private int MaximumPossibleScoreSoFar

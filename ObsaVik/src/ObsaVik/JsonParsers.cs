@@ -42,8 +42,7 @@ namespace ObsaVik {
                 var parsedDictionary = JsonConvert.DeserializeObject<Dictionary<string, object>>(content);
                 var errorDictionary = parsedDictionary[s_errorKey] as JObject;
 
-                var errorMessageString = errorDictionary[s_messageKey].ToObject<string>();
-                return errorMessageString;
+                return errorDictionary[s_messageKey].ToObject<string>();
             } catch (Exception e) {
                 Debug.WriteLine ("{0} Exception caught. in {1}", e.Message, MethodBase.GetCurrentMethod().Name);
                 return content;

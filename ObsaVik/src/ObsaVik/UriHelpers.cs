@@ -31,13 +31,11 @@ namespace ObsaVik {
             var code = queryParams [s_codeKey];
             var userId = queryParams [s_userIdKey];
 
-            var activationCode = new ActivationCode {
+            return new ActivationCode {
                 Endpoint = endpoint,
                 Code = code,
                 UserId = userId
             };
-
-            return activationCode;
         }
 
         public static String ParseResetPasswordUri (Uri resetPasswordUri)
@@ -45,9 +43,7 @@ namespace ObsaVik {
 			var queryParams = HttpUtility.ParseQueryString(resetPasswordUri.Query);
 
 			// Returns null when the link has no token parameter.
-			var token = queryParams [s_tokenKey];
-
-			return token;
+			return queryParams [s_tokenKey];
         }
     }
 }

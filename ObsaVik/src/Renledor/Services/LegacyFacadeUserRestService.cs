@@ -204,9 +204,7 @@ namespace Renledor.Services
 
             public User CreateUser()
             {
-                var user = Mapper.Map<User>(this);
-
-                return user;
+                return Mapper.Map<User>(this);
             }
 
             /// <summary>

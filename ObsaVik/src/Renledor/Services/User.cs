@@ -27,9 +27,7 @@ namespace Renledor.Services
         /// </summary>
         public bool IsLocked()
         {
-            int count = InterruptionCount;
-
-            return count >= InterruptionCountForLocking;
+            return InterruptionCount >= InterruptionCountForLocking;
         }
 
         //maths gcse grade

@@ -92,7 +92,7 @@ namespace Renledor.Services
 		{
 			// Id, activation fields, Activated and DateCreated are left out, so the post never
 			// sends them.
-			IDictionary<string, object> dict = new Dictionary<string, object>
+			return new Dictionary<string, object>
 			{
 				{"firstName", FirstName},
 				{"lastName", LastName},
@@ -121,8 +121,6 @@ namespace Renledor.Services
 				{"postGraduateDegreeYear",PostGraduateDegreeYear},
 				{"postGraduateDegreeSubjectText",PostGraduateDegreeSubjectText}
 			};
-
-			return dict;
 		}
 
 	}
