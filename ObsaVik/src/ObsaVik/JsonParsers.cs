@@ -118,13 +118,13 @@ namespace ObsaVik {
         /// </summary>
         private static List<string> ParseListFromSlugResponse (string content, string slug) {
 
-            var parsedDictionary = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(content);
+            var parsedEntries = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(content);
 
             var entryInDictionary = 
-                from parsedList in parsedDictionary
-                where parsedList.ContainsKey(s_slugKey) && slug == parsedList [s_slugKey] as string
+                from parsedEntry in parsedEntries
+                where parsedEntry.ContainsKey(s_slugKey) && slug == parsedEntry [s_slugKey] as string
 
-                    let listEntries = parsedList [s_dataKey] as JContainer
+                    let listEntries = parsedEntry [s_dataKey] as JContainer
 
                 select (from u in listEntries select JsonUtility.JObjectOrDotNetConversion<string>(u));
 

@@ -54,13 +54,13 @@ namespace ObsaVik.ModelTypes
             return type;
         }
 
-        public static QuestionSetCategory ToCategory(string typeString)
+        public static QuestionSetCategory ToCategory(string categoryString)
         {
-            var type = QuestionSetCategory.CriticalThinking;
+            var category = QuestionSetCategory.CriticalThinking;
             // Same as ToType: on failure the result is the enum's zero value, not necessarily
             // CriticalThinking, and a null string throws.
-            Enum.TryParse<QuestionSetCategory>(typeString.Replace(" ", string.Empty), out type);
-            return type;
+            Enum.TryParse<QuestionSetCategory>(categoryString.Replace(" ", string.Empty), out category);
+            return category;
         }
     }
 }
