@@ -61,7 +61,7 @@ namespace ObsaVik.ViewModels {
             // a live bag to join.
             _disposeBag.Dispose();
             _disposeBag = new DisposeBag();
-            await _taskCacheService.Cache(_questionService.UpdateRequiredProfileStaticDataAsync, "b", TaskCacheServiceKeys.SuccessPredicate, false);
+            await _taskCacheService.Cache(_questionService.UpdateRequiredProfileStaticDataAsync, TaskCacheServiceKeys.QuestionServiceUpdateRequiredProfileStaticData, TaskCacheServiceKeys.SuccessPredicate, false);
         }
 
         void PostActivationCode() {

@@ -36,7 +36,7 @@ namespace ObsaVik.ViewModels
 
         public async Task Init(bool initialJourney)
         {
-            await _taskCacheService.Cache(() => _questionService.UpdateRequiredProfileStaticDataAsync(), "b",
+            await _taskCacheService.Cache(() => _questionService.UpdateRequiredProfileStaticDataAsync(), TaskCacheServiceKeys.QuestionServiceUpdateRequiredProfileStaticData,
                                           TaskCacheServiceKeys.SuccessPredicate, false);
 
             BaseInit(initialJourney);

@@ -248,7 +248,7 @@ namespace ObsaVik.ViewModels
 
             // Content pages are refreshed before Settings opens; history is updated only after
             // this await completes.
-            await _taskCacheService.Cache(_questionService.UpdateContentPagesAsync, "f", TaskCacheServiceKeys.SuccessPredicate);
+            await _taskCacheService.Cache(_questionService.UpdateContentPagesAsync, TaskCacheServiceKeys.QuestionServiceUpdateContentPages, TaskCacheServiceKeys.SuccessPredicate);
 
             AddToHistory(BottomBarPage.Settings);
             ShowViewModel<SettingsViewModel>(null, s_navigationBundle);

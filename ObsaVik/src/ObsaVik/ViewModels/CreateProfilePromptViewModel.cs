@@ -118,7 +118,7 @@ namespace ObsaVik.ViewModels
 
           // Cached under key "b" without forcing a refresh, so a result that passes the success
           // predicate is reused on later visits.
-          _hasRequiredData = await _taskCacheService.Cache<bool>(_questionService.UpdateRequiredProfileStaticDataAsync, "b", keepPredicate: TaskCacheServiceKeys.SuccessPredicate, forceStart: false);
+          _hasRequiredData = await _taskCacheService.Cache<bool>(_questionService.UpdateRequiredProfileStaticDataAsync, TaskCacheServiceKeys.QuestionServiceUpdateRequiredProfileStaticData, keepPredicate: TaskCacheServiceKeys.SuccessPredicate, forceStart: false);
 
             // If the data is missing, the profile screens cannot be shown, so the user is alerted
             // and sent straight to the tests.

@@ -175,8 +175,8 @@ namespace ObsaVik.ViewModels
 							HandleSuccess(res.Scores);
 							// Removing key "a" before caching again makes the update task start
 							// afresh instead of returning an earlier cached result.
-							_services.TaskCacheService.Remove("a");
-							_services.TaskCacheService.Cache(_services.QuestionService.UpdateQuestionSetsAsync, "a", Renledor.Services.TaskCacheServiceKeys.SuccessPredicate, false).Forget();
+							_services.TaskCacheService.Remove(Renledor.Services.TaskCacheServiceKeys.QuestionServiceUpdateQuestionSets);
+							_services.TaskCacheService.Cache(_services.QuestionService.UpdateQuestionSetsAsync, Renledor.Services.TaskCacheServiceKeys.QuestionServiceUpdateQuestionSets, Renledor.Services.TaskCacheServiceKeys.SuccessPredicate, false).Forget();
 						}
 						else
 						{

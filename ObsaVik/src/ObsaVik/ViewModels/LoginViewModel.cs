@@ -98,7 +98,7 @@ namespace ObsaVik.ViewModels
 
              // Cached under key "b"; only results that pass the success predicate are kept, and
              // false is passed as the last argument.
-             var ret = await _taskCacheService.Cache<bool>(_questionService.UpdateRequiredProfileStaticDataAsync, "b",
+             var ret = await _taskCacheService.Cache<bool>(_questionService.UpdateRequiredProfileStaticDataAsync, TaskCacheServiceKeys.QuestionServiceUpdateRequiredProfileStaticData,
                                                 TaskCacheServiceKeys.SuccessPredicate, false);
 
                 var fetchUserResponse = await _userService.FetchUserAsync();

@@ -253,7 +253,7 @@ namespace ObsaVik.ViewModels
             // undergraduate step, before the base reads the user.
             await this._taskCacheService.Cache(
                                           () => this._questionService.UpdateRequiredProfileStaticDataAsync(),
-                                          "b",
+                                          TaskCacheServiceKeys.QuestionServiceUpdateRequiredProfileStaticData,
                                Renledor.Services.TaskCacheServiceKeys.SuccessPredicate,
                                false);
 

@@ -28,7 +28,7 @@ namespace ObsaVik.ViewModels
         {
             // Diversity data is refreshed once per cache lifetime under key "c"; the success
             // predicate decides whether a result is kept, so later visits reuse it.
-            await _taskCacheService.Cache(_questionService.UpdateRequiredDiversityDataAsync, "c", TaskCacheServiceKeys.SuccessPredicate);
+            await _taskCacheService.Cache(_questionService.UpdateRequiredDiversityDataAsync, TaskCacheServiceKeys.QuestionServiceUpdateRequiredDiversityData, TaskCacheServiceKeys.SuccessPredicate);
         }
 
         public BottomBarViewModel BottomBarViewModel

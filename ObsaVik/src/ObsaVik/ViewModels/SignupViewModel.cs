@@ -272,13 +272,13 @@ namespace ObsaVik.ViewModels
         {
             // The content pages load through the cache under key "f" without forcing a refresh, so
             // only the first tap is expected to hit the network.
-            await _taskCacheService.Cache(_questionService.UpdateContentPagesAsync, "f", TaskCacheServiceKeys.SuccessPredicate, forceStart: false);
+            await _taskCacheService.Cache(_questionService.UpdateContentPagesAsync, TaskCacheServiceKeys.QuestionServiceUpdateContentPages, TaskCacheServiceKeys.SuccessPredicate, forceStart: false);
 			ShowViewModel<TermsConditionsViewModel>();
 		}
 
 		private async Task ShowPrivacyPolicy()
         {
-            await _taskCacheService.Cache(_questionService.UpdateContentPagesAsync, "f", TaskCacheServiceKeys.SuccessPredicate, forceStart: false);
+            await _taskCacheService.Cache(_questionService.UpdateContentPagesAsync, TaskCacheServiceKeys.QuestionServiceUpdateContentPages, TaskCacheServiceKeys.SuccessPredicate, forceStart: false);
 			ShowViewModel<PrivacyPolicyViewModel>();
 		}
 
