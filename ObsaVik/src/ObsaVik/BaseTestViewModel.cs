@@ -260,15 +260,15 @@ namespace ObsaVik
             // The navigationMode value travels to the presenter, which chooses how each screen is
             // shown; the three bundles are built once for every test screen.
             TestInternalModalPresentationBundle = new MvxBundle (new Dictionary<string, string> {
-                { "navigationMode", "testInternalModal" }
+                { ViewModelConstants.NavigationModeKey, ViewModelConstants.NavigationModeTestInternalModal }
             });
 
             TestInternalPresentationBundle = new MvxBundle (new Dictionary<string, string> {
-                { "navigationMode", "testInternal" }
+                { ViewModelConstants.NavigationModeKey, ViewModelConstants.NavigationModeTestInternal }
             });
 
             TestInternalPopOnceAndPushPresentationBundle = new MvxBundle (new Dictionary<string, string> {
-                { "navigationMode", "testPopOnceAndPush" }
+                { ViewModelConstants.NavigationModeKey, ViewModelConstants.NavigationModeTestPopOnceAndPush }
             });
         }
     }

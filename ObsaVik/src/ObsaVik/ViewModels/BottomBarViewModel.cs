@@ -38,7 +38,7 @@ namespace ObsaVik.ViewModels
         /// clearStack replaces the whole navigation stack, so bottom bar history here is the only
         /// back history.
         /// </summary>
-        static MvxBundle s_navigationBundle = new MvxBundle(new Dictionary<string, string> { { "navigationMode", "clearStack" } });
+        static MvxBundle s_navigationBundle = new MvxBundle(new Dictionary<string, string> { { ViewModelConstants.NavigationModeKey, ViewModelConstants.NavigationModeClearStack } });
 
         public BottomBarViewModel()
         {

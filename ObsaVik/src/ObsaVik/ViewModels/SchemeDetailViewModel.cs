@@ -226,7 +226,7 @@ namespace ObsaVik.ViewModels
             var parameter = new { schemeId = _scheme.Id };
             // The review screen is requested as modal so it sits over this page rather than
             // replacing it.
-            var bundle = new MvxBundle(new Dictionary<string, string> { { "navigationMode", "modal" } });
+            var bundle = new MvxBundle(new Dictionary<string, string> { { ViewModelConstants.NavigationModeKey, ViewModelConstants.NavigationModeModal } });
             ShowViewModel<ReviewApplicationViewModel>(parameter, bundle);
         }
 
