@@ -25,8 +25,7 @@ namespace ObsaVik.ViewModels
         /// </summary>
         private void NavigateTo<TViewModel>() where TViewModel : MvxViewModel
         {
-            var bundle = ViewModelConstants.NavigationModeClearBundle;
-            ShowViewModel<TViewModel>(null, bundle);
+            ShowViewModel<TViewModel>(null, ViewModelConstants.NavigationModeClearBundle);
 
             _disposeBag.Dispose();
             _disposeBag = new DORTALIX.DisposeBag();
@@ -34,9 +33,7 @@ namespace ObsaVik.ViewModels
 
         private void NavigateTo<TFirstViewModel, TSecondViewModel>() where TFirstViewModel : MvxViewModel where TSecondViewModel : MvxViewModel
         {
-            var bundle = ViewModelConstants.NavigationModeClearBundle;
-
-            ShowViewModel<TFirstViewModel>(null, bundle);
+            ShowViewModel<TFirstViewModel>(null, ViewModelConstants.NavigationModeClearBundle);
             // Pushed without the clear bundle so it sits on top of the first screen, letting back
             // return to it.
             ShowViewModel<TSecondViewModel>();

@@ -207,8 +207,7 @@ namespace ObsaVik.ViewModels
             if (_redirectProfileToLogin)
             {
                 ClearHistory();
-                var theBundle = s_navigationBundle;
-                ShowViewModel<WelcomeRootViewModel>(null, theBundle);
+                ShowViewModel<WelcomeRootViewModel>(null, s_navigationBundle);
             }
             else
             {

@@ -354,7 +354,6 @@ namespace ObsaVik.ViewModels
 
 		private void QuestionViewModelPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
 		{
-			QuestionViewModel theQuestionViewModel = sender as QuestionViewModel;
 			// Choosing an option advances at once. Situational judgement moves to the next
 			// unanswered action; other categories move to the next question.
 			if (e.PropertyName == "SelectedOption")

@@ -134,7 +134,7 @@ namespace ObsaVik.ViewModels
                     // path hides it only after its network calls finish.
                     ShowNetworkSpinner = false;
 
-                    var ret = await ClearUserProfileIfNeeded();
+                    await ClearUserProfileIfNeeded();
                     NavigateToActivationCodeView();
 
                 }

@@ -43,8 +43,7 @@ namespace ObsaVik.ViewModels
 
 		string TopStrengthsText()
 		{
-			var format = SimpleStrings.TopStrengths;
-			return String.Format(format, PersonalityParagraphs.Count);
+			return String.Format(SimpleStrings.TopStrengths, PersonalityParagraphs.Count);
 		}
 
 		public PersonalityResultsViewModel ViewModel

@@ -23,8 +23,7 @@ namespace ObsaVik.ViewModels
 			// Stored boot state makes later launches start at the test hexagon.
 			UserDefaults.SharedUserDefaults.UpdateBootState(BootState.ShowTestHexagon, true);
 			// The bundle clears the navigation stack, so Back can't return to the profile steps.
-			var bundle = ViewModelConstants.NavigationModeClearBundle;
-			this.ShowViewModel<SelectTestsHexagonViewModel>(null, bundle);
+			this.ShowViewModel<SelectTestsHexagonViewModel>(null, ViewModelConstants.NavigationModeClearBundle);
 		}
 
 		public DelegateCommand BeginTestsCommand
