@@ -57,10 +57,10 @@ namespace ObsaVik
 
 		IEnumerable<KeyValuePair<string, string>> FlattenedItems()
 		{
-			foreach (var role in _items.Keys) 
+			foreach (var section in _items.Keys) 
 			{	
-				foreach (var item in _items[role]) 
-					yield return new KeyValuePair<string, string>(role, item);
+				foreach (var item in _items[section]) 
+					yield return new KeyValuePair<string, string>(section, item);
 			}
 		}
 	}

@@ -149,10 +149,10 @@ namespace ObsaVik
 		{
             var items = RawItems(user);
 
-			foreach (var role in items.Keys) 
+			foreach (var section in items.Keys) 
 			{	
-                foreach (var item in items[role]) {
-					yield return new KeyValuePair<string, CommunicationOption>(role, item);
+                foreach (var item in items[section]) {
+					yield return new KeyValuePair<string, CommunicationOption>(section, item);
                 }
 			}
 		}

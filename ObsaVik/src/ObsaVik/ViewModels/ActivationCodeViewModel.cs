@@ -149,9 +149,9 @@ namespace ObsaVik.ViewModels {
         bool CalcSubmitButtonStatus() {
             // The null check must come first because Code reads _activationCode.Code. Submitting
             // needs both a non-empty code and a non-empty user ID.
-            bool isApiCredentialValid = _activationCode != null && !String.IsNullOrEmpty(Code);
+            bool isCodeValid = _activationCode != null && !String.IsNullOrEmpty(Code);
             bool isUserIdValid = !String.IsNullOrEmpty(UserId);
-            return isApiCredentialValid && isUserIdValid;
+            return isCodeValid && isUserIdValid;
         }
 
         /// <summary>

@@ -143,11 +143,11 @@ namespace ObsaVik.ViewModels
 
 		private void InitIndirect(SpecificTestViewModel fullTest)
 		{
-			var TestsService = ObsaVik.Services.TestsServiceFactory.Current;
+			var testsService = ObsaVik.Services.TestsServiceFactory.Current;
 
 			// SelectedOptionIndex gives -1 for questions with no option chosen, so those are still
 			// sent as answers.
-			var answers = TestsService.AnsweredQuestions.Select(x => new TestData.Answer
+			var answers = testsService.AnsweredQuestions.Select(x => new TestData.Answer
 			{
 				Id = x.Id,
 				Index = x.SelectedOptionIndex()
@@ -157,7 +157,7 @@ namespace ObsaVik.ViewModels
 			{
 				Answers = answers,
 				Id = fullTest.TestId,
-				RaschAbilityEstimate = TestsService.RaschAbilityEstimate
+				RaschAbilityEstimate = testsService.RaschAbilityEstimate
 			};
 
 			// Both the token source and the subscription go into the dispose bag, so disposing the

@@ -199,10 +199,10 @@ namespace ObsaVik.ViewModels
         /// </summary>
         bool CalcSubmitButtonStatus()
         {
-            var email = EmailAddressOk(false);
-            var pass = PasswordOk(false);
+            var emailOk = EmailAddressOk(false);
+            var passwordOk = PasswordOk(false);
 
-            var ret = pass && email;
+            var ret = passwordOk && emailOk;
             if (ret) {
                 _userFeedbackPlugin.ShowOrHide.OnNext(false);
             }

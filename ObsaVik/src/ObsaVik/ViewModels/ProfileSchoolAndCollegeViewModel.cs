@@ -104,7 +104,7 @@ namespace ObsaVik.ViewModels
 		/// <summary>
 		/// The profile is saved before moving on, so the next step loads the updated user.
 		/// </summary>
-		private async Task NavigateToUndegraduateUniversity()
+		private async Task NavigateToUndergraduateUniversity()
 		{
 			await this.PostAndSaveProfile();
 			this.ShowViewModel<ProfileUniversityUndergraduateViewModel>(new { initialJourney = this.InitialJourney });
@@ -231,7 +231,7 @@ namespace ObsaVik.ViewModels
 			get
 			{
 				this._nextCommand = this._nextCommand
-					?? new OneTimeCommand(new AsyncDelegateCommand(this.NavigateToUndegraduateUniversity, () => this.EnableNextButton));
+					?? new OneTimeCommand(new AsyncDelegateCommand(this.NavigateToUndergraduateUniversity, () => this.EnableNextButton));
 
 				return this._nextCommand;
 			}

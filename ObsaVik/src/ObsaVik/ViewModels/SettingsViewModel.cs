@@ -166,9 +166,9 @@ namespace ObsaVik.ViewModels
         {
             foreach (var key in _items.Keys)
             {
-                foreach (var role in _items[key])
+                foreach (var item in _items[key])
                 {
-                    yield return new KeyValuePair<string, string>(key, role);
+                    yield return new KeyValuePair<string, string>(key, item);
                 }
             }
         }
