@@ -61,7 +61,7 @@ namespace ObsaVik.ViewModels {
             // a live bag to join.
             _disposeBag.Dispose();
             _disposeBag = new DisposeBag();
-            await _taskCacheService.Cache(_questionService.UpdateRequiredProfileStaticDataAsync, "b", TaskCacheServiceKeys.SuccessPredicate, false);
+            await _taskCacheService.Cache(_questionService.UpdateRequiredProfileStaticDataAsync, TaskCacheServiceKeys.QuestionServiceUpdateRequiredProfileStaticData, TaskCacheServiceKeys.SuccessPredicate, false);
         }
 
         void PostActivationCode() {
@@ -149,9 +149,9 @@ namespace ObsaVik.ViewModels {
         bool CalcSubmitButtonStatus() {
             // The null check must come first because Code reads _activationCode.Code. Submitting
             // needs both a non-empty code and a non-empty user ID.
-            bool isApiCredentialValid = _activationCode != null && !String.IsNullOrEmpty(Code);
+            bool isCodeValid = _activationCode != null && !String.IsNullOrEmpty(Code);
             bool isUserIdValid = !String.IsNullOrEmpty(UserId);
-            return isApiCredentialValid && isUserIdValid;
+            return isCodeValid && isUserIdValid;
         }
 
         /// <summary>

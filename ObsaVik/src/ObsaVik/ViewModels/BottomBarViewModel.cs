@@ -38,7 +38,7 @@ namespace ObsaVik.ViewModels
         /// clearStack replaces the whole navigation stack, so bottom bar history here is the only
         /// back history.
         /// </summary>
-        static MvxBundle s_navigationBundle = new MvxBundle(new Dictionary<string, string> { { "navigationMode", "clearStack" } });
+        static MvxBundle s_navigationBundle = new MvxBundle(new Dictionary<string, string> { { ViewModelConstants.NavigationModeKey, ViewModelConstants.NavigationModeClearStack } });
 
         public BottomBarViewModel()
         {
@@ -207,8 +207,7 @@ namespace ObsaVik.ViewModels
             if (_redirectProfileToLogin)
             {
                 ClearHistory();
-                var theBundle = s_navigationBundle;
-                ShowViewModel<WelcomeRootViewModel>(null, theBundle);
+                ShowViewModel<WelcomeRootViewModel>(null, s_navigationBundle);
             }
             else
             {
@@ -248,7 +247,7 @@ namespace ObsaVik.ViewModels
 
             // Content pages are refreshed before Settings opens; history is updated only after
             // this await completes.
-            await _taskCacheService.Cache(_questionService.UpdateContentPagesAsync, "f", TaskCacheServiceKeys.SuccessPredicate);
+            await _taskCacheService.Cache(_questionService.UpdateContentPagesAsync, TaskCacheServiceKeys.QuestionServiceUpdateContentPages, TaskCacheServiceKeys.SuccessPredicate);
 
             AddToHistory(BottomBarPage.Settings);
             ShowViewModel<SettingsViewModel>(null, s_navigationBundle);

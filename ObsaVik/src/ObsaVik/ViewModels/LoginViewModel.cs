@@ -98,7 +98,7 @@ namespace ObsaVik.ViewModels
 
              // Cached under key "b"; only results that pass the success predicate are kept, and
              // false is passed as the last argument.
-             var ret = await _taskCacheService.Cache<bool>(_questionService.UpdateRequiredProfileStaticDataAsync, "b",
+             var ret = await _taskCacheService.Cache<bool>(_questionService.UpdateRequiredProfileStaticDataAsync, TaskCacheServiceKeys.QuestionServiceUpdateRequiredProfileStaticData,
                                                 TaskCacheServiceKeys.SuccessPredicate, false);
 
                 var fetchUserResponse = await _userService.FetchUserAsync();
@@ -134,7 +134,7 @@ namespace ObsaVik.ViewModels
                     // path hides it only after its network calls finish.
                     ShowNetworkSpinner = false;
 
-                    var ret = await ClearUserProfileIfNeeded();
+                    await ClearUserProfileIfNeeded();
                     NavigateToActivationCodeView();
 
                 }
@@ -199,10 +199,10 @@ namespace ObsaVik.ViewModels
         /// </summary>
         bool CalcSubmitButtonStatus()
         {
-            var email = EmailAddressOk(false);
-            var pass = PasswordOk(false);
+            var emailOk = EmailAddressOk(false);
+            var passwordOk = PasswordOk(false);
 
-            var ret = pass && email;
+            var ret = passwordOk && emailOk;
             if (ret) {
                 _userFeedbackPlugin.ShowOrHide.OnNext(false);
             }

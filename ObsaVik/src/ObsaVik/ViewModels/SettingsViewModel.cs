@@ -28,7 +28,7 @@ namespace ObsaVik.ViewModels
         {
             // Diversity data is refreshed once per cache lifetime under key "c"; the success
             // predicate decides whether a result is kept, so later visits reuse it.
-            await _taskCacheService.Cache(_questionService.UpdateRequiredDiversityDataAsync, "c", TaskCacheServiceKeys.SuccessPredicate);
+            await _taskCacheService.Cache(_questionService.UpdateRequiredDiversityDataAsync, TaskCacheServiceKeys.QuestionServiceUpdateRequiredDiversityData, TaskCacheServiceKeys.SuccessPredicate);
         }
 
         public BottomBarViewModel BottomBarViewModel
@@ -166,9 +166,9 @@ namespace ObsaVik.ViewModels
         {
             foreach (var key in _items.Keys)
             {
-                foreach (var role in _items[key])
+                foreach (var item in _items[key])
                 {
-                    yield return new KeyValuePair<string, string>(key, role);
+                    yield return new KeyValuePair<string, string>(key, item);
                 }
             }
         }
