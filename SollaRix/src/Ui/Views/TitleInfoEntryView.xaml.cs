@@ -107,19 +107,6 @@ namespace SollaRix.Ui.Views
 	}
 
 	public delegate void EntryTapped(TitleInfoEntryView sender, object objectSender);
-
-	public interface IRadialButtonItem
-	{
-		bool IsEnabled { get; set; }
-
-		ICommand Command { get; set; }
-	}
-
-	public enum ChildShape
-	{
-		Hexagon,
-		Circle
-	}
 }
 
 namespace SollaRix

@@ -1,0 +1,8 @@
+namespace SollaRix.Ui.Views
+{
+	public enum ChildShape
+	{
+		Hexagon,
+		Circle
+	}
+}

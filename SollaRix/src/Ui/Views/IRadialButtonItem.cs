@@ -1,0 +1,11 @@
+using System.Windows.Input;
+
+namespace SollaRix.Ui.Views
+{
+	public interface IRadialButtonItem
+	{
+		bool IsEnabled { get; set; }
+
+		ICommand Command { get; set; }
+	}
+}
