@@ -8,7 +8,7 @@ namespace SollaRix
 	{
 		private async Task TransitionViews()
 		{
-			var isSameScenario = ((BaseTestViewModel) _viewModel).IsSituationalJudgement &&
+			var isSameScenario = _viewModel.IsSituationalJudgement &&
 								_previousScenarioIndex == _viewModel.CurrentScenarioIndex;
 
 			// Recorded only after the comparison, so the next call compares against the scenario

@@ -67,7 +67,7 @@ namespace SollaRix.Pages
             // The direct cast throws if BindingContext is null or another type; Reset re-arms
             // NextCommand so Next works again when the user returns to this page.
             var viewModel = (ProfileSchoolAndCollegeViewModel)BindingContext;
-            ((OneTimeCommand<object>)viewModel.NextCommand).Reset();
+            viewModel.NextCommand.Reset();
         }
 
         protected override bool OnBackButtonPressed()

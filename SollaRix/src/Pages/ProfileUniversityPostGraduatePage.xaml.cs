@@ -52,7 +52,7 @@ namespace SollaRix.Pages
             // Next is a one-shot command, so it is rearmed each time the page shows, letting Save
             // run again after returning from the list page.
             var vm = (ProfileUniversityPostGraduateViewModel)BindingContext;
-			((OneTimeCommand<object>)vm.NextCommand).Reset();
+			vm.NextCommand.Reset();
 		}
 
         void BindView()

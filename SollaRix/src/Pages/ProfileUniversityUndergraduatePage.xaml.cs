@@ -70,8 +70,8 @@ namespace SollaRix.Pages
                 vm.PostGraduate = false;
                 BaseProfileUniversityViewModel.RemovePostgraduateProfile = false;
             }
-            ((OneTimeCommand<object>)vm.NextCommand).Reset();
-            ((OneTimeCommand<object>)vm.AddPostgraduateDegreeCommand).Reset();
+            vm.NextCommand.Reset();
+            vm.AddPostgraduateDegreeCommand.Reset();
         }
 
         /// <summary>

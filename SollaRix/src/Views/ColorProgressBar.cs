@@ -29,7 +29,7 @@ namespace SollaRix.Views
 		/// </summary>
 		public static BindableProperty BarColorProperty =
 			BindableProperty.Create<ColorProgressBar, Color>(
-				(Expression<Func<ColorProgressBar, Color>>)(p => p.BarColor), default(Color), BindingMode.OneWay,
+				p => p.BarColor, default(Color), BindingMode.OneWay,
 				null, null, null, null, null);
 	}
 }

@@ -21,7 +21,7 @@ namespace SollaRix.Pages.Settings
             blurb.GestureRecognizers.Add(new TapGestureRecognizer
             {
                 Command = new Xamarin.Forms.Command(() => {
-                    ((OneTimeCommand<object>)((DiversityViewModel)BindingContext).PrivacyPolicyCommand).Execute(null);
+                    ((DiversityViewModel)BindingContext).PrivacyPolicyCommand.Execute(null);
                 }),
             });
 
@@ -55,7 +55,7 @@ namespace SollaRix.Pages.Settings
             if(vm!= null)
             {
                 vm.Initialize();
-                ((OneTimeCommand<object>)vm.PrivacyPolicyCommand).Reset();
+                vm.PrivacyPolicyCommand.Reset();
             }
         }
         #endregion
