@@ -34,9 +34,7 @@ namespace SollaRix
         {
             var viewModelLoader = Mvx.Resolve<IMvxViewModelLoader>();
 
-            var viewModel = viewModelLoader.LoadViewModel(request, null);
-
-            return viewModel;
+            return viewModelLoader.LoadViewModel(request, null);
         }
 
         public static ContentPage CreatePage(MvxViewModelRequest request)
@@ -47,8 +45,7 @@ namespace SollaRix
             if (name == "BootViewModel")
                 return null;
 
-            var page = CreatePage(name);
-            return page;
+            return CreatePage(name);
         }
 
         private static ContentPage CreatePage(string viewModelName)
@@ -76,8 +73,7 @@ namespace SollaRix
                 return null;
             }
 
-            var page = Create<ContentPage>(pageType);
-            return page;
+            return Create<ContentPage>(pageType);
         }
 
         /// <summary>

@@ -17,8 +17,7 @@ namespace SollaRix.Converters
             if (targetType == typeof(ImageSource))
             {
                 // The value must be a boolean, since a null or other type throws here.
-                var input = (bool)value;
-                return input ? "timer_icon_white.png" : "instructions_icon.png";
+                return (bool)value ? "timer_icon_white.png" : "instructions_icon.png";
             }
 
             return string.Empty;

@@ -20,9 +20,7 @@ namespace SollaRix.Helpers
                 // an unknown key leaves this null and the next line throws.
                 var reflectedString = typeof(SimpleStrings).GetFields().FirstOrDefault(f => f.Name.Equals(localizedStringKey));
 
-                var returnedString = reflectedString.GetValue(null).ToString();
-
-                return returnedString;
+                return reflectedString.GetValue(null).ToString();
             }
 
             return message;

@@ -34,8 +34,7 @@ namespace SollaRix.MarkupExtensions
             // Any failure in the lookup falls through to showing the key itself.
             try
             {
-                ResourceManager resmgr = SimpleStrings.ResourceManager;
-                translation = resmgr.GetString(Text, _ci);
+                translation = SimpleStrings.ResourceManager.GetString(Text, _ci);
             }
             catch (Exception)
             {

@@ -25,10 +25,9 @@ namespace SollaRix.Views
 		static void ImageSourcePropertyChanged(BindableObject bindable, object oldValue, object newValue)
 		{
 			var iButton = bindable as ImageButton;
-			ImageSource source = newValue as ImageSource;
 			// Image and Button are created in the constructor, so these callbacks use them without
 			// null checks.
-			iButton.Image.Source = source;
+			iButton.Image.Source = newValue as ImageSource;
 		}
 
         #endregion
@@ -72,10 +71,9 @@ namespace SollaRix.Views
         static void CommandPropertyChanged(BindableObject bindable, object oldValue, object newValue)
         {
             var iButton = bindable as ImageButton;
-            ICommand command = newValue as ICommand;
             // The Button runs whatever value is stored, wrapped or not, with CommandParameter as
             // its argument.
-            iButton.Button.Command = command;
+            iButton.Button.Command = newValue as ICommand;
         }
 
         #endregion

@@ -248,9 +248,7 @@ namespace SollaRix.Ui.Views
 			UpdateParentDimensionsDictionary (parent);
 			UpdateItemCenterCoordDictionaries (control, itemSourceCount);
 
-			var finalValue = s_itemCenterXDictionary[itemIndex] - (s_itemDimensionsDictionary["Width"] / 2.0);
-
-			return finalValue;
+			return s_itemCenterXDictionary[itemIndex] - (s_itemDimensionsDictionary["Width"] / 2.0);
 		}
 
 		private static double GetViewY(RadialButtonView control, VisualElement parent, int itemSourceCount, int itemIndex) {
@@ -258,9 +256,7 @@ namespace SollaRix.Ui.Views
 			UpdateParentDimensionsDictionary (parent);
 			UpdateItemCenterCoordDictionaries (control, itemSourceCount);
 
-			var finalValue = s_itemCenterYDictionary[itemIndex] - (s_itemDimensionsDictionary["Height"] / 2.0);
-
-			return finalValue;
+			return s_itemCenterYDictionary[itemIndex] - (s_itemDimensionsDictionary["Height"] / 2.0);
 		}
 
 		private static double GetViewWidth(RadialButtonView control, VisualElement parent, int itemSourceCount, int itemIndex) {

@@ -46,11 +46,10 @@ namespace SollaRix.Ui.Views.Extensions
 			// The lambda ignores the parent it is handed and measures against the captured
 			// parentRelativeLayout, so the size always follows that layout's current width and
 			// height even if the constraint is evaluated for another layout.
-			Func<RelativeLayout, double> viewWidth = (parent) => view.GetSizeRequest(parentRelativeLayout.Width, parentRelativeLayout.Height).Request.Width;
 			// Each call builds a fresh closure over view and parentRelativeLayout; nothing is
 			// measured until the constraint is evaluated, so a parent with no size yet yields a
 			// request made against its unset dimensions.
-			return viewWidth;
+			return (parent) => view.GetSizeRequest(parentRelativeLayout.Width, parentRelativeLayout.Height).Request.Width;
 		}
 
 
@@ -89,10 +88,9 @@ namespace SollaRix.Ui.Views.Extensions
 		{
 			// As with the width helper, the parent argument is unused and the captured
 			// parentRelativeLayout supplies the bounds passed to GetSizeRequest.
-			Func<RelativeLayout, double> viewHeight = (parent) => view.GetSizeRequest(parentRelativeLayout.Width, parentRelativeLayout.Height).Request.Height;
 			// Only the Height of the size request is returned; width and height come from separate
 			// calls to GetSizeRequest, so each helper measures the view on its own.
-			return viewHeight;
+			return (parent) => view.GetSizeRequest(parentRelativeLayout.Width, parentRelativeLayout.Height).Request.Height;
 		}
 
 	}
