@@ -50,10 +50,10 @@ namespace SollaRix
 
         private static ContentPage CreatePage(string viewModelName)
         {
-            var quickyMap = QuickCreatePage(viewModelName);
-            if (quickyMap != null)
+            var quickPage = QuickCreatePage(viewModelName);
+            if (quickPage != null)
             {
-                return quickyMap;
+                return quickPage;
             }
 
             // Convention: FooViewModel maps to FooPage, searched only in the assembly that

@@ -29,9 +29,9 @@ namespace SollaRix.Converters
 
             var str = string.Join(Environment.NewLine + Environment.NewLine, viewModel.PersonalityParagraphs.Select(x =>
             {
-                var order2 = string.Format("{0}. {1}", order++, x.Heading);
+                var numberedHeading = string.Format("{0}. {1}", order++, x.Heading);
                 // For the second paragraph this gives "#2. Heading#", a blank line, then its text.
-                return "#" + order2 + "#" + Environment.NewLine + Environment.NewLine + x.Text;
+                return "#" + numberedHeading + "#" + Environment.NewLine + Environment.NewLine + x.Text;
             }));
 
 

@@ -20,10 +20,10 @@ namespace SollaRix.Converters
         {
             var universityType = (UniversityType)value;
 
-            UniversityType udt;
-            if (Enum.TryParse<UniversityType>((string)parameter, out udt))
+            UniversityType parameterType;
+            if (Enum.TryParse<UniversityType>((string)parameter, out parameterType))
             {
-                return universityType == udt;
+                return universityType == parameterType;
             }
             return false;
         }

@@ -49,15 +49,15 @@ namespace SollaRix.Pages
 
             #region Welcome text labels
 
-            var welcomeTextLabelWidth = ViewLayoutExtensions.GetViewWidth(PageTitleLabel, RelativeLayoutPane);
-            var welcomeTextLabelHeight = ViewLayoutExtensions.GetViewHeight(PageTitleLabel, RelativeLayoutPane);
+            var pageTitleLabelWidth = ViewLayoutExtensions.GetViewWidth(PageTitleLabel, RelativeLayoutPane);
+            var pageTitleLabelHeight = ViewLayoutExtensions.GetViewHeight(PageTitleLabel, RelativeLayoutPane);
 
             RelativeLayoutPane.Children.Add(
                 PageTitleLabel,
-                Constraint.RelativeToParent(parent => parent.Width / 2 - welcomeTextLabelWidth(parent) / 2),
+                Constraint.RelativeToParent(parent => parent.Width / 2 - pageTitleLabelWidth(parent) / 2),
                 Constraint.RelativeToView(LogoImage, (parent, view) => view.Y + view.Height + 1 * (parent.Width / 17.2)), // Margin.
-                Constraint.RelativeToParent(parent => welcomeTextLabelWidth(parent)),
-                Constraint.RelativeToParent(parent => welcomeTextLabelHeight(parent)));
+                Constraint.RelativeToParent(parent => pageTitleLabelWidth(parent)),
+                Constraint.RelativeToParent(parent => pageTitleLabelHeight(parent)));
 
             RelativeLayoutPane.Children.Add (
                 TextLabel,
@@ -69,14 +69,14 @@ namespace SollaRix.Pages
 
             #region Email entry
 
-            var codeEntryHeight = ViewLayoutExtensions.GetViewHeight(EmailEntry, RelativeLayoutPane);
+            var emailEntryHeight = ViewLayoutExtensions.GetViewHeight(EmailEntry, RelativeLayoutPane);
 
             RelativeLayoutPane.Children.Add (
 				EmailEntry,
 				Constraint.RelativeToParent (parent => parent.Width / 17.2),
 				Constraint.RelativeToView (TextLabel, (parent, view) => view.Y + view.Height + 2 * (parent.Width / 17.2)), // Margin.
 				Constraint.RelativeToParent (parent => parent.Width - 2 * (parent.Width / 17.2)),
-				Constraint.RelativeToParent (parent => codeEntryHeight(parent)));
+				Constraint.RelativeToParent (parent => emailEntryHeight(parent)));
 			#endregion
 
 			#region Submit button and its opaque box view background

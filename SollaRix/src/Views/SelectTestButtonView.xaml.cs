@@ -133,9 +133,9 @@ namespace SollaRix.Views
 		#endregion
 		#region Command
 
-		public static readonly BindableProperty CommandProperty = BindableProperty.Create("Command", typeof(ICommand), typeof(SelectTestButtonView), default(ICommand), BindingMode.OneWay, null, AddViewTapGestureRecognizer);
+		public static readonly BindableProperty CommandProperty = BindableProperty.Create("Command", typeof(ICommand), typeof(SelectTestButtonView), default(ICommand), BindingMode.OneWay, null, CommandChanged);
 
-		private static void AddViewTapGestureRecognizer(BindableObject bindable, object oldValue, object newValue)
+		private static void CommandChanged(BindableObject bindable, object oldValue, object newValue)
 		{
 		}
 

@@ -132,13 +132,13 @@ namespace Renledor.XamarinForms.Behaviors
 				return;
 			bool hasValues = (entry.GetValue (NextProperty) ?? entry.GetValue (CommandProperty)) != null;
 			//behavior is currently attached:
-			var behaviorExists = entry.Behaviors.FirstOrDefault(x => x is NextEntryBehavior);
-			bool behaviorExistsBool = behaviorExists != null;
+			var existingBehavior = entry.Behaviors.FirstOrDefault(x => x is NextEntryBehavior);
+			bool behaviorExists = existingBehavior != null;
 			//behavior present, no values:
-			if (behaviorExistsBool && !hasValues)
-				entry.Behaviors.Remove (behaviorExists);
+			if (behaviorExists && !hasValues)
+				entry.Behaviors.Remove (existingBehavior);
 			//behavior not present, only values present:
-			else if (!behaviorExistsBool && hasValues)
+			else if (!behaviorExists && hasValues)
 				entry.Behaviors.Add (new NextEntryBehavior ());
 		}
 	}
