@@ -212,7 +212,7 @@ namespace SollaRix.Pages.Tests
 			    {
 			        Html = _viewModel.Html
 			    };
-              //  Optimizer#1: Bool to check if we should switch webview or not
+              //  Bool to check if we should switch webview or not
                 if (allowSwitch || _currentWebView == null)
 			    {
 			        SwitchWebView().Source = htmlSource;
@@ -347,7 +347,7 @@ namespace SollaRix.Pages.Tests
             SetTextForPage(screenIndex, screenCount);
             SetImagesForIndex(screenIndex, screenCount);
         
-            //Optimizer#2: Visibility setup here 
+            //Visibility setup here 
             var newWebView = _currentWebView ?? _webView1;
             var currentWebView = newWebView == _webView1 ? _webView2 : _webView1;
             // Both views stay visible during the slide. The outgoing one is hidden again at the
@@ -382,7 +382,7 @@ namespace SollaRix.Pages.Tests
                 tasks.Add(_imageA.ScaleTo(images[0]));
                 tasks.Add(_imageB.ScaleTo(images[1]));
                 tasks.Add(_imageC.ScaleTo(images[2]));
-                //Optimizer#3: Move on in parallel don't WAIT for each animation
+                //Move on in parallel don't WAIT for each animation
                 tasks.Add(currentWebView.TranslateTo(-Width, 0));
                 tasks.Add(newWebView.TranslateTo(0, 0));
                 await Task.WhenAll(tasks);
