@@ -114,25 +114,24 @@ namespace SollaRix.Ui.Views
 		private static double GetCenterViewX(RadialButtonView control, RelativeLayout parent) {
 			// The item width is a third of the shorter side less the margin, as in the ring items,
 			// so the centre matches them; e.g. a 300 by 400 parent with margin 5 gives 95.
-			var itemHeight = Math.Min (parent.Width, parent.Height) / 3.0 - control.ShapesRadialMargin;
-			return parent.Width / 2.0 - (itemHeight / 2.0);
+			var itemWidth = Math.Min (parent.Width, parent.Height) / 3.0 - control.ShapesRadialMargin;
+			return parent.Width / 2.0 - (itemWidth / 2.0);
 		}
 
 		private static double GetCenterViewY(RadialButtonView control, RelativeLayout parent) {
-			var itemHeight = Math.Min (parent.Width, parent.Height) / 3.0 - control.ShapesRadialMargin;
+			var itemWidth = Math.Min (parent.Width, parent.Height) / 3.0 - control.ShapesRadialMargin;
 			// The height is the width scaled by 120/107, so the centre is offset by half the
 			// scaled height to sit in the middle vertically.
-			return parent.Height / 2.0 - ((itemHeight * s_itemAspectHeight / s_itemAspectWidth) / 2.0);
+			return parent.Height / 2.0 - ((itemWidth * s_itemAspectHeight / s_itemAspectWidth) / 2.0);
 		}
 
 		private static double GetCenterViewWidth(RadialButtonView control, RelativeLayout parent) {
-			var itemHeight = Math.Min (parent.Width, parent.Height) / 3.0 - control.ShapesRadialMargin;
-			return itemHeight;
+			return Math.Min (parent.Width, parent.Height) / 3.0 - control.ShapesRadialMargin;
 		}
 
 		private static double GetCenterViewHeight(RadialButtonView control, RelativeLayout parent) {
-			var itemHeight = Math.Min (parent.Width, parent.Height) / 3.0 - control.ShapesRadialMargin;
-			return itemHeight * s_itemAspectHeight / s_itemAspectWidth;
+			var itemWidth = Math.Min (parent.Width, parent.Height) / 3.0 - control.ShapesRadialMargin;
+			return itemWidth * s_itemAspectHeight / s_itemAspectWidth;
 		}
 
 
@@ -326,11 +325,11 @@ namespace SollaRix.Ui.Views
 		private static void UpdateItemDimensionsDictionary(RadialButtonView control, double width, double height) {
 			// The switch decides the size; Circle throws, and any other shape keeps a third of the
 			// shorter side with no margin.
-			var itemHeight = Math.Min (width, height) / 3.0;
+			var itemWidth = Math.Min (width, height) / 3.0;
 
 			switch (control.ChildShape) {
 			case ChildShape.Hexagon:
-				itemHeight = Math.Min (width, height) / 3.0 - control.ShapesRadialMargin;
+				itemWidth = Math.Min (width, height) / 3.0 - control.ShapesRadialMargin;
 				break;
 			case ChildShape.Circle:
 				throw new NotImplementedException ();
@@ -347,8 +346,8 @@ namespace SollaRix.Ui.Views
 			if (s_itemDimensionsDictionary ["Width"] != -1.0)
 				return;
 			    
-			s_itemDimensionsDictionary ["Width"] = itemHeight;
-			s_itemDimensionsDictionary ["Height"] = itemHeight * (s_itemDimensionsDictionary ["AspectHeight"] / s_itemDimensionsDictionary ["AspectWidth"]);
+			s_itemDimensionsDictionary ["Width"] = itemWidth;
+			s_itemDimensionsDictionary ["Height"] = itemWidth * (s_itemDimensionsDictionary ["AspectHeight"] / s_itemDimensionsDictionary ["AspectWidth"]);
 		}
 
 		private static void UpdateItemCenterCoordDictionaries(RadialButtonView control, int itemSourceCount) {
