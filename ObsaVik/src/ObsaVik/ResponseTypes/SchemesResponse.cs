@@ -36,7 +36,7 @@ namespace ObsaVik.ResponseTypes
         private const string _linkToApplyKey = "linkToApply";
         private const string _startingSalaryKey = "startingSalary";
         private const string _howToApplyKey = "howToApply";
-        private const string _schemeLogUrlKey = "logoImageUrl";
+        private const string _schemeLogoUrlKey = "logoImageUrl";
         private const string _entryRequirementsKey = "entryRequirements";
         private const string _schemeCertificationKey = "schemeCertification";
         private const string _schemeDeletedKey = "schemeDeleted";
@@ -77,7 +77,7 @@ namespace ObsaVik.ResponseTypes
             schemeDict.AssignIfExists(ref scheme.LinkToApply, _linkToApplyKey);
             schemeDict.AssignIfExists(ref scheme.StartingSalary, _startingSalaryKey);
             schemeDict.AssignIfExists(ref scheme.HowToApply, _howToApplyKey);
-            schemeDict.AssignIfExists(ref scheme.SchemeLogoUrl, _schemeLogUrlKey);
+            schemeDict.AssignIfExists(ref scheme.SchemeLogoUrl, _schemeLogoUrlKey);
             schemeDict.AssignIfExists(ref scheme.EntryRequirements, _entryRequirementsKey);
             schemeDict.AssignIfExists(ref scheme.SchemeCertification, _schemeCertificationKey);
 

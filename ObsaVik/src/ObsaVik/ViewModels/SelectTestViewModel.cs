@@ -189,7 +189,7 @@ namespace ObsaVik.ViewModels
             }
         }
 
-        public DelegateCommand ExampleTextCommand
+        public DelegateCommand ExampleTestCommand
         {
             get {
                 // All three commands share the same can-execute flag, so starting any one test
