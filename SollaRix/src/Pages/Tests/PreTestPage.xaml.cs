@@ -358,7 +358,7 @@ namespace SollaRix.Pages.Tests
             BatchCommit();
 
             var tasks = new List<Task>();
-            var images = new double[]
+            var imageScales = new double[]
             {
                 1, 1, 1
             };
@@ -367,21 +367,21 @@ namespace SollaRix.Pages.Tests
             // to 0.75.
             if (screenCount == 1)
             {
-                images[0] = 0.75;
-                images[2] = 0.75;
+                imageScales[0] = 0.75;
+                imageScales[2] = 0.75;
             }
             else if (screenIndex < screenCount - 1)
             {
-                images[0] = screenIndex == 0 ? 1 : 0.75;
-                images[1] = screenIndex == 1 ? 1 : 0.75;
-                images[2] = screenIndex == 2 ? 1 : 0.75;
+                imageScales[0] = screenIndex == 0 ? 1 : 0.75;
+                imageScales[1] = screenIndex == 1 ? 1 : 0.75;
+                imageScales[2] = screenIndex == 2 ? 1 : 0.75;
             }
 
             if (animated)
             {
-                tasks.Add(_imageA.ScaleTo(images[0]));
-                tasks.Add(_imageB.ScaleTo(images[1]));
-                tasks.Add(_imageC.ScaleTo(images[2]));
+                tasks.Add(_imageA.ScaleTo(imageScales[0]));
+                tasks.Add(_imageB.ScaleTo(imageScales[1]));
+                tasks.Add(_imageC.ScaleTo(imageScales[2]));
                 //Move on in parallel don't WAIT for each animation
                 tasks.Add(currentWebView.TranslateTo(-Width, 0));
                 tasks.Add(newWebView.TranslateTo(0, 0));
@@ -389,9 +389,9 @@ namespace SollaRix.Pages.Tests
             }
             else
             {
-                _imageA.Scale = images[0];
-                _imageB.Scale = images[1];
-                _imageC.Scale = images[2];
+                _imageA.Scale = imageScales[0];
+                _imageB.Scale = imageScales[1];
+                _imageC.Scale = imageScales[2];
             }
             currentWebView.IsVisible = false;
         }
