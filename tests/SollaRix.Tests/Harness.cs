@@ -56,7 +56,7 @@ namespace SollaRix.Tests
         {
         }
 
-        /// <summary>The platform's ILocalize (002 Localize).</summary>
+        /// <summary>The platform's ILocalize (AlvoNia's Localize).</summary>
         class Localize : ObsaVik.ILocalize
         {
             public System.Globalization.CultureInfo GetCurrentCultureInfo() => System.Globalization.CultureInfo.CurrentCulture;
